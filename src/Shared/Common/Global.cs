@@ -79,14 +79,14 @@ namespace Shared.Common
             string oldFileName = Path.Combine(Config.Instance.HomeId, oldFilePath);
             string newFileName = Path.Combine(Config.Instance.HomeId, newFilePath);
 
-            FileInfo fileInfo = new FileInfo(Application.RootPath + oldFilePath);
+            FileInfo fileInfo = new FileInfo(FileUtils.RootPath + oldFileName);
 
             if (fileInfo.Exists)
             {
                 // An existing target is removed first because MoveTo throws when the destination
                 // exists. When the source is missing, nothing is changed.
                 DeleteFilebyHomeId(newFilePath);
-                fileInfo.MoveTo(Application.RootPath + newFilePath);
+                fileInfo.MoveTo(FileUtils.RootPath + newFileName);
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using Shared.ApplicationHandler;
 using ZigBee.Common;
 using ZigBee.IO;
 using Newtonsoft.Json.Linq;

@@ -149,4 +149,12 @@ namespace ZigBee.Device
         SceneGetNewId = 0x320,
         SceneAddMember = 0x32a,
     }
+
+    public enum WindowCoveringCmdId
+    {
+        GoToLiftValue = 4,//移动到指定高度
+        GoToLiftPercentage = 5,//移动到指定高度百分比
+        GoToTiltValue = 7,//移动到指定角度
+        GoToTiltPercentpage = 8,//移动到指定角度百分比
+    }
 }

@@ -672,5 +672,17 @@ namespace ZigBee.Device
             CountDown,
             TimeBucket
         }
+
+        /// <summary>
+        /// The LinkType (Type when deleting) codes of an action, numbered from 0 as ConditionType is.
+        /// </summary>
+        public enum LinkType
+        {
+            ControlDevice,
+            ConditionLink,
+            LogicLinkage,
+            TriggeredAction,
+            TriggeredAccelerationAction
+        }
     }
 }

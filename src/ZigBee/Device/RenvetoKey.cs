@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Shared.ApplicationHandler;
 using ZigBee.Common;
 using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;

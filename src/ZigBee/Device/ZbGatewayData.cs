@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
-using ZigBee.Base;
 using static ZigBee.Device.CommonDevice;
 
 namespace ZigBee.Device
