@@ -43,6 +43,16 @@ namespace uPLibrary.Networking.M2Mqtt
             client.DisconnectAsync().GetAwaiter().GetResult();
         }
 
+        public void Subscribe(string[] topics, byte[] qosLevels)
+        {
+            var options = new MqttClientSubscribeOptionsBuilder();
+            for (int i = 0; i < topics.Length; i++)
+            {
+                options.WithTopicFilter(topics[i], (MqttQualityOfServiceLevel)qosLevels[i]);
+            }
+            client.SubscribeAsync(options.Build()).GetAwaiter().GetResult();
+        }
+
         public void Publish(string topic, byte[] message, byte qosLevel, bool retain)
         {
             var applicationMessage = new MqttApplicationMessageBuilder().WithTopic(topic).WithPayload(message)

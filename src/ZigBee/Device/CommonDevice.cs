@@ -936,9 +936,8 @@ namespace ZigBee.Device
                             removeGatewayDeviceListAllData.removeGatewayDeviceListData = gateway.removeGatewayDeviceListData;
                         }
 
-                        // The loop tests AllGatewayDeviceList entries but removes from
-                        // ZbGateway.LogicList at the same index, and steps the index back after
-                        // each removal.
+                        // Each AllGatewayDeviceList entry of the removed gateway is taken out, and
+                        // the index steps back after each removal.
                         for(int index = 0; index < Gateway.AllGatewayDeviceList.Count; index ++)
                         {
                             var gwdeviceInfo = Gateway.AllGatewayDeviceList[index];
@@ -946,7 +945,7 @@ namespace ZigBee.Device
                             // a reply whose Data fails to deserialize throws inside the handler.
                             if (gateway.removeGatewayDeviceListData.GwId == gwdeviceInfo.Gateway.CurrentGateWayId)
                             {
-                                ZbGateway.LogicList.RemoveAt(index);
+                                Gateway.AllGatewayDeviceList.RemoveAt(index);
                                 index--;
                             }
                         }

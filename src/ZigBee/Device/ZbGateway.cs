@@ -196,6 +196,8 @@ namespace ZigBee.Device
 							// All gateways and connections in this process use the same client id,
 							// since currentGuid is static and created once.
 							this.mqttClient.Connect(ZbGateway.currentGuid.ToString());
+							// Every reply of this gateway comes on a topic under its id.
+							this.mqttClient.Subscribe(new string[] { this.getGatewayBaseInfo.gwID + "/#" }, new byte[] { 0 });
 						}
 					}
 				}

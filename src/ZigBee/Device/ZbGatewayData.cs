@@ -203,8 +203,7 @@ namespace ZigBee.Device
 
         /// <summary>
         /// Asks for the gateway's details (id, MAC, name, IP and so on). Unlike the other requests,
-        /// a successful reply is also stored on gateway.getGwInfo, which GetStatusRecordAsync and
-        /// the reset/reboot handlers later read for the gateway id.
+        /// a successful reply is also stored on gateway.getGwInfo.
         /// </summary>
         public static async Task<GetGwAllData> GetZbGwInfoAsync(ZbGateway gateway)
         {
@@ -253,7 +252,7 @@ namespace ZigBee.Device
                         };
 
                         // A successful reply overwrites gateway.getGwInfo. An empty reply leaves
-                        // it null, and that null can reach later readers of GwId.
+                        // it null.
                         gateway.getGwInfo = JsonConvert.DeserializeObject<GetGwData>(task["Data"].ToString());
 
                         if (gateway.getGwInfo == null)
@@ -1089,7 +1088,7 @@ namespace ZigBee.Device
                             DeviceAddr = task.Value<string>("DeviceAddr"),
                             DeviceEpoint = task.Value<int>("Epoint"),
                             DataID = task.Value<int>("Data_ID"),
-                            CurrentGateWayId = gateway.getGwInfo.GwId
+                            CurrentGateWayId = gateway.getGatewayBaseInfo.gwID
                         };
 
                         getStatusRecordRespon.getStatusRecordInfo = JsonConvert.DeserializeObject<GetStatusRecordInfo>(task["Data"].ToString());
@@ -1259,7 +1258,7 @@ namespace ZigBee.Device
                             DeviceAddr = task.Value<string>("DeviceAddr"),
                             DeviceEpoint = task.Value<int>("Epoint"),
                             DataID = task.Value<int>("Data_ID"),
-                            CurrentGateWayId = gateway.getGwInfo.GwId
+                            CurrentGateWayId = gateway.getGatewayBaseInfo.gwID
                         };
 
                         // Data is a bare integer in this reply, not an object.
@@ -1357,7 +1356,7 @@ namespace ZigBee.Device
                             DeviceAddr = task.Value<string>("DeviceAddr"),
                             DeviceEpoint = task.Value<int>("Epoint"),
                             DataID = task.Value<int>("Data_ID"),
-                            CurrentGateWayId = gateway.getGwInfo.GwId
+                            CurrentGateWayId = gateway.getGatewayBaseInfo.gwID
                         };
 
                         int result = JsonConvert.DeserializeObject<int>(task["Data"].ToString());
@@ -2251,7 +2250,7 @@ namespace ZigBee.Device
                             DataID = task.Value<int>("Data_ID")
                         };
 
-                        string result = JsonConvert.DeserializeObject<string>(task["Data"].ToString());
+                        string result = task.Value<string>("Data");
                         
                         // A null string means the gateway sent null for Data. An empty string
                         // still counts as an address and ends the wait.
@@ -2351,12 +2350,16 @@ namespace ZigBee.Device
                 };
                 gateway.Actions += actionX;
 
-                // installCode and installCodeAddr do not appear in this request body, and the
-                // message published is the same GetMac request that ReadMacAsync sends.
-                JObject GetMac = new JObject();
-                GetMac.Add("Cluster_ID", 0xFC00);
-                GetMac.Add("Command", 0x0d);
-                gateway.Send("ZbGw/GetMac", ZigBee.Common.SecuritySet.Encryption(GetMac.ToString()));
+                JObject InstallCode = new JObject();
+                InstallCode.Add("Cluster_ID", 0xFC00);
+                InstallCode.Add("Command", 0x07);
+                {
+                    JObject data = new JObject();
+                    data.Add("InstallCode", installCode);
+                    data.Add("InstallCodeAddr", installCodeAddr);
+                    InstallCode.Add("Data", data);
+                }
+                gateway.Send("ZbGw/InstallCode", ZigBee.Common.SecuritySet.Encryption(InstallCode.ToString()));
 
 
 
@@ -2405,12 +2408,17 @@ namespace ZigBee.Device
                 gateway.Actions += actionY;
 
                 JObject ClientDataPassthrough = new JObject();
-                // The address and endpoint go at the top level of the message. passData is not
-                // added to the body.
+                // The address and endpoint go at the top level of the message, passData inside
+                // Data.
                 ClientDataPassthrough.Add("DeviceAddr", deviceAddr);
                 ClientDataPassthrough.Add("Epoint", devicePoint);
                 ClientDataPassthrough.Add("Cluster_ID", 64513);
                 ClientDataPassthrough.Add("Command", 0x00);
+                {
+                    JObject data = new JObject();
+                    data.Add("PassData", passData);
+                    ClientDataPassthrough.Add("Data", data);
+                }
 
                 gateway.Send("ClientDataPassthrough", ZigBee.Common.SecuritySet.Encryption(ClientDataPassthrough.ToString()));
 
@@ -2476,7 +2484,7 @@ namespace ZigBee.Device
                             CurrentGateWayId = gateway.getGatewayBaseInfo.gwID
                         };
 
-                        string result = JsonConvert.DeserializeObject<string>(task["Data"].ToString());
+                        string result = task.Value<string>("Data");
 
                         if (result == null)
                         {
