@@ -23,21 +23,43 @@ namespace GatewayStandIn
         /// <summary>Attribute values by (cluster, attribute).</summary>
         public readonly Dictionary<(int Cluster, int Attribute), int> Attributes = new Dictionary<(int, int), int>();
 
+        /// <summary>Attributes that are moving: where from, how many units a second, since when.</summary>
+        readonly Dictionary<(int, int), (int From, int Rate, DateTime Since)> moves = new Dictionary<(int, int), (int, int, DateTime)>();
+
         public int this[int cluster, int attribute]
         {
-            get { return Attributes.GetValueOrDefault((cluster, attribute)); }
+            get
+            {
+                if (moves.TryGetValue((cluster, attribute), out var move))
+                {
+                    return Math.Clamp(move.From + (int)(move.Rate * (DateTime.Now - move.Since).TotalSeconds), 0, 254);
+                }
+                return Attributes.GetValueOrDefault((cluster, attribute));
+            }
             set
             {
+                moves.Remove((cluster, attribute));
                 Attributes[(cluster, attribute)] = value;
                 ReportTime = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             }
         }
 
+        /// <summary>Starts moving an attribute at a rate, or stops it where it is with rate 0.</summary>
+        public void Move(int cluster, int attribute, int rate)
+        {
+            int from = this[cluster, attribute];
+            this[cluster, attribute] = from;
+            if (rate != 0)
+            {
+                moves[(cluster, attribute)] = (from, rate, DateTime.Now);
+            }
+        }
+
         JArray Clusters(int[] clusters, string name) => new JArray(clusters.Select(obj => new JObject { { name, obj } }));
 
-        public JArray AttributeStatus() => new JArray(Attributes.Select(obj => new JObject
+        public JArray AttributeStatus() => new JArray(Attributes.Keys.Select(obj => new JObject
         {
-            { "ClusterId", obj.Key.Cluster }, { "AttributeId", obj.Key.Attribute }, { "AttributeData", obj.Value }, { "ReportTime", ReportTime }
+            { "ClusterId", obj.Cluster }, { "AttributeId", obj.Attribute }, { "AttributeData", this[obj.Cluster, obj.Attribute] }, { "ReportTime", ReportTime }
         }));
 
         /// <summary>The Data of a DeviceInfoRespon.</summary>
@@ -77,14 +99,14 @@ namespace GatewayStandIn
                 DeviceId = 0x0202, Addr = "00158D0000000003", NwkAddr = 0x1003, Name = "Curtain", InClusters = new[] { 0, 3, 0x102 },
                 Attributes =
                 {
-                    [(0x102, 0)] = 0, [(0x102, 3)] = 0, [(0x102, 4)] = 0, [(0x102, 8)] = 0, [(0x102, 9)] = 0,
-                    [(0x102, 0x10)] = 0, [(0x102, 0x11)] = 200, [(0x102, 0x12)] = 0, [(0x102, 0x13)] = 90, [(0x102, 0x17)] = 0
+                    [(0x102, 0)] = 0, [(0x102, 3)] = 10, [(0x102, 4)] = 5, [(0x102, 8)] = 0, [(0x102, 9)] = 0,
+                    [(0x102, 0x10)] = 10, [(0x102, 0x11)] = 210, [(0x102, 0x12)] = 5, [(0x102, 0x13)] = 95, [(0x102, 0x17)] = 8
                 }
             },
             new Device
             {
                 DeviceId = 0x0301, Addr = "00158D0000000004", NwkAddr = 0x1004, Name = "Thermostat", InClusters = new[] { 0, 3, 0x201, 0x202 },
-                Attributes = { [(0x201, 0)] = 2350, [(0x201, 0x11)] = 2600, [(0x201, 0x12)] = 2000, [(0x201, 0x1C)] = 3, [(0x202, 0)] = 5 }
+                Attributes = { [(0x201, 0)] = 2350, [(0x201, 0x11)] = 2600, [(0x201, 0x12)] = 2000, [(0x201, 0x1C)] = 4, [(0x202, 0)] = 5 }
             },
             new Device
             {
@@ -92,7 +114,7 @@ namespace GatewayStandIn
                 Attributes =
                 {
                     [(0x402, 0)] = 2150, [(0x402, 1)] = -4000, [(0x402, 2)] = 12500, [(0x402, 3)] = 50,
-                    [(0x405, 0)] = 4500, [(0x405, 1)] = 0, [(0x405, 2)] = 10000, [(0x405, 3)] = 300
+                    [(0x405, 0)] = 4500, [(0x405, 1)] = 100, [(0x405, 2)] = 10000, [(0x405, 3)] = 300
                 }
             },
             new Device

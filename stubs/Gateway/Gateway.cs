@@ -295,23 +295,8 @@ namespace GatewayStandIn
                     }
                     Reply("ZbGw/SetOrGetData_Respon", new JObject { { "commandID", commandId }, { "payload", privateData.GetValueOrDefault(commandId, "") } });
                     break;
-                case "DeviceControl":
-                    var controlled = FindDevice(request);
-                    if (controlled != null)
-                    {
-                        Control(controlled, request.Value<int>("Cluster_ID"), request.Value<int>("Command"), data);
-                    }
-                    break;
-                case "GetDeviceStatus":
-                    var read = FindDevice(request);
-                    if (read != null)
-                    {
-                        ReadAttributes(read, request.Value<int>("Cluster_ID"), data);
-                    }
-                    break;
                 default:
-                    // OTA/SetImage, FileTransfer/CreateFile, Group/GetNewId and Security/...: accepted,
-                    // with no reply the library reads.
+                    AnswerDevice(topic, request, data);
                     break;
             }
         }

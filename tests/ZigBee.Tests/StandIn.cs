@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using GatewayStandIn;
+using Newtonsoft.Json.Linq;
 using ZigBee.Common;
 using ZigBee.Device;
 
@@ -41,6 +44,44 @@ namespace ZigBee.Tests
             throw new TimeoutException("the gateway stand-in was not found and connected within 30 s");
         }
 
+        /// <summary>The gateway's device of a class, as GetGwDeviceList builds it.</summary>
+        public static T Device<T>() where T : CommonDevice
+        {
+            return ZbGatewayData.GetGwDeviceList(Gateway).Result.OfType<T>().Single();
+        }
+
+        /// <summary>
+        /// The value a DeviceStatusReport brings for one attribute, after the read that send makes
+        /// (SendDataToGateway.ReadAttri by default).
+        /// </summary>
+        public static int ReadReport(CommonDevice device, Cluster_ID cluster, int attribute, Action send = null)
+        {
+            int? value = null;
+            Action<string, string> listener = (topic, message) =>
+            {
+                if (topic.EndsWith("/DeviceStatusReport/" + device.DeviceAddr + "/" + device.DeviceEpoint + "/" + (int)cluster + "/" + attribute))
+                {
+                    value = JObject.Parse(message)["Data"]["AttriBute"][0].Value<int>("AttriButeData");
+                }
+            };
+            Gateway.Actions += listener;
+            (send ?? (() => SendDataToGateway.ReadAttri(Gateway, device.DeviceAddr, device.DeviceEpoint, cluster, (AttriButeId)attribute)))();
+            WaitFor(() => value != null);
+            Gateway.Actions -= listener;
+            return value.Value;
+        }
+
+        /// <summary>Opens a search window and waits until the device has joined again.</summary>
+        public static void Rejoin(string deviceAddr)
+        {
+            bool joined = false;
+            Action<string, string> listener = (topic, message) => joined |= topic.EndsWith("/DeviceInComingRespon") && JObject.Parse(message).Value<string>("DeviceAddr") == deviceAddr;
+            Gateway.Actions += listener;
+            ZbGatewayData.AddNewDeviceToGateway(Gateway);
+            WaitFor(() => joined);
+            Gateway.Actions -= listener;
+        }
+
         /// <summary>Waits up to 5 s for a condition that a reply makes true.</summary>
         public static bool WaitFor(Func<bool> condition)
         {
@@ -51,5 +92,27 @@ namespace ZigBee.Tests
             }
             return condition();
         }
+    }
+
+    /// <summary>An app's listener in ZbGateway.StatusList.</summary>
+    class StatusListener : IStatus, IDisposable
+    {
+        public readonly ConcurrentQueue<CommonDevice> Devices = new ConcurrentQueue<CommonDevice>();
+        public readonly ConcurrentQueue<Logic> Logics = new ConcurrentQueue<Logic>();
+
+        public StatusListener()
+        {
+            ZbGateway.StatusList.Add(this);
+        }
+
+        public void Changed(CommonDevice common) => Devices.Enqueue(common);
+
+        public void ChangedILogicStatus(Logic logic) => Logics.Enqueue(logic);
+
+        public void ChangedISceneStatus(Scene scene)
+        {
+        }
+
+        public void Dispose() => ZbGateway.StatusList.Remove(this);
     }
 }

@@ -1217,6 +1217,7 @@ namespace ZigBee.Device
                             case DeviceType.Thermostat:
                                 commonDevice.DeviceStatusReport =
                                     JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
+                                deviceReportResponAllData.deviceStatusReportData = commonDevice.DeviceStatusReport;
                                 ThermostatObj thermostat = commonDevice as ThermostatObj;
                                 if (thermostat.DeviceStatusReport.CluterID == 0x0202)
                                 {
@@ -1274,6 +1275,7 @@ namespace ZigBee.Device
                                     CurrentGateWayId = Gateway.CurrentGateWayId
                                 };
                                 sensor.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
+                                deviceReportResponAllData.deviceStatusReportData = sensor.DeviceStatusReport;
                                 ZbGateway.UpdateDeviceStatus(sensor);
                                 
                                 if (sensor.DeviceStatusReport.CluterID == 0x402)//温度
@@ -1287,11 +1289,11 @@ namespace ZigBee.Device
                                         }
                                         else if(attributeInner.AttributeId == 1)
                                         {
-                                            sensor.MaxTemperature = attributeInner.AttriButeData;
+                                            sensor.MinTemperature = attributeInner.AttriButeData;
                                         }
                                         else if (attributeInner.AttributeId == 2)
                                         {
-                                            sensor.MinTemperature = attributeInner.AttriButeData;
+                                            sensor.MaxTemperature = attributeInner.AttriButeData;
                                         }
                                         else if (attributeInner.AttributeId == 3)
                                         {
@@ -1314,11 +1316,11 @@ namespace ZigBee.Device
                                         }
                                         else if (attributeInner.AttributeId == 1)
                                         {
-                                            sensor.MaxHumidity = attributeInner.AttriButeData;
+                                            sensor.MinHumidity = attributeInner.AttriButeData;
                                         }
                                         else if (attributeInner.AttributeId == 2)
                                         {
-                                            sensor.MinHumidity = attributeInner.AttriButeData;
+                                            sensor.MaxHumidity = attributeInner.AttriButeData;
                                         }
                                         else if (attributeInner.AttributeId == 3)
                                         {
@@ -1349,11 +1351,11 @@ namespace ZigBee.Device
                                             }
                                             else if (attributeInner.AttributeId == 1)
                                             {
-                                                find.MaxTemperature = attributeInner.AttriButeData;
+                                                find.MinTemperature = attributeInner.AttriButeData;
                                             }
                                             else if (attributeInner.AttributeId == 2)
                                             {
-                                                find.MinTemperature = attributeInner.AttriButeData;
+                                                find.MaxTemperature = attributeInner.AttriButeData;
                                             }
                                             else if (attributeInner.AttributeId == 3)
                                             {
@@ -1374,11 +1376,11 @@ namespace ZigBee.Device
                                             }
                                             else if (attributeInner.AttributeId == 1)
                                             {
-                                                find.MaxHumidity = attributeInner.AttriButeData;
+                                                find.MinHumidity = attributeInner.AttriButeData;
                                             }
                                             else if (attributeInner.AttributeId == 2)
                                             {
-                                                find.MinHumidity = attributeInner.AttriButeData;
+                                                find.MaxHumidity = attributeInner.AttriButeData;
                                             }
                                             else if (attributeInner.AttributeId == 3)
                                             {
@@ -1710,11 +1712,11 @@ namespace ZigBee.Device
                                     }
                                     else if (attributeInner.AttributeId == 1)
                                     {
-                                        sensor.MaxTemperature = attributeInner.AttriButeData;
+                                        sensor.MinTemperature = attributeInner.AttriButeData;
                                     }
                                     else if (attributeInner.AttributeId == 2)
                                     {
-                                        sensor.MinTemperature = attributeInner.AttriButeData;
+                                        sensor.MaxTemperature = attributeInner.AttriButeData;
                                     }
                                     else if (attributeInner.AttributeId == 3)
                                     {
@@ -1734,11 +1736,11 @@ namespace ZigBee.Device
                                     }
                                     else if (attributeInner.AttributeId == 1)
                                     {
-                                        sensor.MaxHumidity = attributeInner.AttriButeData;
+                                        sensor.MinHumidity = attributeInner.AttriButeData;
                                     }
                                     else if (attributeInner.AttributeId == 2)
                                     {
-                                        sensor.MinHumidity = attributeInner.AttriButeData;
+                                        sensor.MaxHumidity = attributeInner.AttriButeData;
                                     }
                                     else if (attributeInner.AttributeId == 3)
                                     {
@@ -1765,11 +1767,11 @@ namespace ZigBee.Device
                                         }
                                         else if (attributeInner.AttributeId == 1)
                                         {
-                                            find.MaxTemperature = attributeInner.AttriButeData;
+                                            find.MinTemperature = attributeInner.AttriButeData;
                                         }
                                         else if (attributeInner.AttributeId == 2)
                                         {
-                                            find.MinTemperature = attributeInner.AttriButeData;
+                                            find.MaxTemperature = attributeInner.AttriButeData;
                                         }
                                         else if (attributeInner.AttributeId == 3)
                                         {
@@ -1792,11 +1794,11 @@ namespace ZigBee.Device
                                         }
                                         else if (attributeInner.AttributeId == 1)
                                         {
-                                            find.MaxHumidity = attributeInner.AttriButeData;
+                                            find.MinHumidity = attributeInner.AttriButeData;
                                         }
                                         else if (attributeInner.AttributeId == 2)
                                         {
-                                            find.MinHumidity = attributeInner.AttriButeData;
+                                            find.MaxHumidity = attributeInner.AttriButeData;
                                         }
                                         else if (attributeInner.AttributeId == 3)
                                         {

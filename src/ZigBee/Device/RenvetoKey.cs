@@ -471,7 +471,7 @@ namespace ZigBee.Device
                         };
 
                         var delDeviceBindResponseData = JsonConvert.DeserializeObject<DelDeviceBindResponseData>(jsonRespon["Data"].ToString());
-                        if (gateway.getGwVersion == null)
+                        if (delDeviceBindResponseData == null)
                         {
                             delDeviceBindResponseAllData.errorMessageBase = "网关返回的数据为空";
                             return;
@@ -595,7 +595,7 @@ namespace ZigBee.Device
                         };
 
                         var getBindListResponseData = JsonConvert.DeserializeObject<GetBindListResponseData>(jsonRespon["Data"].ToString());
-                        if (gateway.getGwVersion == null)
+                        if (getBindListResponseData == null)
                         {
                             getBindListResponseAllData.errorMessageBase = "网关返回的数据为空";
                             return;
