@@ -154,10 +154,10 @@ namespace GatewayStandIn
             var device = devices.Find(obj => obj.Joined && obj.Addr == entry.Value<string>("BindMacAddr") && obj.Epoint == entry.Value<int>("BindEpoint"));
             var existing = binding?.ButtonList.Find(obj => scene ? obj.Value<int>("BindScenesId") == entry.Value<int>("BindScenesId")
                 : obj.Value<string>("BindMacAddr") == entry.Value<string>("BindMacAddr") && obj.Value<int>("BindEpoint") == entry.Value<int>("BindEpoint"));
-            bool done = binding != null && (add ? existing == null && (scene || device != null) : existing != null);
+            bool done = binding != null && (add ? existing == null && (scene ? scenes.ContainsKey(entry.Value<int>("BindScenesId")) : device != null) : existing != null);
             if (done && add)
             {
-                result["ESName"] = scene ? "" : device.Name;
+                result["ESName"] = scene ? scenes[entry.Value<int>("BindScenesId")].Name : device.Name;
                 binding.ButtonList.Add(result);
             }
             else if (done)

@@ -231,6 +231,8 @@ namespace GatewayStandIn
                     if (data.Value<int>("DelAllInfo") == 1)
                     {
                         Leave(devices);
+                        scenes.Clear();
+                        logics.Clear();
                     }
                     break;
                 case "GwLinuxReset":
@@ -296,7 +298,18 @@ namespace GatewayStandIn
                     Reply("ZbGw/SetOrGetData_Respon", new JObject { { "commandID", commandId }, { "payload", privateData.GetValueOrDefault(commandId, "") } });
                     break;
                 default:
-                    AnswerDevice(topic, request, data);
+                    if (topic.StartsWith("Scene/"))
+                    {
+                        AnswerScene(topic, data);
+                    }
+                    else if (topic.StartsWith("Logic/") || topic == "logic/AddLogic")
+                    {
+                        AnswerLogic(topic, request, data);
+                    }
+                    else
+                    {
+                        AnswerDevice(topic, request, data);
+                    }
                     break;
             }
         }

@@ -319,13 +319,15 @@ namespace ZigBee.Tests
             var button = Button();
             string lightAddr = StandIn.Device<ColorDimmableLight>().DeviceAddr;
             var replies = new ConcurrentQueue<HDLbutton>();
+            int sceneId = Scene.GetSceneNewIdAsync("Away").Result.getSceneIdData.NewScenesId;
             gw.SetAction(obj => replies.Enqueue((HDLbutton)obj));
             button.SetBindPublish(new HDLbutton.BindListDeviceInfo { BindType = 0, BindMacAddr = lightAddr, BindEpoint = 1 }, 2, 1);
-            button.SetSceneBindPublish(new HDLbutton.BindSceneInfo { BindType = 1, BindScenesId = 1 }, 2, 1);
+            button.SetSceneBindPublish(new HDLbutton.BindSceneInfo { BindType = 1, BindScenesId = sceneId }, 2, 1);
             Assert.True(StandIn.WaitFor(() => replies.Count(obj => obj.renvetoButtonBindResultData?.Result == 0) == 2));
+            Assert.Contains(replies, obj => obj.renvetoButtonSetBindData?.BindList.SingleOrDefault()?.ESName == "Away");
 
             button.RemoveBindPublish(new HDLbutton.RemoveBindListInfo { BindType = 0, BindMacAddr = lightAddr, BindEpoint = 1 }, 2, 1);
-            button.RemoveSceneBindPublish(new HDLbutton.RemoveSceneBindListInfo { BindType = 1, BindScenesId = 1 }, 2, 1);
+            button.RemoveSceneBindPublish(new HDLbutton.RemoveSceneBindListInfo { BindType = 1, BindScenesId = sceneId }, 2, 1);
             Assert.True(StandIn.WaitFor(() => replies.Count(obj => obj.renvetoButtonRemoveBindData?.Status == 0) == 2
                 && replies.Any(obj => obj.renvetoButtonRemoveBindResultData?.BindMacAddr == lightAddr && obj.renvetoButtonRemoveBindResultData.Result == 0)));
             button.RemoveBindPublish(new HDLbutton.RemoveBindListInfo { BindType = 0, BindMacAddr = lightAddr, BindEpoint = 1 }, 2, 1);

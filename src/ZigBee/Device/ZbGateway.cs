@@ -653,7 +653,7 @@ namespace ZigBee.Device
 				        return;
 				    }
 				    logic.getLogicCondition = getLogicConditiond;
-				    string path = String.Format("Logic_{0}", logic.getLogicInfo.LogicId);
+				    string path = String.Format("Logic_{0}", logic.getLogicCondition.LogicId);
 				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
 				    obj.getLogicCondition = logic.getLogicCondition;
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
@@ -1221,7 +1221,7 @@ namespace ZigBee.Device
 				        return;
 				    }
 				    logic.getLogicCondition = getLogicConditiond;
-				    string path = String.Format("Logic_{0}", logic.getLogicInfo.LogicId);
+				    string path = String.Format("Logic_{0}", logic.getLogicCondition.LogicId);
 				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
 				    obj.getLogicCondition = logic.getLogicCondition;
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
