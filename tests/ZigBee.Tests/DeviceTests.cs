@@ -313,13 +313,13 @@ namespace ZigBee.Tests
         }
 
         [Fact]
-        public void BindsAreRemovedAndTheButtonFunctionDeleted()
+        public async Task BindsAreRemovedAndTheButtonFunctionDeleted()
         {
             ZbGateway gw = StandIn.Gateway;
             var button = Button();
             string lightAddr = StandIn.Device<ColorDimmableLight>().DeviceAddr;
             var replies = new ConcurrentQueue<HDLbutton>();
-            int sceneId = Scene.GetSceneNewIdAsync("Away").Result.getSceneIdData.NewScenesId;
+            int sceneId = (await Scene.GetSceneNewIdAsync("Away")).getSceneIdData.NewScenesId;
             gw.SetAction(obj => replies.Enqueue((HDLbutton)obj));
             button.SetBindPublish(new HDLbutton.BindListDeviceInfo { BindType = 0, BindMacAddr = lightAddr, BindEpoint = 1 }, 2, 1);
             button.SetSceneBindPublish(new HDLbutton.BindSceneInfo { BindType = 1, BindScenesId = sceneId }, 2, 1);

@@ -202,7 +202,7 @@ namespace ZigBee.Tests
         }
 
         [Fact]
-        public void SendDataToGatewayCommandsReachTheGateway()
+        public async Task SendDataToGatewayCommandsReachTheGateway()
         {
             ZbGateway gw = StandIn.Gateway;
             var topics = new ConcurrentQueue<string>();
@@ -224,7 +224,7 @@ namespace ZigBee.Tests
             bool all = StandIn.WaitFor(() => expected.All(topics.Contains) && topics.Count(obj => obj == "DeviceInfoRespon") == 14);
             gw.Actions -= listener;
             Assert.True(all, string.Join(", ", topics));
-            Assert.Equal(25, ZbGatewayData.GetChannelAsync(gw).Result.Channel);
+            Assert.Equal(25, (await ZbGatewayData.GetChannelAsync(gw)).Channel);
         }
     }
 }

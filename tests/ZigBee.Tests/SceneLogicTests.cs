@@ -232,13 +232,13 @@ namespace ZigBee.Tests
         }
 
         [Fact]
-        public void SendDataToGatewaySceneAndLogicRequestsAreAnswered()
+        public async Task SendDataToGatewaySceneAndLogicRequestsAreAnswered()
         {
             TempRoot.Use();
             using var listener = new StatusListener();
             ZbGateway gw = StandIn.Gateway;
             int id = AddLogic(listener, "Listed");
-            int scenesId = Scene.GetSceneNewIdAsync("Listed").Result.getSceneIdData.NewScenesId;
+            int scenesId = (await Scene.GetSceneNewIdAsync("Listed")).getSceneIdData.NewScenesId;
             var topics = new ConcurrentQueue<string>();
             Action<string, string> collect = (topic, message) => topics.Enqueue(topic);
             gw.Actions += collect;
@@ -249,7 +249,7 @@ namespace ZigBee.Tests
             ZbGateway.LogicList.Clear();
             SendDataToGateway.LogicGetLogicList();
             Assert.True(StandIn.WaitFor(() => ZbGateway.LogicList.Any(obj => obj.LogicId == id)));
-            Scene.DeleteSceneAsync(scenesId).Wait();
+            await Scene.DeleteSceneAsync(scenesId);
         }
     }
 }
