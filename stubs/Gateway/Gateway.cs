@@ -24,7 +24,6 @@ namespace GatewayStandIn
         readonly Settings settings;
         readonly BlockingCollection<(string Topic, byte[] Payload)> requests = new BlockingCollection<(string, byte[])>();
         readonly UdpClient announcer = new UdpClient(AddressFamily.InterNetwork);
-        readonly Random random = new Random();
         MqttServer server;
         Timer announceTimer;
         int dataId;
