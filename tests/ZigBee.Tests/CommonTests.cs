@@ -25,6 +25,23 @@ namespace ZigBee.Tests
             DateTime time = CommonInfo.GetTime(seconds.ToString());
             Assert.True(Math.Abs((DateTime.Now - time).TotalSeconds) < 5);
             Assert.Equal(seconds, CommonInfo.ConvertDateTimeLong(time));
+
+            // In summer time, London is an hour ahead of UTC.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/London");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var noon = new DateTime(2026, 7, 1, 12, 0, 0);
+                long summer = new DateTimeOffset(2026, 7, 1, 11, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds();
+                Assert.Equal(summer, CommonInfo.ConvertDateTimeLong(noon));
+                Assert.Equal(noon, CommonInfo.GetTime(summer.ToString()));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]

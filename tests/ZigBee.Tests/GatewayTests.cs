@@ -219,8 +219,9 @@ namespace ZigBee.Tests
             SendDataToGateway.ZbGwSetPower(gw, 9);
             SendDataToGateway.ZbGwGetPanId(gw);
             SendDataToGateway.ZbGwGetMac(gw);
+            SendDataToGateway.ZbGwSetOrGetData(gw, 6, "0A");
             var expected = new[] { "GetZbGwVersionRespon", "GetZbGwInfo_Respon", "DeviceInfoRespon", "ZbGw/InstallCode_Respon", "ZbGw/GetChannel_Respon",
-                "ZbGw/ChangeChannel_Respon", "ZbGw/GetPower_Respon", "ZbGw/SetPower_Respon", "ZbGw/GetPanId_Respon", "ZbGw/GetMac_Respon" };
+                "ZbGw/ChangeChannel_Respon", "ZbGw/GetPower_Respon", "ZbGw/SetPower_Respon", "ZbGw/GetPanId_Respon", "ZbGw/GetMac_Respon", "ZbGw/SetOrGetData_Respon" };
             bool all = StandIn.WaitFor(() => expected.All(topics.Contains) && topics.Count(obj => obj == "DeviceInfoRespon") == 14);
             gw.Actions -= listener;
             Assert.True(all, string.Join(", ", topics));

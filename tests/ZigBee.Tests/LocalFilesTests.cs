@@ -107,11 +107,13 @@ namespace ZigBee.Tests
         }
 
         [Fact]
-        public void ReadEquipmentMessageReadsTheFileOfTheDeviceTypeAddressAndEndpoint()
+        public void ReadEquipmentMessageReadsTheFileSaveDeviceInfoNamed()
         {
             string root = TempRoot.Use();
-            File.WriteAllText(root + "Zigbee_ZigBee.Device.ColorDimmableLight_A1_1", "灯");
-            Assert.Equal("灯", LocalFileUtils.ReadEquipmentMessage(new ColorDimmableLight { DeviceAddr = "A1", DeviceEpoint = 1 }));
+            var light = new ColorDimmableLight { DeviceAddr = "A1", DeviceEpoint = 1 };
+            LocalFileUtils.SaveDeviceInfo(light, light.DeviceEpoint.ToString());
+            File.WriteAllText(root + light.SavePath, "灯");
+            Assert.Equal("灯", LocalFileUtils.ReadEquipmentMessage(light));
         }
     }
 }

@@ -60,6 +60,7 @@ namespace ZigBee.Common
                             byteHomeId[i] = (byte)((homeId >> (8 * i)) & 0xff);
                         }
 
+                        FindGateWaySocket.Start();
                         new Thread(new ThreadStart(() =>
                         {
                             while (n > 0)
@@ -170,6 +171,7 @@ namespace ZigBee.Common
                     catch (Exception ex)
                     {
                         string str = ex.Message;
+                        System.Threading.Thread.Sleep(1000);
                     }
                 }
             }))
@@ -190,6 +192,8 @@ namespace ZigBee.Common
 
                 busSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 busSocket.EnableBroadcast = true;
+                // Receive gives up after a second, so discovery goes on when no gateway answers.
+                busSocket.ReceiveTimeout = 1000;
                 busSocket.Bind(new IPEndPoint(IPAddress.Any, port));
             }
 

@@ -291,7 +291,7 @@ namespace ZigBee.Common
                 { "Payload",payload}
             };
             senddata.Add("Data", data);
-            gateway.Send("ZbGw/GetMac", SecuritySet.Encryption(senddata.ToString()));
+            gateway.Send("ZbGw/SetOrGetData", SecuritySet.Encryption(senddata.ToString()));
         }
 
         /// <summary>

@@ -19,11 +19,11 @@ namespace ZigBee.IO
         /// <param name="commonDevice">Common device.</param>
         public static string ReadEquipmentMessage(CommonDevice commonDevice)
         {
-            // The name is "Zigbee_", then the runtime type name with "Shared." removed, then
-            // address and endpoint, each joined by "_". A type Shared.X with address "A1" and
-            // endpoint 1 gives "Zigbee_X_A1_1".
+            // The name is the one SaveDeviceInfo gives: "Zigbee_", then the device's Type, address
+            // and two-digit endpoint, each joined by "_". A DimmableLight with address "A1" and
+            // endpoint 1 gives "Zigbee_DimmableLight_A1_01".
             string fileName = "Zigbee_";
-            fileName += commonDevice.GetType().ToString().Replace("Shared.", "") + "_" + commonDevice.DeviceAddr + "_" + commonDevice.DeviceEpoint;
+            fileName += commonDevice.Type.ToString() + "_" + commonDevice.DeviceAddr + "_" + commonDevice.DeviceEpoint.ToString("00");
 
             byte[] dewil = FileUtils.ReadFile(fileName);
             // The stored bytes are read back as UTF-8 text.
