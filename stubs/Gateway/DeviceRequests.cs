@@ -46,7 +46,8 @@ namespace GatewayStandIn
                     }
                     Publish("RemoveDeviceRespon", new JObject
                     {
-                        { "DeviceAddr", removed.FirstOrDefault()?.Value<string>("MacAddr") }, { "Data_ID", ++dataId },
+                        { "Device_ID", removed.FirstOrDefault()?.Value<int>("Device_ID") }, { "DeviceAddr", removed.FirstOrDefault()?.Value<string>("MacAddr") },
+                        { "Epoint", removed.FirstOrDefault()?.Value<int>("Epoint") }, { "Data_ID", ++dataId },
                         { "Data", new JObject { { "Result", removed.Count > 0 ? 0 : 1 }, { "DeviceList", removed } } }
                     });
                     break;

@@ -23,6 +23,8 @@ namespace ZigBee.Tests
             Assert.Null(missing.deviceRenameData);
             Assert.Equal("操作设备 / 组 / 场景不存在", missing.errorMessageBase);
             await light.RenameDeviceNameAsync(light.DeviceAddr, light.DeviceEpoint, "Light");
+            var unanswered = new ColorDimmableLight { CurrentGateWayId = "Silent", DeviceAddr = light.DeviceAddr, DeviceEpoint = 1 };
+            Assert.Equal(" 回复超时，请重新操作", (await StandIn.Unanswered(() => unanswered.RenameDeviceNameAsync(light.DeviceAddr, 1, "Lamp"))).errorMessageBase);
         }
 
         [Fact]
@@ -41,6 +43,7 @@ namespace ZigBee.Tests
             var data = new CommonDevice.RemoveDeviceData { CompelClear = 1 };
             data.DeviceAddrList.Add(new CommonDevice.RemoveDeviceListInfo { MacAddr = ias.DeviceAddr });
             var removed = (await ias.DeleteDeviceAsync(data)).removeDeviceResponseData;
+            Assert.True(StandIn.WaitFor(() => !StandIn.Gateway.DeviceList.Any(obj => obj.DeviceAddr == ias.DeviceAddr)));
             StandIn.Rejoin(ias.DeviceAddr);
             Assert.Equal(0, removed.Result);
             var device = Assert.Single(removed.DeviceList);
@@ -71,6 +74,27 @@ namespace ZigBee.Tests
             Assert.Equal(-4000, report.deviceStatusReportData.AttriBute.Single().AttriButeData);
             Assert.Equal(-4000, StandIn.Gateway.SensorInfoList.Single(obj => obj.DeviceAddr == sensor.DeviceAddr).MinTemperature);
             Assert.Contains(listener.Devices, obj => obj is TemperatureSensor && obj.DeviceAddr == sensor.DeviceAddr);
+        }
+
+        [Fact]
+        public async Task AReportUpdatesTheDeviceAtItsAddressNotAnotherOfItsType()
+        {
+            var light = StandIn.Device<ColorDimmableLight>();
+            var other = new ColorDimmableLight { DeviceID = light.DeviceID, DeviceAddr = "00158D00000000AA", DeviceEpoint = 1 };
+            StandIn.Gateway.DeviceList.Insert(0, other);
+            try
+            {
+                light.Level = light.OnOffStatus = -1;
+                var report = await light.ReadAttriAsync(Cluster_ID.LevelControl, AttriButeId.Switch);
+                Assert.Equal(report.deviceStatusReportData.AttriBute.Single().AttriButeData, light.Level);
+                light.ReadOnOffStatus();
+                Assert.True(StandIn.WaitFor(() => light.OnOffStatus != -1));
+                Assert.Equal((0, 0), (other.Level, other.OnOffStatus));
+            }
+            finally
+            {
+                StandIn.Gateway.DeviceList.Remove(other);
+            }
         }
 
         [Fact]
@@ -288,6 +312,13 @@ namespace ZigBee.Tests
             button.BindRenamePublish(1, 2, "Porch");
             button.GetAllBindPublish();
             Assert.True(StandIn.WaitFor(() => listed().renvetoButtonGetAllBindData.BindName == "Porch"));
+
+            // A binding without a mode is not listed, but still reaches the listener.
+            button.SetBindAttributePublish(0, 2, "Idle", 6, 2);
+            Assert.True(StandIn.WaitFor(() => replies.Any(obj => obj.renvetoButtonSetBindAttributeData?.BindName == "Idle")));
+            gw.RenvetoButtonList.Clear();
+            button.GetAllBindPublish();
+            Assert.True(StandIn.WaitFor(() => replies.Any(obj => obj.renvetoButtonGetAllBindData?.BindName == "Idle")));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using ZigBee.Common;
@@ -11,6 +12,11 @@ namespace ZigBee.Tests
 {
     public class SceneTests
     {
+        public SceneTests()
+        {
+            _ = StandIn.Gateway;
+        }
+
         static async Task<int> NewScene(string name)
         {
             int id = (await Scene.GetSceneNewIdAsync(name)).getSceneIdData.NewScenesId;
@@ -37,7 +43,9 @@ namespace ZigBee.Tests
             var scene = (await Scene.AddSceneMemberAsync(new Scene.AddSceneMemberData { ScenesId = id, Type = 1, ElseScenesId = other })).addSceneMemberResponseData;
             Assert.Equal((1, other, "Porch"), (scene.Result, scene.ElseScenesId, scene.DeviceName));
 
-            Assert.Equal(2, (await Scene.GetSceneDeviceListAsync(id)).getSceneDeviceListInfo.DeviceSum);
+            var lists = await Task.WhenAll(Scene.GetSceneDeviceListAsync(id), Scene.GetSceneDeviceListAsync(other));
+            Assert.Equal((id, 2), (lists[0].getSceneDeviceListInfo.ScenesId, lists[0].getSceneDeviceListInfo.DeviceSum));
+            Assert.Equal(other, lists[1].getSceneDeviceListInfo.ScenesId);
             Assert.Equal(2, ZbGateway.MainGateWay.SceneDeviceList.Single(obj => obj.ScenesId == id).DeviceList.Count);
 
             var renamed = (await Scene.RenameSceneAsync(id, "Night")).sceneRenameResponseData;
@@ -82,6 +90,7 @@ namespace ZigBee.Tests
             var renamed = await Scene.RenameSceneAsync(9999, "None");
             Assert.Null(renamed.sceneRenameResponseData);
             Assert.Equal((3, "操作设备 / 组 / 场景不存在"), (renamed.errorResponData.Error, renamed.errorMessageBase));
+            Assert.Equal(" 回复超时，请重新操作", (await StandIn.Unanswered(() => Scene.RenameSceneAsync(9999, "None"))).errorMessageBase);
         }
     }
 
@@ -93,7 +102,7 @@ namespace ZigBee.Tests
             return listener.Logics.First(match);
         }
 
-        /// <summary>Waits until the file Logic_&lt;id&gt; holds what the reply brought (the library writes it twice).</summary>
+        /// <summary>Waits until the file Logic_&lt;id&gt; holds what the reply brought.</summary>
         static bool Saved(int id, Func<Logic, bool> match)
         {
             return StandIn.WaitFor(() =>
@@ -130,6 +139,8 @@ namespace ZigBee.Tests
             ZbGateway.LogicList.Clear();
             new Logic().LogicListPublish();
             Assert.True(StandIn.WaitFor(() => ZbGateway.LogicList.Any(obj => obj.LogicId == id)));
+            Thread.Sleep(200);
+            Assert.Single(listener.Logics, obj => obj.getLogicInfo?.LogicId == id && obj.setOrGetAddLogic == null);
 
             new Logic().LogicInfoPublish(id);
             var info = Reply(listener, obj => obj.getLogicInfo?.LogicId == id && obj.setOrGetAddLogic == null).getLogicInfo;
@@ -168,7 +179,7 @@ namespace ZigBee.Tests
             Assert.Equal(0, Reply(listener, obj => obj.getLogicCondition?.ConditionId == time).getLogicCondition.Result);
             Assert.True(Saved(id, obj => obj.getLogicCondition?.ConditionId == time));
             new Logic().DelOrEnabledLogicConditionPublish(id, time);
-            Assert.True(StandIn.WaitFor(() => listener.Logics.Count(obj => obj.getLogicCondition?.Result == 1) == 2));
+            Assert.True(StandIn.WaitFor(() => listener.Logics.Any(obj => obj.getLogicCondition?.Result == 1)));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using GatewayStandIn;
 using Newtonsoft.Json.Linq;
 using ZigBee.Common;
@@ -69,6 +70,25 @@ namespace ZigBee.Tests
             WaitFor(() => value != null);
             Gateway.Actions -= listener;
             return value.Value;
+        }
+
+        /// <summary>
+        /// Runs a call while a main gateway that nothing answers, "Silent", stands first in
+        /// GateWayList: it has no MQTT client, so its requests go nowhere.
+        /// </summary>
+        public static async Task<T> Unanswered<T>(Func<Task<T>> call)
+        {
+            _ = Gateway;
+            var silent = new ZbGateway { getGatewayBaseInfo = new ZbGatewayData.GatewayBaseInfo { gwID = "Silent", isMainGateWay = true } };
+            ZbGateway.GateWayList.Insert(0, silent);
+            try
+            {
+                return await call();
+            }
+            finally
+            {
+                ZbGateway.GateWayList.Remove(silent);
+            }
         }
 
         /// <summary>Opens a search window and waits until the device has joined again.</summary>

@@ -582,9 +582,8 @@ namespace ZigBee.Device
                     }
                 }
 
-                // The loop above ends at about 1000 ms, so this 10000 ms check is normally false
-                // and the timeout message is not set by this path alone.
-                if ((DateTime.Now - before).TotalMilliseconds > 10000)
+                // With neither reply data nor an error after the wait, the gateway did not answer.
+                if (deviceRenameAllData.deviceRenameData == null && deviceRenameAllData.errorMessageBase == null)
                 {
                     deviceRenameAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -715,7 +714,7 @@ namespace ZigBee.Device
                             removeDeviceResponseAllData.removeDeviceResponseData = removedevice.removeDeviceResponseData;
                         }
 
-                        foreach (var device in Gateway.DeviceList)
+                        foreach (var device in new List<CommonDevice>(Gateway.DeviceList))
                         {
                             var deviceid = device.DeviceID;
                             switch ((DeviceType)deviceid)
@@ -723,12 +722,11 @@ namespace ZigBee.Device
                                 case DeviceType.DimmableLight:
                                 case DeviceType.ColorDimmableLight:
                                 case DeviceType.ExtendedColorLight:
-                                    // The light object built here has no DeviceID or Epoint set,
-                                    // so they keep their default values of 0 in the match and the
-                                    // save below.
                                     ColorDimmableLight dimmableLight = new ColorDimmableLight()
                                     {
+                                        DeviceID = jsonObj.Value<int>("Device_ID"),
                                         DeviceAddr = jsonObj.Value<string>("DeviceAddr"),
+                                        DeviceEpoint = jsonObj.Value<int>("Epoint"),
                                         DataID = jsonObj.Value<int>("Data_ID"),
                                         CurrentGateWayId = Gateway.getGatewayBaseInfo.gwID
                                     };
@@ -738,10 +736,7 @@ namespace ZigBee.Device
                                         obj.DeviceAddr == dimmableLight.DeviceAddr &&
                                         obj.DeviceEpoint == dimmableLight.DeviceEpoint
                                     );
-                                    // Remove on a freshly built object relies on CommonDevice's
-                                    // equality; with reference equality it would not match any
-                                    // cached entry.
-                                    Gateway.DeviceList.Remove(dimmableLight);
+                                    Gateway.DeviceList.Remove(deviceInfoAdd);
                                     LocalFileUtils.SaveDeviceInfo(dimmableLight, dimmableLight.DeviceEpoint.ToString());
                                     break;
                                 case DeviceType.OnOffwitch:
@@ -760,7 +755,7 @@ namespace ZigBee.Device
                                         obj.DeviceAddr == switchObj.DeviceAddr &&
                                         obj.DeviceEpoint == switchObj.DeviceEpoint
                                     );
-                                    Gateway.DeviceList.Remove(switchObj);
+                                    Gateway.DeviceList.Remove(deviceInfoAdd1);
                                     LocalFileUtils.SaveDeviceInfo(switchObj, switchObj.DeviceEpoint.ToString());
                                     break;
                             }
@@ -793,8 +788,7 @@ namespace ZigBee.Device
                 Gateway.Send("RemoveDevice", SecuritySet.Encryption(jsonObj.ToString()));
 
                 DateTime before = DateTime.Now;
-                // Same 1000 ms poll window as rename; the later 10000 ms check does not normally
-                // trigger.
+                // Same 1000 ms poll window as rename.
                 while ((DateTime.Now - before).TotalMilliseconds < 1000)
                 {
                     await Task.Delay(10);
@@ -804,7 +798,7 @@ namespace ZigBee.Device
                     }
                 }
 
-                if ((DateTime.Now - before).TotalMilliseconds > 10000)
+                if (removeDeviceResponseAllData.removeDeviceResponseData == null && removeDeviceResponseAllData.errorMessageBase == null)
                 {
                     removeDeviceResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -976,7 +970,7 @@ namespace ZigBee.Device
                     }
                 }
 
-                if ((DateTime.Now - before).TotalMilliseconds > 10000)
+                if (removeGatewayDeviceListAllData.removeGatewayDeviceListData == null && removeGatewayDeviceListAllData.errorMessageBase == null)
                 {
                     removeGatewayDeviceListAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1113,11 +1107,10 @@ namespace ZigBee.Device
                     if (topic == iamsn + "/DeviceStatusReport/" + DeviceAddr + "/" + DeviceEpoint + "/" + (int)clusterID + "/" + (int)attriButeId) //内置iamsn_2
                     {
                         int deviceid = jsonObj.Value<int>("Device_ID");
-                        // The cached device is looked up by device ID alone, so with several
-                        // devices of the same type the first match in DeviceList is updated.
+                        // The cached device is looked up by device ID, address and endpoint.
                         CommonDevice commonDevice = Gateway.DeviceList.Find(
                             obj =>
-                                obj.DeviceID == deviceid
+                                obj.DeviceID == deviceid && obj.DeviceAddr == DeviceAddr && obj.DeviceEpoint == DeviceEpoint
                         );
                         if (commonDevice == null)
                         {
@@ -1420,8 +1413,7 @@ namespace ZigBee.Device
                     SecuritySet.Encryption(jsonObj.ToString()));
 
                 DateTime before = DateTime.Now;
-                // This read waits up to 5000 ms, longer than the other requests here; the 10000 ms
-                // timeout check still does not normally trigger.
+                // This read waits up to 5000 ms, longer than the other requests here.
                 while ((DateTime.Now - before).TotalMilliseconds < 5000)
                 {
                     await Task.Delay(10);
@@ -1431,7 +1423,7 @@ namespace ZigBee.Device
                     }
                 }
 
-                if ((DateTime.Now - before).TotalMilliseconds > 10000)
+                if (deviceReportResponAllData.deviceStatusReportData == null && deviceReportResponAllData.errorMessageBase == null)
                 {
                     deviceReportResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1463,7 +1455,7 @@ namespace ZigBee.Device
                     int deviceid = jsonObj.Value<int>("Device_ID");
                     CommonDevice commonDevice1 = Gateway.DeviceList.Find(
                         obj =>
-                            obj.DeviceID == deviceid
+                            obj.DeviceID == deviceid && obj.DeviceAddr == DeviceAddr && obj.DeviceEpoint == DeviceEpoint
                     );
                     if (commonDevice1 == null)
                     {
@@ -1777,10 +1769,7 @@ namespace ZigBee.Device
                                         {
                                             find.TorleranceTemperature = attributeInner.AttriButeData;
                                         }
-                                        // Unlike the async read, this path saves the new sensor
-                                        // object after updating the cached entry, so the cached
-                                        // entry itself is not the one saved.
-                                        LocalFileUtils.SaveDeviceInfo(sensor, sensor.DeviceEpoint.ToString());
+                                        LocalFileUtils.SaveDeviceInfo(find, sensor.DeviceEpoint.ToString());
                                     }
                                 }
                                 else if (sensor.DeviceStatusReport.CluterID == 0x405) //湿度
@@ -1804,7 +1793,7 @@ namespace ZigBee.Device
                                         {
                                             find.ToleranceHumidity = attributeInner.AttriButeData;
                                         }
-                                        LocalFileUtils.SaveDeviceInfo(sensor, sensor.DeviceEpoint.ToString());
+                                        LocalFileUtils.SaveDeviceInfo(find, sensor.DeviceEpoint.ToString());
                                     }
                                 }
                             }
@@ -1948,7 +1937,7 @@ namespace ZigBee.Device
                     }
                 }
 
-                if ((DateTime.Now - before).TotalMilliseconds > 10000)
+                if (setWritableValueResponAllData.setWritableValueResponData == null && setWritableValueResponAllData.errorMessageBase == null)
                 {
                     setWritableValueResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2013,10 +2002,9 @@ namespace ZigBee.Device
                 { "SendMode",   0x02}
             };
             
-            // The null-conditional Send skips sending when no gateway is found, but the log line
-            // after it reads Gateway directly and throws in that case.
+            // The null-conditional Send skips sending when no gateway is found.
             Gateway?.Send("DeviceControl", SecuritySet.Encryption(jsonObj.ToString()));
-            Console.WriteLine("SwitchControl_发送数据_" + jsonObj.ToString() + "_" + Gateway.getGatewayBaseInfo.gwID +
+            Console.WriteLine("SwitchControl_发送数据_" + jsonObj.ToString() + "_" + Gateway?.getGatewayBaseInfo.gwID +
                               DateTime.Now.ToString());
         }
 
@@ -2120,7 +2108,7 @@ namespace ZigBee.Device
                     }
                 }
 
-                if ((DateTime.Now - before).TotalMilliseconds > 10000)
+                if (clusterOwnAttributesResponAllData.clusterOwnAttributesResponData == null && clusterOwnAttributesResponAllData.errorMessageBase == null)
                 {
                     clusterOwnAttributesResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2239,7 +2227,7 @@ namespace ZigBee.Device
                     }
                 }
 
-                if ((DateTime.Now - before).TotalMilliseconds > 10000)
+                if (clusterOwnCommandResponAllData.clusterOwnCommandResponData == null && clusterOwnCommandResponAllData.errorMessageBase == null)
                 {
                     clusterOwnCommandResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }

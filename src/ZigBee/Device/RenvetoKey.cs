@@ -151,7 +151,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - startTime).TotalMilliseconds > 10000)
+                if (setWritableValueResponAllData.setWritableValueResponData == null && setWritableValueResponAllData.errorMessageBase == null)
                 {
                     setWritableValueResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -276,7 +276,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - startTime).TotalMilliseconds > 10000)
+                if (getControlDeviceBindResponseAllData.getControlDeviceBindResponseData == null && getControlDeviceBindResponseAllData.errorMessageBase == null)
                 {
                     getControlDeviceBindResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -393,7 +393,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - startTime).TotalMilliseconds > 10000)
+                if (addedDeviceBindResponseAllData.addedDeviceBindResponseData == null && addedDeviceBindResponseAllData.errorMessageBase == null)
                 {
                     addedDeviceBindResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -510,7 +510,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - startTime).TotalMilliseconds > 10000)
+                if (delDeviceBindResponseAllData.delDeviceBindResponseData == null && delDeviceBindResponseAllData.errorMessageBase == null)
                 {
                     delDeviceBindResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -630,7 +630,7 @@ namespace ZigBee.Device
                     }
                 }
 
-                if ((DateTime.Now - startTime).TotalMilliseconds > 10000)
+                if (getBindListResponseAllData.getBindListResponseData == null && getBindListResponseAllData.errorMessageBase == null)
                 {
                     getBindListResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }

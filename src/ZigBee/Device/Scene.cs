@@ -335,9 +335,8 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                // This compares the elapsed time against 10 seconds, while the loop above stops
-                // after 1 second.
-                if ((DateTime.Now - dateTime).TotalMilliseconds > 10 * 1000)
+                // With neither reply data nor an error after the wait, the gateway did not answer.
+                if (sceneIdAllData.getSceneIdData == null && sceneIdAllData.errorMessageBase == null)
                 {
                     sceneIdAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -571,10 +570,9 @@ namespace ZigBee.Device
                                 cache.ScenesNum = sceneTemp.sceneGetAllInfo.ScenesNum;
                                 cache.ScenesSum = sceneTemp.sceneGetAllInfo.ScenesSum;
                             }
-                            // Only the last GetAllInfo reply that arrives before the loop breaks
-                            // is returned. The loop breaks at the first non-null reply, so the
-                            // return value holds a single scene, while the cache gains every scene
-                            // that arrived during the wait.
+                            // The last GetAllInfo reply that arrives is returned. The loop breaks
+                            // once the reply numbered ScenesSum has come, so the cache holds every
+                            // scene.
                             sceneAllData.getSceneAllInfo = sceneTemp.sceneGetAllInfo;
                         }
                     }
@@ -595,12 +593,12 @@ namespace ZigBee.Device
                 while ((DateTime.Now - dateTime).TotalMilliseconds < 1 * 1000)
                 {
                     await Task.Delay(10);
-                    if (sceneAllData.getSceneAllInfo != null)
+                    if (sceneAllData.getSceneAllInfo != null && sceneAllData.getSceneAllInfo.ScenesNum == sceneAllData.getSceneAllInfo.ScenesSum)
                     {
                         break;
                     }
                 }
-                if ((DateTime.Now - dateTime).TotalMilliseconds > 10 * 1000)
+                if (sceneAllData.getSceneAllInfo == null && sceneAllData.errorMessageBase == null)
                 {
                     sceneAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -652,8 +650,8 @@ namespace ZigBee.Device
                         }
                     }
                     #region 回复
-                    // The match is on topic only, not on scenesId, so a reply for another scene
-                    // that arrives during the wait is also cached and returned.
+                    // A reply for another scene that arrives during the wait is cached but not
+                    // returned.
                     if (topic == typeTemp + "/" + "Scene/GetDeviceList_Respon")
                     {
                         Scene sceneTemp = new Scene()
@@ -681,7 +679,10 @@ namespace ZigBee.Device
                                 // and DeviceSum keep their earlier values.
                                 cache.DeviceList = sceneTemp.sceneGetDeviceListObj.DeviceList;
                             }
-                            sceneDeviceListAllInfo.getSceneDeviceListInfo = sceneTemp.sceneGetDeviceListObj;
+                            if (sceneTemp.sceneGetDeviceListObj.ScenesId == scenesId)
+                            {
+                                sceneDeviceListAllInfo.getSceneDeviceListInfo = sceneTemp.sceneGetDeviceListObj;
+                            }
                         }
                     }
                     #endregion 回复
@@ -706,7 +707,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - dateTime).TotalMilliseconds > 10 * 1000)
+                if (sceneDeviceListAllInfo.getSceneDeviceListInfo == null && sceneDeviceListAllInfo.errorMessageBase == null)
                 {
                     sceneDeviceListAllInfo.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -971,7 +972,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - dateTime).TotalMilliseconds > 10 * 1000)
+                if (addSceneMemberResponseAllData.addSceneMemberResponseData == null && addSceneMemberResponseAllData.errorMessageBase == null)
                 {
                     addSceneMemberResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1205,7 +1206,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - dateTime).TotalMilliseconds > 10 * 1000)
+                if (removeSceneMemberResponseAllData.removeSceneMemberResponseData == null && removeSceneMemberResponseAllData.errorMessageBase == null)
                 {
                     removeSceneMemberResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1341,7 +1342,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - dateTime).TotalMilliseconds > 10 * 1000)
+                if (sceneRenameResponseAllData.sceneRenameResponseData == null && sceneRenameResponseAllData.errorMessageBase == null)
                 {
                     sceneRenameResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1445,12 +1446,11 @@ namespace ZigBee.Device
                         }
                         else
                         {
-                            // The cache is pruned whenever a reply arrives, even if its Result
-                            // reports a failure.
+                            // The cache is pruned only when the reply's Result reports success.
                             for(int i = 0;i < ZbGateway.AllSceneList.Count; i++)
                             {
                                 GetSceneAllInfo cache = ZbGateway.AllSceneList[i];
-                                if(sceneTemp.removeSceneData.ScenesId == cache.ScenesId)
+                                if(sceneTemp.removeSceneData.Result == 1 && sceneTemp.removeSceneData.ScenesId == cache.ScenesId)
                                 {
                                     ZbGateway.AllSceneList.RemoveAt(i);
                                     // Stepping back after RemoveAt makes the next element, which
@@ -1485,7 +1485,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - dateTime).TotalMilliseconds > 10 * 1000)
+                if (removeSceneAllData.removeSceneData == null && removeSceneAllData.errorMessageBase == null)
                 {
                     removeSceneAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1621,7 +1621,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                if ((DateTime.Now - dateTime).TotalMilliseconds > 10 * 1000)
+                if (sceneOpenAllData.sceneOpenData == null && sceneOpenAllData.errorMessageBase == null)
                 {
                     sceneOpenAllData.errorMessageBase = " 回复超时，请重新操作";
                 }

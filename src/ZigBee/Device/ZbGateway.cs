@@ -202,8 +202,9 @@ namespace ZigBee.Device
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				Console.WriteLine(string.Format("StartMqtt:{0}", ex.Message));
 			}
 			finally
 			{
@@ -318,7 +319,7 @@ namespace ZigBee.Device
 
 		/// <summary>
 		/// One handler serves both the local and the cloud client. Every failure after decryption,
-		/// whether bad JSON, a missing key or a listener throwing, is swallowed by the catch at the
+		/// whether bad JSON, a missing key or a listener throwing, is logged by the catch at the
 		/// end, and the message is dropped.
 		/// </summary>
 		private static void mqttClient_MqttMsgPublishReceived(object sender, MqttMsgPublishEventArgs e)
@@ -801,7 +802,7 @@ namespace ZigBee.Device
 				}
 				// This is reached only when no branch above returned early. Actions must be
 				// assigned on every gateway in GateWayList. If it is null the call throws, the
-				// catch at the bottom swallows it, and the button and IAS handling below never
+				// catch at the bottom logs it, and the button and IAS handling below never
 				// runs for that message.
 				gw.Actions(topicName, message);
 				Console.WriteLine(("网关返回数据通知"));
@@ -866,7 +867,9 @@ namespace ZigBee.Device
 					    }
 					    
 					    // The fields are copied into the stored entry rather than replacing it, so
-					    // any code holding a reference to that HDLbutton sees the new values.
+					    // any code holding a reference to that HDLbutton sees the new values. A
+					    // binding that is neither listed nor added is only passed to listeners.
+					    hdlbtnTemp = hdlbtnTemp ?? renvetoButton;
 					    hdlbtnTemp.renvetoButtonGetAllBindData.ParameterList = renvetoButton.renvetoButtonGetAllBindData.ParameterList;
 					    hdlbtnTemp.renvetoButtonGetAllBindData.ButtonList = renvetoButton.renvetoButtonGetAllBindData.ButtonList;
 					    hdlbtnTemp.renvetoButtonGetAllBindData.BindName = renvetoButton.renvetoButtonGetAllBindData.BindName;
@@ -1004,6 +1007,10 @@ namespace ZigBee.Device
 					// report wins. Add alone would throw on a repeat report.
 					gw.sensorIasInfoList.Remove(infoFromKey);
 					gw.sensorIasInfoList.Add(infoFromKey, zbGw.IASInfo);
+				}
+				// Logic replies were handled before Actions was raised, and are not handled again.
+				else if (e.Topic.StartsWith(modeGatewayId + "/Logic/"))
+				{
 				}
 				else if (e.Topic == modeGatewayId + "/Logic/GetLogicList_Respon")
 				{
@@ -1353,6 +1360,7 @@ namespace ZigBee.Device
 			catch (Exception ex)
 			{
 			    string str = ex.Message;
+			    Console.WriteLine(string.Format("MqttMsgPublishReceived:{0}", str));
 			}
 		}
 	}

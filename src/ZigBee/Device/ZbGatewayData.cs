@@ -185,7 +185,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (getGwVersionData.getGwVersion == null && getGwVersionData.errorMessageBase == null)
                 {
                     getGwVersionData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -291,7 +291,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (getGwAllData.getGwData == null && getGwAllData.errorMessageBase == null)
                 {
                     getGwAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -400,7 +400,7 @@ namespace ZigBee.Device
                     await Task.Delay(10);
                     if (gwRenameAllData.gwReNameData != null) { break; }
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (gwRenameAllData.gwReNameData == null && gwRenameAllData.errorMessageBase == null)
                 {
                     gwRenameAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -501,7 +501,7 @@ namespace ZigBee.Device
                     await Task.Delay(10);
                     if (gwSetHomeIdAllData.gwSetHomeIdData != null) { break; }
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (gwSetHomeIdAllData.gwSetHomeIdData == null && gwSetHomeIdAllData.errorMessageBase == null)
                 {
                     gwSetHomeIdAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -840,8 +840,8 @@ namespace ZigBee.Device
                                 else
                                 {
                                     dv.DeviceInfo = dimmableLight.DeviceInfo;
-                                    dimmableLight.DeviceName = dimmableLight.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dimmableLight, dimmableLight.DeviceEpoint.ToString());
+                                    dv.DeviceName = dimmableLight.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv, dv.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.DimmerSwitch:
@@ -864,8 +864,8 @@ namespace ZigBee.Device
                                 else
                                 {
 
-                                    dimmerSwitch.DeviceName = dimmerSwitch.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dimmerSwitch, dimmerSwitch.DeviceEpoint.ToString());
+                                    dv1.DeviceName = dimmerSwitch.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv1, dv1.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.OnOffwitch:
@@ -896,8 +896,8 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    renvetoButton.DeviceName = renvetoButton.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(renvetoButton, renvetoButton.DeviceEpoint.ToString());
+                                    dv2.DeviceName = renvetoButton.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv2, dv2.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.WindowCoveringDevice:
@@ -919,8 +919,8 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    windowCovering.DeviceName = windowCovering.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(windowCovering, windowCovering.DeviceEpoint.ToString());
+                                    dv3.DeviceName = windowCovering.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv3, dv3.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.Thermostat:
@@ -942,8 +942,8 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    thermostat.DeviceName = thermostat.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(thermostat, thermostat.DeviceEpoint.ToString());
+                                    dv5.DeviceName = thermostat.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv5, dv5.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.TemperatureSensor:
@@ -965,8 +965,8 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    temperatureSensor.DeviceName = temperatureSensor.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(temperatureSensor, temperatureSensor.DeviceEpoint.ToString());
+                                    dv6.DeviceName = temperatureSensor.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv6, dv6.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.IASZone:
@@ -1130,7 +1130,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (getStatusRecordAllInfo.getStatusRecordInfo == null && getStatusRecordAllInfo.errorMessageBase == null)
                 {
                     getStatusRecordAllInfo.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1290,7 +1290,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (gwLinuxResetResponData.Result == 2 && gwLinuxResetResponData.errorMessageBase == null)
                 {
                     gwLinuxResetResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1386,7 +1386,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (gwRebootResponData.Result == 2 && gwRebootResponData.errorMessageBase == null)
                 {
                     gwRebootResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1500,7 +1500,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (saveNVFileResponseAllData.saveNVFileResponseData == null && saveNVFileResponseAllData.errorMessageBase == null)
                 {
                     saveNVFileResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1604,7 +1604,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (restoreNVAllDtta.restoreNVDtta == null && restoreNVAllDtta.errorMessageBase == null)
                 {
                     restoreNVAllDtta.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1710,7 +1710,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (zbGwOperationUpgradeAllData.bGwOperationUpgradeData == null && zbGwOperationUpgradeAllData.errorMessageBase == null)
                 {
                     zbGwOperationUpgradeAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1801,7 +1801,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (getChannelResponData.Channel == 0 && getChannelResponData.errorMessageBase == null)
                 {
                     getChannelResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -1904,7 +1904,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (changeChannelResponAllData.changeChannelResponData == null && changeChannelResponAllData.errorMessageBase == null)
                 {
                     changeChannelResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2001,7 +2001,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (gwGetPowerResponData.Power == 0 && gwGetPowerResponData.errorMessageBase == null)
                 {
                     gwGetPowerResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2104,7 +2104,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (setPowerResponAllData.setPoweResponData == null && setPowerResponAllData.errorMessageBase == null)
                 {
                     setPowerResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2188,7 +2188,7 @@ namespace ZigBee.Device
                 {
                     await Task.Delay(10);
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (getPanIdResponData.PANID == 0 && getPanIdResponData.errorMessageBase == null)
                 {
                     getPanIdResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2284,7 +2284,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (getMacResponData.MacAddr == null && getMacResponData.errorMessageBase == null)
                 {
                     getMacResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2374,7 +2374,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (installCodeResponData.Status == 2 && installCodeResponData.errorMessageBase == null)
                 {
                     installCodeResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2523,7 +2523,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (passthroughAllData.passData == null && passthroughAllData.errorMessageBase == null)
                 {
                     passthroughAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
@@ -2632,7 +2632,7 @@ namespace ZigBee.Device
                     }
 
                 }
-                if ((DateTime.Now - dt).TotalMilliseconds > 10000)
+                if (passthroughAllData.setOrGetData == null && passthroughAllData.errorMessageBase == null)
                 {
                     passthroughAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
