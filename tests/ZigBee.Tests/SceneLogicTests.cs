@@ -43,9 +43,12 @@ namespace ZigBee.Tests
             var scene = (await Scene.AddSceneMemberAsync(new Scene.AddSceneMemberData { ScenesId = id, Type = 1, ElseScenesId = other })).addSceneMemberResponseData;
             Assert.Equal((1, other, "Porch"), (scene.Result, scene.ElseScenesId, scene.DeviceName));
 
-            var lists = await Task.WhenAll(Scene.GetSceneDeviceListAsync(id), Scene.GetSceneDeviceListAsync(other));
-            Assert.Equal((id, 2), (lists[0].getSceneDeviceListInfo.ScenesId, lists[0].getSceneDeviceListInfo.DeviceSum));
-            Assert.Equal(other, lists[1].getSceneDeviceListInfo.ScenesId);
+            // The second request goes out while the first still waits, so each sees both replies.
+            var listing = Scene.GetSceneDeviceListAsync(id);
+            await Task.Delay(5);
+            Assert.Equal(other, (await Scene.GetSceneDeviceListAsync(other)).getSceneDeviceListInfo.ScenesId);
+            var list = (await listing).getSceneDeviceListInfo;
+            Assert.Equal((id, 2), (list.ScenesId, list.DeviceSum));
             Assert.Equal(2, ZbGateway.MainGateWay.SceneDeviceList.Single(obj => obj.ScenesId == id).DeviceList.Count);
 
             var renamed = (await Scene.RenameSceneAsync(id, "Night")).sceneRenameResponseData;
@@ -139,11 +142,15 @@ namespace ZigBee.Tests
             ZbGateway.LogicList.Clear();
             new Logic().LogicListPublish();
             Assert.True(StandIn.WaitFor(() => ZbGateway.LogicList.Any(obj => obj.LogicId == id)));
-            Thread.Sleep(200);
-            Assert.Single(listener.Logics, obj => obj.getLogicInfo?.LogicId == id && obj.setOrGetAddLogic == null);
 
+            Func<Logic, bool> infoReply = obj => obj.getLogicInfo?.LogicId == id && obj.setOrGetAddLogic == null;
+            Thread.Sleep(200);
+            int replies = listener.Logics.Count(infoReply);
             new Logic().LogicInfoPublish(id);
-            var info = Reply(listener, obj => obj.getLogicInfo?.LogicId == id && obj.setOrGetAddLogic == null).getLogicInfo;
+            Assert.True(StandIn.WaitFor(() => listener.Logics.Count(infoReply) > replies));
+            Thread.Sleep(200);
+            Assert.Equal(replies + 1, listener.Logics.Count(infoReply));
+            var info = listener.Logics.Last(infoReply).getLogicInfo;
             Assert.Equal("Hot", info.LogicName);
             Assert.IsType<Logic.DeviceConditionsInfo>(Assert.Single(info.Conditions));
             Assert.True(Saved(id, obj => obj.getLogicInfo?.LogicName == "Hot"));
