@@ -168,9 +168,8 @@ namespace ZigBee.Common
                             { }
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        string str = ex.Message;
                         System.Threading.Thread.Sleep(1000);
                     }
                 }
@@ -236,7 +235,7 @@ namespace ZigBee.Common
             {
                 try
                 {
-                    int bytesSend = busSocket.EndSendTo(iar);
+                    busSocket.EndSendTo(iar);
                 }
                 catch
                 { }

@@ -259,8 +259,8 @@ namespace ZigBee.Device
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             CurrentGateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -280,7 +280,7 @@ namespace ZigBee.Device
                     {
                         Scene sceneTemp = new Scene()
                         {
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             GateWayId = ZbGateway.MainGateWay.CurrentGateWayId
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -517,8 +517,8 @@ namespace ZigBee.Device
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             CurrentGateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -538,7 +538,7 @@ namespace ZigBee.Device
                     {
                         Scene sceneTemp = new Scene()
                         {
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             GateWayId = ZbGateway.MainGateWay?.CurrentGateWayId
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -633,8 +633,8 @@ namespace ZigBee.Device
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             CurrentGateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -656,8 +656,8 @@ namespace ZigBee.Device
                     {
                         Scene sceneTemp = new Scene()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             GateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -874,8 +874,8 @@ namespace ZigBee.Device
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             CurrentGateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -895,7 +895,7 @@ namespace ZigBee.Device
                     {
                         Scene sceneTemp = new Scene()
                         {
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             GateWayId = ZbGateway.MainGateWay.CurrentGateWayId
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -1112,8 +1112,8 @@ namespace ZigBee.Device
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             CurrentGateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -1133,7 +1133,7 @@ namespace ZigBee.Device
                     {
                         Scene sceneTemp = new Scene()
                         {
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             GateWayId = ZbGateway.MainGateWay.CurrentGateWayId
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -1281,8 +1281,8 @@ namespace ZigBee.Device
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             CurrentGateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -1304,7 +1304,7 @@ namespace ZigBee.Device
                     {
                         Scene sceneTemp = new Scene()
                         {
-                            DataID = (int)jObject.Value<int>("DataID"),
+                            DataID = jObject.Value<int>("DataID"),
                             GateWayId = ZbGateway.MainGateWay.CurrentGateWayId
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -1414,8 +1414,8 @@ namespace ZigBee.Device
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             CurrentGateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -1435,7 +1435,7 @@ namespace ZigBee.Device
                     {
                         Scene sceneTemp = new Scene()
                         {
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             GateWayId = ZbGateway.MainGateWay.CurrentGateWayId
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -1562,8 +1562,8 @@ namespace ZigBee.Device
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
-                            Time = (int)jObject.Value<int>("Time"),
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            Time = jObject.Value<int>("Time"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             CurrentGateWayId = ZbGateway.MainGateWay.getGatewayBaseInfo.gwID
                         };
                         string jsonData = jObject["Data"].ToString();
@@ -1583,7 +1583,7 @@ namespace ZigBee.Device
                     {
                         Scene sceneTemp = new Scene()
                         {
-                            DataID = (int)jObject.Value<int>("Data_ID"),
+                            DataID = jObject.Value<int>("Data_ID"),
                             GateWayId = ZbGateway.MainGateWay.CurrentGateWayId
                         };
                         string jsonData = jObject["Data"].ToString();

@@ -261,12 +261,11 @@ namespace ZigBee.Device
 			JObject jObject = new JObject();
 			jObject.Add("Cluster_ID", (int)cluster_ID);
 			jObject.Add("Command", (int)commnand);
-			JObject jObject2 = jObject;
 			if (message != null)
 			{
-				jObject2.Add("Data", message);
+				jObject.Add("Data", message);
 			}
-			this.Send(topic, SecuritySet.Encryption(jObject2.ToString()), 0, false);
+			this.Send(topic, SecuritySet.Encryption(jObject.ToString()), 0, false);
 		}
 
 		public void SetAction(Action<object> action, int timeOut = 1000)
@@ -1359,8 +1358,7 @@ namespace ZigBee.Device
 			}
 			catch (Exception ex)
 			{
-			    string str = ex.Message;
-			    Console.WriteLine(string.Format("MqttMsgPublishReceived:{0}", str));
+			    Console.WriteLine(string.Format("MqttMsgPublishReceived:{0}", ex.Message));
 			}
 		}
 	}

@@ -25,10 +25,9 @@ namespace ZigBee.IO
             string fileName = "Zigbee_";
             fileName += commonDevice.Type.ToString() + "_" + commonDevice.DeviceAddr + "_" + commonDevice.DeviceEpoint.ToString("00");
 
-            byte[] dewil = FileUtils.ReadFile(fileName);
+            byte[] bytes = FileUtils.ReadFile(fileName);
             // The stored bytes are read back as UTF-8 text.
-            string str = Encoding.UTF8.GetString(dewil);
-            return str;
+            return Encoding.UTF8.GetString(bytes);
         }
 
         /// <summary>
