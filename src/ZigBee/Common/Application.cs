@@ -16,7 +16,7 @@ namespace ZigBee.Common
             if (isInited) return;
 
             isInited = true;
-            Thread findsgateway = new Thread(new ThreadStart(() =>
+            Thread findGateway = new Thread(new ThreadStart(() =>
             {
                 List<ZbGateway> Models = new List<ZbGateway>();
 
@@ -90,7 +90,7 @@ namespace ZigBee.Common
                                     string ipAddress = string.Format("{0}.{1}.{2}.{3}", body[3], body[4], body[5], body[6]);
 
                                     //协调器家ID
-                                    int hoemID = (((body[10] & 0xff) << 24) | ((body[9] & 0xff) << 16) | ((body[8] & 0xff) << 8) | ((body[7] & 0xff)));
+                                    int gatewayHomeId = (((body[10] & 0xff) << 24) | ((body[9] & 0xff) << 16) | ((body[8] & 0xff) << 8) | ((body[7] & 0xff)));
 
                                     //是否是协调器开关
                                     bool isMainGateway = body[12] == 1;
@@ -107,32 +107,32 @@ namespace ZigBee.Common
 
                                     string Ip = System.Text.Encoding.UTF8.GetString(body, 18, mqttIPLength);
 
-                                    byte mqttCliendIDLength = body[17 + mqttIPLength + 1];
+                                    byte mqttClientIDLength = body[17 + mqttIPLength + 1];
 
-                                    if (17 + mqttIPLength + 1 + mqttCliendIDLength + 2 >= length)
+                                    if (17 + mqttIPLength + 1 + mqttClientIDLength + 2 >= length)
                                     {
                                         continue;
                                     }
 
-                                    byte[] mqttClientID = new byte[mqttCliendIDLength];
+                                    byte[] mqttClientID = new byte[mqttClientIDLength];
 
-                                    Array.Copy(body, 17 + mqttIPLength + 2, mqttClientID, 0, mqttCliendIDLength);//复制客户端ID
+                                    Array.Copy(body, 17 + mqttIPLength + 2, mqttClientID, 0, mqttClientIDLength);//复制客户端ID
 
                                     string id = System.Text.Encoding.UTF8.GetString(mqttClientID);
 
-                                    byte mqttPubKeyByte0 = body[17 + mqttIPLength + 1 + mqttCliendIDLength + 1];
-                                    byte mqttPubKeyByte1 = body[17 + mqttIPLength + 1 + mqttCliendIDLength + 2];
+                                    byte mqttPubKeyByte0 = body[17 + mqttIPLength + 1 + mqttClientIDLength + 1];
+                                    byte mqttPubKeyByte1 = body[17 + mqttIPLength + 1 + mqttClientIDLength + 2];
 
                                     int mqttPubKeylength = ((mqttPubKeyByte1 & 0xff) << 8) | ((mqttPubKeyByte0 & 0xff));
 
-                                    if (17 + mqttIPLength + 1 + mqttCliendIDLength + 2 + 1 + mqttPubKeylength > length)
+                                    if (17 + mqttIPLength + 1 + mqttClientIDLength + 2 + 1 + mqttPubKeylength > length)
                                     {
                                         continue;
                                     }
 
                                     byte[] mqttPubKey = new byte[mqttPubKeylength];
 
-                                    Array.Copy(body, 17 + mqttIPLength + 1 + mqttCliendIDLength + 2 + 1, mqttPubKey, 0, mqttPubKeylength);//复制公钥
+                                    Array.Copy(body, 17 + mqttIPLength + 1 + mqttClientIDLength + 2 + 1, mqttPubKey, 0, mqttPubKeylength);//复制公钥
 
                                     string mqttPubKeyForString = System.Text.Encoding.UTF8.GetString(mqttPubKey);//公钥
 
@@ -144,7 +144,7 @@ namespace ZigBee.Common
                                             Time= time,
                                             isMainGateWay=isMainGateway,
                                             PubKey= mqttPubKeyForString,
-                                            HomeId= hoemID,
+                                            HomeId= gatewayHomeId,
                                         gwID=id
                                         }
                                     };
@@ -175,7 +175,7 @@ namespace ZigBee.Common
                 }
             }))
             { IsBackground = true };
-            findsgateway.Start();
+            findGateway.Start();
         }
 
         public static Action<ZbGateway> NewGateWayAction;

@@ -310,13 +310,12 @@ namespace ZigBee.Device
                 // segment.
                 Action<string, string> action = (topic, message) =>
                 {
-                    string[] topials = topic.Split('/');
-                    string iamsn = topials[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jsonObj = JObject.Parse(message);
                     // An error reply only fills errorMessageBase and errorResponData; the wait
                     // loop watches deviceRenameData, so an error still waits out the full poll
                     // window.
-                    if (topic == iamsn + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -336,7 +335,7 @@ namespace ZigBee.Device
                         }
                     }
 
-                    if (topic == iamsn + "/DeviceRenameRespon")
+                    if (topic == gatewayId + "/DeviceRenameRespon")
                     {
                         int deviceid = jsonObj.Value<int>("Device_ID");
                         // Only the listed device types update the result; a rename reply for any
@@ -671,10 +670,9 @@ namespace ZigBee.Device
                 RemoveDeviceResponseAllData removeDeviceResponseAllData = new RemoveDeviceResponseAllData();
                 Action<string, string> action = (topic, message) =>
                 {
-                    string[] topials = topic.Split('/');
-                    string iamsn = topials[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jsonObj = JObject.Parse(message);
-                    if (topic == iamsn + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -695,7 +693,7 @@ namespace ZigBee.Device
                     }
                     // Every device in DeviceList is visited for one remove reply, and the branch
                     // taken depends on each cached device's own ID, not on the removed device.
-                    if (topic == iamsn + "/RemoveDeviceRespon")
+                    if (topic == gatewayId + "/RemoveDeviceRespon")
                     {
                         ZbGateway removedevice = new ZbGateway()
                         {
@@ -891,10 +889,9 @@ namespace ZigBee.Device
                 RemoveGatewayDeviceListAllData removeGatewayDeviceListAllData = new  RemoveGatewayDeviceListAllData();
                 Action<string, string> action = (topic, message) =>
                 {
-                    string[] topials = topic.Split('/');
-                    string iamsn = topials[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jsonObj = JObject.Parse(message);
-                    if (topic == iamsn + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -913,7 +910,7 @@ namespace ZigBee.Device
                             removeGatewayDeviceListAllData.errorMessageBase = ErrorMess(deserializeObject.Error);
                         }
                     }
-                    if (topic == iamsn + "/RemoveEqOfGw_Respon")
+                    if (topic == gatewayId + "/RemoveEqOfGw_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -1080,10 +1077,9 @@ namespace ZigBee.Device
                 DeviceReportResponAllData deviceReportResponAllData = new DeviceReportResponAllData();
                 Action<string, string> action = (topic, message) =>
                 {
-                    string[] topials = topic.Split('/');
-                    string iamsn = topials[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jsonObj = JObject.Parse(message);
-                    if (topic == iamsn + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -1104,7 +1100,7 @@ namespace ZigBee.Device
                     }
                     // The report topic carries this instance's address, endpoint, cluster and
                     // attribute, so only the report for the attribute requested here is handled.
-                    if (topic == iamsn + "/DeviceStatusReport/" + DeviceAddr + "/" + DeviceEpoint + "/" + (int)clusterID + "/" + (int)attriButeId) //内置iamsn_2
+                    if (topic == gatewayId + "/DeviceStatusReport/" + DeviceAddr + "/" + DeviceEpoint + "/" + (int)clusterID + "/" + (int)attriButeId)
                     {
                         int deviceid = jsonObj.Value<int>("Device_ID");
                         // The cached device is looked up by device ID, address and endpoint.
@@ -1446,11 +1442,10 @@ namespace ZigBee.Device
             
             Action<string, string> action = (topic, message) =>
             {
-                string[] topials = topic.Split('/');
-                string iamsn = topials[0];
+                string gatewayId = topic.Split('/')[0];
                 JObject jsonObj = JObject.Parse(message);
 
-                if (topic == iamsn + "/DeviceStatusReport/" + DeviceAddr + "/" + DeviceEpoint + "/" + (int)clusterID + "/" + (int)attriButeId)  //内置iamsn_2
+                if (topic == gatewayId + "/DeviceStatusReport/" + DeviceAddr + "/" + DeviceEpoint + "/" + (int)clusterID + "/" + (int)attriButeId)
                 {
                     int deviceid = jsonObj.Value<int>("Device_ID");
                     CommonDevice commonDevice1 = Gateway.DeviceList.Find(
@@ -1863,10 +1858,9 @@ namespace ZigBee.Device
                 Action<string, string> action = (topic, message) =>
                 {
                     
-                    string[] topials = topic.Split('/');
-                    string iamsn = topials[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jsonObj = JObject.Parse(message);
-                    if (topic == iamsn + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -1885,7 +1879,7 @@ namespace ZigBee.Device
                             setWritableValueResponAllData.errorMessageBase = ErrorMess(deserializeObject.Error);
                         }
                     }
-                    if (topic == iamsn + "/SetWritableValue_Respon")
+                    if (topic == gatewayId + "/SetWritableValue_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -2033,10 +2027,9 @@ namespace ZigBee.Device
                 Action<string, string> action = (topic, message) =>
                 {
                     
-                    string[] topials = topic.Split('/');
-                    string iamsn = topials[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jsonObj = JObject.Parse(message);
-                    if (topic == iamsn + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -2055,7 +2048,7 @@ namespace ZigBee.Device
                             clusterOwnAttributesResponAllData.errorMessageBase = ErrorMess(deserializeObject.Error);
                         }
                     }
-                    if (topic == iamsn + "/Cluster/OwnAttributes_Respon")
+                    if (topic == gatewayId + "/Cluster/OwnAttributes_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -2164,10 +2157,9 @@ namespace ZigBee.Device
                 Action<string, string> action = (topic, message) =>
                 {
                     
-                    string[] topials = topic.Split('/');
-                    string iamsn = topials[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jsonObj = JObject.Parse(message);
-                    if (topic == iamsn + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {
@@ -2186,7 +2178,7 @@ namespace ZigBee.Device
                             clusterOwnCommandResponAllData.errorMessageBase = ErrorMess(deserializeObject.Error);
                         }
                     }
-                    if (topic == iamsn + "/Cluster/OwnCommand_Respon")
+                    if (topic == gatewayId + "/Cluster/OwnCommand_Respon")
                     {
                         ZbGateway zbGateway = new ZbGateway()
                         {

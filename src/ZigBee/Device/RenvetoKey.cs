@@ -67,11 +67,11 @@ namespace ZigBee.Device
 
                     // Only the first topic segment is taken as the gateway id, so a reply on any
                     // gateway prefix with a matching suffix is accepted.
-                    var currentGw = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var jsonRespon = JObject.Parse(message);
                     // Error replies are matched by topic alone, with no check of the request. An
                     // error for another request on the same gateway is recorded here too.
-                    if (topic == (currentGw + "/" + "Error_Respon"))
+                    if (topic == (gatewayId + "/" + "Error_Respon"))
                     {
                         ZbGateway errorGateway = new ZbGateway
                         {
@@ -96,7 +96,7 @@ namespace ZigBee.Device
                     }
                     // The success branch is checked independently of the error branch, so a single
                     // call can record both.
-                    if (topic == (currentGw + "/" + "SetWritableValue_Respon"))
+                    if (topic == (gatewayId + "/" + "SetWritableValue_Respon"))
                     {
                         ZbGateway gateway = new ZbGateway
                         {
@@ -211,9 +211,9 @@ namespace ZigBee.Device
                 Action<string, string> action = (topic, message) =>
                 {
 
-                    var currentGw = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var jsonRespon = JObject.Parse(message);
-                    if (topic == (currentGw + "/" + "Error_Respon"))
+                    if (topic == (gatewayId + "/" + "Error_Respon"))
                     {
                         ZbGateway errorGateway = new ZbGateway
                         {
@@ -234,7 +234,7 @@ namespace ZigBee.Device
 
 
                     }
-                    if (topic == (currentGw + "/" + "DeviceBind_AddBind_Respon"))
+                    if (topic == (gatewayId + "/" + "DeviceBind_AddBind_Respon"))
                     {
                         ZbGateway gateway = new ZbGateway
                         {
@@ -319,9 +319,9 @@ namespace ZigBee.Device
                 Action<string, string> action = (topic, message) =>
                 {
 
-                    var currentGw = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var jsonRespon = JObject.Parse(message);
-                    if (topic == (currentGw + "/" + "Error_Respon"))
+                    if (topic == (gatewayId + "/" + "Error_Respon"))
                     {
                         ZbGateway errorGateway = new ZbGateway
                         {
@@ -342,7 +342,7 @@ namespace ZigBee.Device
 
 
                     }
-                    if (topic == (currentGw + "/" + "DeviceBind_AddBind_Respon"))
+                    if (topic == (gatewayId + "/" + "DeviceBind_AddBind_Respon"))
                     {
                         ZbGateway gateway = new ZbGateway
                         {
@@ -436,9 +436,9 @@ namespace ZigBee.Device
                 Action<string, string> action = (topic, message) =>
                 {
 
-                    var currentGw = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var jsonRespon = JObject.Parse(message);
-                    if (topic == (currentGw + "/" + "Error_Respon"))
+                    if (topic == (gatewayId + "/" + "Error_Respon"))
                     {
                         ZbGateway errorGateway = new ZbGateway
                         {
@@ -459,7 +459,7 @@ namespace ZigBee.Device
 
 
                     }
-                    if (topic == (currentGw + "/" + "DeviceBind/DelBind_Respon"))
+                    if (topic == (gatewayId + "/" + "DeviceBind/DelBind_Respon"))
                     {
                         ZbGateway gateway = new ZbGateway
                         {
@@ -563,9 +563,9 @@ namespace ZigBee.Device
                 Action<string, string> action = (topic, message) =>
                 {
 
-                    var currentGw = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var jsonRespon = JObject.Parse(message);
-                    if (topic == (currentGw + "/" + "Error_Respon"))
+                    if (topic == (gatewayId + "/" + "Error_Respon"))
                     {
                         ZbGateway errorGateway = new ZbGateway
                         {
@@ -584,7 +584,7 @@ namespace ZigBee.Device
                         getBindListResponseAllData.errorResponData = errorData;
                         getBindListResponseAllData.errorMessageBase = ErrorMess(errorData.Error);
                     }
-                    if (topic == (currentGw + "/" + "DeviceBind/GetBindListFromDat_Respon"))
+                    if (topic == (gatewayId + "/" + "DeviceBind/GetBindListFromDat_Respon"))
                     {
                         ZbGateway gateway = new ZbGateway
                         {

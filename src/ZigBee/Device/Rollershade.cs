@@ -7,28 +7,28 @@ namespace ZigBee.Device
     [Serializable]
     public class Rollershade : CurtainBase
     {
-        /// <summary>Curren position lift</summary>
+        /// <summary>Current position lift</summary>
         public int WcdCurrentPositionLift = 0;
 
         /// <summary>Type</summary>
         public int WcdType = 0;
 
-        /// <summary>Curren position lift percent</summary>
+        /// <summary>Current position lift percent</summary>
         public int WcdCurrentPositionLiftPercentage = 0;
 
-        /// <summary>Curren Mode</summary>
+        /// <summary>Current Mode</summary>
         public int WcdCurrentMode = 0;
 
-        /// <summary>Curren openimt Lift</summary>
+        /// <summary>Current open limit Lift</summary>
         public int WcdInstalledOpenLimitLift = 0;
 
-        /// <summary>Curren closed imt Lift</summary>
+        /// <summary>Current closed limit Lift</summary>
         public int WcdInstalledClosedLimitLift = 0;
 
-        /// <summary>Curren openimt Tilt</summary>
+        /// <summary>Current open limit Tilt</summary>
         public int WcdInstalledOpenLimitTilt = 0;
 
-        /// <summary>Curren closed imt Tilt</summary>
+        /// <summary>Current closed limit Tilt</summary>
         public int WcdInstalledClosedLimitTilt = 0;
 
         /// <summary>Create a new device-related-device object</summary>
@@ -45,7 +45,7 @@ namespace ZigBee.Device
             ReadAttri(Cluster_ID.WindowCovering, AttriButeId.Switch);
         }
 
-        /// <summary>Read _Curren position lift</summary>
+        /// <summary>Read current position lift</summary>
         public void ReadWcdCurrentPositionLift()
         {
             // Attribute ids are shared with other clusters; a reply is mapped to a field by the
@@ -53,19 +53,19 @@ namespace ZigBee.Device
             ReadAttri(Cluster_ID.WindowCovering, AttriButeId.CurrentX);
         }
 
-        /// <summary>Read _Curren position lift percent</summary>
+        /// <summary>Read current position lift percent</summary>
         public void ReadWcdCurrentPositionLiftPercentage()
         {
             ReadAttri(Cluster_ID.WindowCovering, AttriButeId.CurrentPositionLiftPercentage);
         }
 
-        /// <summary>Read _Curren Open im</summary>
+        /// <summary>Read installed open limit</summary>
         public void ReadWcdInstalledOpenLimitLift()
         {
             ReadAttri(Cluster_ID.WindowCovering, AttriButeId.InstalledOpenLimitLift);
         }
 
-        /// <summary>Read _Curren Closed im</summary>
+        /// <summary>Read installed closed limit</summary>
         public void ReadWcdInstalledClosedLimitLift()
         {
             // The closed lift limit is requested with the CoolingSetpoint id, and the open tilt
@@ -74,13 +74,13 @@ namespace ZigBee.Device
             ReadAttri(Cluster_ID.WindowCovering, AttriButeId.CoolingSetpoint);
         }
 
-        /// <summary>Read _Curren Open im Tilt</summary>
+        /// <summary>Read installed open limit Tilt</summary>
         public void ReadWcdInstalledOpenLimitTilt()
         {
             ReadAttri(Cluster_ID.WindowCovering, AttriButeId.HeatingSetpoint);
         }
 
-        /// <summary>Read _Curren Closed im Tilt</summary>
+        /// <summary>Read installed closed limit Tilt</summary>
         public void ReadWcdInstalledClosedLimitTilt()
         {
             ReadAttri(Cluster_ID.WindowCovering, AttriButeId.InstalledClosedLimitTilt);
@@ -92,7 +92,7 @@ namespace ZigBee.Device
             ReadAttri(Cluster_ID.WindowCovering, AttriButeId.WindowCoveringMode);
         }
 
-        /// <summary>Control _Go to Lift Value</summary>
+        /// <summary>Control Go to Lift Value</summary>
         /// <param name="value">goto Lift value</param>
         public void WcdGoToLiftValue(int value)
         {
@@ -112,11 +112,11 @@ namespace ZigBee.Device
                     }
                 }
             };
-            //Send _Go to Lift command
+            //Send Go to Lift command
             Gateway?.Send("DeviceControl", SecuritySet.Encryption(CmdJson.ToString()));
         }
 
-        /// <summary>Control _Go to Tilt Value</summary>
+        /// <summary>Control Go to Tilt Value</summary>
         /// <param name="value">goto Tilt value</param>
         public void WcdGoToTiltValue(int value)
         {
@@ -134,11 +134,11 @@ namespace ZigBee.Device
                     }
                 }
             };
-            //Send _Go to Tilt command
+            //Send Go to Tilt command
             Gateway?.Send("DeviceControl", SecuritySet.Encryption(CmdJson.ToString()));
         }
 
-        /// <summary>Control _Go to Lift Percentpage</summary>
+        /// <summary>Control Go to Lift Percentpage</summary>
         /// <param name="value">goto Lift Percentpage</param>
         public void WcdGoToLiftPercentpage(int value)
         {
@@ -158,11 +158,11 @@ namespace ZigBee.Device
                     }
                 }
             };
-            //Send _Go to Lift command
+            //Send Go to Lift command
             Gateway?.Send("DeviceControl", SecuritySet.Encryption(CmdJson.ToString()));
         }
 
-        /// <summary>Control _Go to Tilt Percentpage</summary>
+        /// <summary>Control Go to Tilt Percentpage</summary>
         /// <param name="value">goto Tilt Percentpage</param>
         public void WcdGoToTiltPercentpage(int value)
         {
@@ -181,7 +181,7 @@ namespace ZigBee.Device
                     }
                 }
             };
-            //Send _Go to Tilt command
+            //Send Go to Tilt command
             Gateway?.Send("DeviceControl", SecuritySet.Encryption(CmdJson.ToString()));
         }
     }

@@ -249,13 +249,13 @@ namespace ZigBee.Device
                     // The first topic segment is taken from the incoming topic itself, so any
                     // prefix is accepted. For example, "abc/Scene/GetNewId_Respon" gives "abc",
                     // which is then joined with the expected suffix and compared.
-                    string typeTemp = topic.Split('/')[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
                     #region 错误回复
                     // A gateway error only fills errorMessageBase and errorResponData. The wait
                     // loop breaks only on reply data, so after an error the caller still waits for
                     // the full polling window.
-                    if (topic == typeTemp + "/" + "Error_Respon")
+                    if (topic == gatewayId + "/" + "Error_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -276,7 +276,7 @@ namespace ZigBee.Device
                         }
                     }
                     #region 回复
-                    if (topic == typeTemp + "/" + "Scene/GetNewId_Respon")
+                    if (topic == gatewayId + "/" + "Scene/GetNewId_Respon")
                     {
                         Scene sceneTemp = new Scene()
                         {
@@ -310,8 +310,8 @@ namespace ZigBee.Device
                 // character: 11 Chinese characters take 33 bytes, and the last one loses its final
                 // byte.
                 byte[] bytes = new byte[32];
-                byte[] reamarkGwBytes = Encoding.UTF8.GetBytes(sceneName);
-                Array.Copy(reamarkGwBytes, 0, bytes, 0, 32 < reamarkGwBytes.Length ? 32 : reamarkGwBytes.Length);
+                byte[] nameBytes = Encoding.UTF8.GetBytes(sceneName);
+                Array.Copy(nameBytes, 0, bytes, 0, 32 < nameBytes.Length ? 32 : nameBytes.Length);
                 // The padded or cut bytes are turned back into a string, so any zero padding and
                 // any partial character are sent as part of ScenesName.
                 sceneName = System.Text.Encoding.UTF8.GetString(bytes);
@@ -510,10 +510,10 @@ namespace ZigBee.Device
                 }
                 Action<string, string> actionTemp = (topic, message) =>
                 {
-                    string typeTemp = topic.Split('/')[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
                     #region 错误回复
-                    if (topic == typeTemp + "/" + "Error_Respon")
+                    if (topic == gatewayId + "/" + "Error_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -534,7 +534,7 @@ namespace ZigBee.Device
                         }
                     }
                     #region 回复
-                    if (topic == typeTemp + "/" + "Scene/GetAllInfo_Respon")
+                    if (topic == gatewayId + "/" + "Scene/GetAllInfo_Respon")
                     {
                         Scene sceneTemp = new Scene()
                         {
@@ -626,10 +626,10 @@ namespace ZigBee.Device
                 }
                 Action<string, string> actionTemp = (topic, message) =>
                 {
-                    string typeTemp = topic.Split('/')[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
                     #region 错误回复
-                    if (topic == typeTemp + "/" + "Error_Respon")
+                    if (topic == gatewayId + "/" + "Error_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -652,7 +652,7 @@ namespace ZigBee.Device
                     #region 回复
                     // A reply for another scene that arrives during the wait is cached but not
                     // returned.
-                    if (topic == typeTemp + "/" + "Scene/GetDeviceList_Respon")
+                    if (topic == gatewayId + "/" + "Scene/GetDeviceList_Respon")
                     {
                         Scene sceneTemp = new Scene()
                         {
@@ -867,10 +867,10 @@ namespace ZigBee.Device
                 }
                 Action<string, string> actionTemp = (topic, message) =>
                 {
-                    string typeTemp = topic.Split('/')[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
                     #region 错误回复
-                    if (topic == typeTemp + "/" + "Error_Respon")
+                    if (topic == gatewayId + "/" + "Error_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -891,7 +891,7 @@ namespace ZigBee.Device
                         }
                     }
                     #region 回复
-                    if (topic == typeTemp + "/" + "Scene/AddMember_Respon")
+                    if (topic == gatewayId + "/" + "Scene/AddMember_Respon")
                     {
                         Scene sceneTemp = new Scene()
                         {
@@ -1105,10 +1105,10 @@ namespace ZigBee.Device
                 }
                 Action<string, string> actionTemp = (topic, message) =>
                 {
-                    string typeTemp = topic.Split('/')[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
                     #region 错误回复
-                    if (topic == typeTemp + "/" + "Error_Respon")
+                    if (topic == gatewayId + "/" + "Error_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -1129,7 +1129,7 @@ namespace ZigBee.Device
                         }
                     }
                     #region 回复
-                    if (topic == typeTemp + "/" + "Scene/RemoveMember_Respon")
+                    if (topic == gatewayId + "/" + "Scene/RemoveMember_Respon")
                     {
                         Scene sceneTemp = new Scene()
                         {
@@ -1274,10 +1274,10 @@ namespace ZigBee.Device
                 }
                 Action<string, string> actionTemp = (topic, message) =>
                 {
-                    string typeTemp = topic.Split('/')[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
                     #region 错误回复
-                    if (topic == typeTemp + "/" + "Error_Respon")
+                    if (topic == gatewayId + "/" + "Error_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -1300,7 +1300,7 @@ namespace ZigBee.Device
                     #region 回复
                     // Unlike the other replies, this one reads the id from the "DataID" key, not
                     // "Data_ID".
-                    if (topic == typeTemp + "/" + "Scene/Rename_Respon")
+                    if (topic == gatewayId + "/" + "Scene/Rename_Respon")
                     {
                         Scene sceneTemp = new Scene()
                         {
@@ -1407,10 +1407,10 @@ namespace ZigBee.Device
                 }
                 Action<string, string> actionTemp = (topic, message) =>
                 {
-                    string typeTemp = topic.Split('/')[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
                     #region 错误回复
-                    if (topic == typeTemp + "/" + "Error_Respon")
+                    if (topic == gatewayId + "/" + "Error_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -1431,7 +1431,7 @@ namespace ZigBee.Device
                         }
                     }
                     #region 回复
-                    if (topic == typeTemp + "/" + "Scene/Remove_Respon")
+                    if (topic == gatewayId + "/" + "Scene/Remove_Respon")
                     {
                         Scene sceneTemp = new Scene()
                         {
@@ -1555,10 +1555,10 @@ namespace ZigBee.Device
                 }
                 Action<string, string> actionTemp = (topic, message) =>
                 {
-                    string typeTemp = topic.Split('/')[0];
+                    string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
                     #region 错误回复
-                    if (topic == typeTemp + "/" + "Error_Respon")
+                    if (topic == gatewayId + "/" + "Error_Respon")
                     {
                         ZbGateway gateway = new ZbGateway()
                         {
@@ -1579,7 +1579,7 @@ namespace ZigBee.Device
                         }
                     }
                     #region 回复
-                    if (topic == typeTemp + "/" + "Scene/Open_Respon")
+                    if (topic == gatewayId + "/" + "Scene/Open_Respon")
                     {
                         Scene sceneTemp = new Scene()
                         {

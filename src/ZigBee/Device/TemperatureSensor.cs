@@ -33,7 +33,7 @@ namespace ZigBee.Device
             Type = DeviceType.TemperatureSensor;
         }
 
-        /// <summary>Read Temperature And Relative Humiditye</summary>
+        /// <summary>Read Temperature And Relative Humidity</summary>
         public void ReadTemperature()
         {
             // Temperature and humidity are requested from two clusters with the same attribute id,

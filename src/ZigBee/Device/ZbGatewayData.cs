@@ -100,17 +100,17 @@ namespace ZigBee.Device
                 // This handler runs on whichever thread raises gateway.Actions, while the loop
                 // below polls from another thread. The result object is the only state the two
                 // share.
-                Action<string, string> actionA = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     // The first topic segment is taken from the incoming topic itself. The checks
                     // below therefore match any prefix and compare only the part after the first
                     // slash.
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
                     // An error reply fills errorMessageBase but does not end the wait, because the
                     // loop only stops when getGwVersion is set. A call that gets only an error
                     // reply still takes the full second.
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -133,7 +133,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/GetZbGwVersionRespon")
+                    if (topic == gatewayId + "/GetZbGwVersionRespon")
                     {
                         ZbGateway getGwVersionRespon = new ZbGateway
                         {
@@ -157,7 +157,7 @@ namespace ZigBee.Device
                 };
                 // The handler is attached before Send so that a reply arriving straight after the
                 // publish is not lost.
-                gateway.Actions += actionA;
+                gateway.Actions += action;
 
                 Console.WriteLine("GetGwVersionData_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
@@ -192,7 +192,7 @@ namespace ZigBee.Device
 
                 // The handler is detached on every path after the wait. Otherwise it would keep
                 // writing into a result that has already been returned.
-                gateway.Actions -= actionA;
+                gateway.Actions -= action;
                 Console.WriteLine("GetGwVersionData_Actions 退出" + DateTime.Now.ToString());
 
                 return getGwVersionData;
@@ -216,11 +216,11 @@ namespace ZigBee.Device
             {
                 GetGwAllData getGwAllData = new GetGwAllData();
 
-                Action<string, string> actionB = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -243,7 +243,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/GetZbGwInfo_Respon")
+                    if (topic == gatewayId + "/GetZbGwInfo_Respon")
                     {
                         ZbGateway getGwRespon = new ZbGateway
                         {
@@ -269,7 +269,7 @@ namespace ZigBee.Device
 
 
                 };
-                gateway.Actions += actionB;
+                gateway.Actions += action;
                 Console.WriteLine("GetGwData_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 JObject GetZbGwInfo = new JObject();
@@ -296,7 +296,7 @@ namespace ZigBee.Device
                     getGwAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionB;
+                gateway.Actions -= action;
                 Console.WriteLine("GetGwData_Actions 退出" + DateTime.Now.ToString());
 
                 return getGwAllData;
@@ -319,11 +319,11 @@ namespace ZigBee.Device
             {
                 GwReNameAllData gwRenameAllData = new GwReNameAllData();
 
-                Action<string, string> actionD = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -346,7 +346,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/GwReName_Respon")
+                    if (topic == gatewayId + "/GwReName_Respon")
                     {
                         ZbGateway getGwRenameRespon = new ZbGateway
                         {
@@ -367,17 +367,17 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionD;
+                gateway.Actions += action;
                 Console.WriteLine("GwReName_Actions 启动" + DateTime.Now.ToString());
 
                 // The name is cut or padded to exactly 32 UTF-8 bytes, with zero bytes filling the
                 // rest. For example, "Hall" (4 bytes) goes out as "Hall" followed by 28 NUL
                 // characters. A 40-byte name keeps only its first 32 bytes.
                 var gwNameBytes = new byte[32];
-                byte[] reamarkGwBytes = Encoding.UTF8.GetBytes(gwName);
+                byte[] nameBytes = Encoding.UTF8.GetBytes(gwName);
                 // The copy length is the smaller of 32 and the encoded length, so a long name
                 // never overflows the buffer. An empty name becomes 32 NULs.
-                Array.Copy(reamarkGwBytes, 0, gwNameBytes, 0, 32 < reamarkGwBytes.Length ? 32 : reamarkGwBytes.Length);
+                Array.Copy(nameBytes, 0, gwNameBytes, 0, 32 < nameBytes.Length ? 32 : nameBytes.Length);
                 gwName = Encoding.UTF8.GetString(gwNameBytes);
 
                 JObject GwReName = new JObject();
@@ -405,7 +405,7 @@ namespace ZigBee.Device
                     gwRenameAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionD;
+                gateway.Actions -= action;
                 Console.WriteLine("GwReName_Actions 退出" + DateTime.Now.ToString());
 
                 return gwRenameAllData;
@@ -430,11 +430,11 @@ namespace ZigBee.Device
 
                 GwSetHomeIdAllData gwSetHomeIdAllData = new GwSetHomeIdAllData();
 
-                Action<string, string> actionE = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -457,7 +457,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/GwSetHomeId_Respon")
+                    if (topic == gatewayId + "/GwSetHomeId_Respon")
                     {
                         ZbGateway getGwRenameRespon = new ZbGateway
                         {
@@ -478,7 +478,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionE;
+                gateway.Actions += action;
                 Console.WriteLine("GwReName_Actions 启动" + DateTime.Now.ToString());
 
                 JObject GwSetHomeId = new JObject();
@@ -506,7 +506,7 @@ namespace ZigBee.Device
                     gwSetHomeIdAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionE;
+                gateway.Actions -= action;
                 Console.WriteLine("GwReName_Actions 退出" + DateTime.Now.ToString());
 
                 return gwSetHomeIdAllData;
@@ -533,14 +533,14 @@ namespace ZigBee.Device
                 // detect silence.
                 DateTime dateTime = DateTime.Now;
 
-                Action<string, string> actionC = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     // Any message on this gateway's Actions counts as activity and delays the end
                     // of collection.
                     dateTime = DateTime.Now;
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/DeviceInfoRespon")
+                    if (topic == gatewayId + "/DeviceInfoRespon")
                     {
                         // The numeric Device_ID decides which device class is built. Ids outside
                         // the listed cases are ignored and never added.
@@ -749,7 +749,7 @@ namespace ZigBee.Device
 
 
                 };
-                gateway.Actions += actionC;
+                gateway.Actions += action;
 
                 Console.WriteLine("DeviceInfo Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
@@ -773,7 +773,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                gateway.Actions -= actionC;
+                gateway.Actions -= action;
 
                 Console.WriteLine("DeviceInfo_Actions 退出" + DateTime.Now.ToString());
 
@@ -801,12 +801,12 @@ namespace ZigBee.Device
                 // below reads it.
                 DateTime dateTime = DateTime.Now;
 
-                Action<string, string> actionF = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     dateTime = DateTime.Now;
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/DeviceInfoRespon")
+                    if (topic == gatewayId + "/DeviceInfoRespon")
                     {
                         int deviceId = task.Value<int>("Device_ID");//更据DeviceId 确定设备类型
                         switch ((DeviceType)deviceId)
@@ -1004,7 +1004,7 @@ namespace ZigBee.Device
 
 
                 };
-                ZbGateway.MainGateWay.Actions += actionF;
+                ZbGateway.MainGateWay.Actions += action;
 
                 Console.WriteLine("MainGatewayDeviceInfo_Actions 启动" + DateTime.Now.ToString());
 
@@ -1027,7 +1027,7 @@ namespace ZigBee.Device
                         break;
                     }
                 }
-                ZbGateway.MainGateWay.Actions -= actionF;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("MainGatewayDeviceInfo_Actions 退出" + DateTime.Now.ToString());
 
                 return ZbGateway.MainGateWay.AllGatewayDeviceList;
@@ -1053,11 +1053,11 @@ namespace ZigBee.Device
             {
                 GetStatusRecordAllInfo getStatusRecordAllInfo = new GetStatusRecordAllInfo();
 
-                Action<string, string> actionG = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1080,7 +1080,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/GetStatusRecord_Respon")
+                    if (topic == gatewayId + "/GetStatusRecord_Respon")
                     {
                         ZbGateway getStatusRecordRespon = new ZbGateway
                         {
@@ -1104,7 +1104,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionG;
+                gateway.Actions += action;
                 Console.WriteLine("GetStatusRecord Actions 启动" + DateTime.Now.ToString());
 
                 // The device address and endpoint go at the top level of the request, next to
@@ -1135,7 +1135,7 @@ namespace ZigBee.Device
                     getStatusRecordAllInfo.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionG;
+                gateway.Actions -= action;
                 Console.WriteLine("GetStatusRecord Actions 退出" + DateTime.Now.ToString());
 
                 return getStatusRecordAllInfo;
@@ -1153,10 +1153,10 @@ namespace ZigBee.Device
              {
                  // The empty handler is attached and detached around Send and never receives
                  // anything. New devices are reported through the device-info paths instead.
-                 Action<string, string> actionH = (topic, message) =>
+                 Action<string, string> action = (topic, message) =>
                  {
                  };
-                 gateway.Actions += actionH;
+                 gateway.Actions += action;
 
 
                  JObject SearchNewDevice = new JObject();
@@ -1171,7 +1171,7 @@ namespace ZigBee.Device
                  gateway.Send("SearchNewDevice", ZigBee.Common.SecuritySet.Encryption(SearchNewDevice.ToString()));
 
 
-                 gateway.Actions -= actionH;
+                 gateway.Actions -= action;
              });
         }
         /// <summary>
@@ -1183,11 +1183,11 @@ namespace ZigBee.Device
             {
                 return;
             }
-            Action<string, string> actionK = (topic, message) =>
+            Action<string, string> action = (topic, message) =>
              {
 
              };
-            gateway.Actions += actionK;
+            gateway.Actions += action;
 
             JObject GwReset = new JObject();
             GwReset.Add("Cluster_ID", 0);
@@ -1202,7 +1202,7 @@ namespace ZigBee.Device
             // ZbGwOperation/Reset.
             gateway.Send("ZbGwOperation/Reset", ZigBee.Common.SecuritySet.Encryption(GwReset.ToString()));
 
-            gateway.Actions -= actionK;
+            gateway.Actions -= action;
         }
 
         /// <summary>
@@ -1223,11 +1223,11 @@ namespace ZigBee.Device
                 // below treats any other value as the reply having arrived.
                 GwLinuxResetResponData gwLinuxResetResponData = new GwLinuxResetResponData();
 
-                Action<string, string> actionL = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1250,7 +1250,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/GwLinuxReset_Respon")
+                    if (topic == gatewayId + "/GwLinuxReset_Respon")
                     {
                         ZbGateway getStatusRecordRespon = new ZbGateway
                         {
@@ -1267,7 +1267,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionL;
+                gateway.Actions += action;
                 Console.WriteLine("GwLinuxReset Actions 启动" + DateTime.Now.ToString());
 
                 JObject GwLinuxReset = new JObject();
@@ -1295,7 +1295,7 @@ namespace ZigBee.Device
                     gwLinuxResetResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionL;
+                gateway.Actions -= action;
                 Console.WriteLine("GwLinuxReset Actions 退出" + DateTime.Now.ToString());
 
                 return gwLinuxResetResponData;
@@ -1321,11 +1321,11 @@ namespace ZigBee.Device
             {
                 GwRebootResponData gwRebootResponData = new GwRebootResponData();
 
-                Action<string, string> actionM = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1348,7 +1348,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/GwReboot_Respon")
+                    if (topic == gatewayId + "/GwReboot_Respon")
                     {
                         ZbGateway getStatusRecordRespon = new ZbGateway
                         {
@@ -1365,7 +1365,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionM;
+                gateway.Actions += action;
 
 
                 JObject GwReboot = new JObject();
@@ -1391,7 +1391,7 @@ namespace ZigBee.Device
                     gwRebootResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionM;
+                gateway.Actions -= action;
 
                 return gwRebootResponData;
             });
@@ -1415,13 +1415,13 @@ namespace ZigBee.Device
             {
                 SaveNVFileResponseAllData saveNVFileResponseAllData = new SaveNVFileResponseAllData();
 
-                Action<string, string> actionN = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
                     // As in the other methods, an error reply here fills the message but does not
                     // end the wait.
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1446,7 +1446,7 @@ namespace ZigBee.Device
 
                     // This reply's topic has two levels after the prefix, so the whole tail
                     // "ZbGwOperation/SaveNVFile_Respon" must match.
-                    if (topic == recvTopic + "/ZbGwOperation/SaveNVFile_Respon")
+                    if (topic == gatewayId + "/ZbGwOperation/SaveNVFile_Respon")
                     {
                         ZbGateway saveNVFileRespon = new ZbGateway
                         {
@@ -1473,7 +1473,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionN;
+                gateway.Actions += action;
 
                 JObject SaveNVFile = new JObject();
                 SaveNVFile.Add("Cluster_ID", 0);
@@ -1505,7 +1505,7 @@ namespace ZigBee.Device
                     saveNVFileResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionN;
+                gateway.Actions -= action;
 
                 return saveNVFileResponseAllData;
             });
@@ -1529,11 +1529,11 @@ namespace ZigBee.Device
             {
                 RestoreNVAllDtta restoreNVAllDtta = new RestoreNVAllDtta();
 
-                Action<string, string> actionP = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1556,7 +1556,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGwOperation/RestoreNV_Respon")
+                    if (topic == gatewayId + "/ZbGwOperation/RestoreNV_Respon")
                     {
                         ZbGateway saveNVFileRespon = new ZbGateway
                         {
@@ -1576,7 +1576,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionP;
+                gateway.Actions += action;
 
                 JObject RestoreNV = new JObject();
                 RestoreNV.Add("Cluster_ID", 0);
@@ -1609,7 +1609,7 @@ namespace ZigBee.Device
                     restoreNVAllDtta.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionP;
+                gateway.Actions -= action;
 
                 return restoreNVAllDtta;
             });
@@ -1635,11 +1635,11 @@ namespace ZigBee.Device
             {
                 ZbGwOperationUpgradeAllData zbGwOperationUpgradeAllData = new ZbGwOperationUpgradeAllData();
 
-                Action<string, string> actionQ = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1662,7 +1662,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGwOperation/Upgrade_Respon")
+                    if (topic == gatewayId + "/ZbGwOperation/Upgrade_Respon")
                     {
                         ZbGateway saveNVFileRespon = new ZbGateway
                         {
@@ -1682,7 +1682,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionQ;
+                gateway.Actions += action;
 
                 JObject ZbGwOperationUpgrade = new JObject();
                 ZbGwOperationUpgrade.Add("Cluster_ID", 0);
@@ -1715,7 +1715,7 @@ namespace ZigBee.Device
                     zbGwOperationUpgradeAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionQ;
+                gateway.Actions -= action;
 
                 return zbGwOperationUpgradeAllData;
             });
@@ -1736,11 +1736,11 @@ namespace ZigBee.Device
             return await Task.Run(async () =>
             {
                 GwGetChannelResponData getChannelResponData = new GwGetChannelResponData();
-                Action<string, string> actionR = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1763,7 +1763,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGw/GetChannel_Respon")
+                    if (topic == gatewayId + "/ZbGw/GetChannel_Respon")
                     {
                         ZbGateway getClusterRespon = new ZbGateway
                         {
@@ -1775,7 +1775,7 @@ namespace ZigBee.Device
                         getChannelResponData.Channel = channel;
                     } 
                 };
-                gateway.Actions += actionR;
+                gateway.Actions += action;
 
 
                 JObject GwGetChannel = new JObject();
@@ -1806,7 +1806,7 @@ namespace ZigBee.Device
                     getChannelResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionR;
+                gateway.Actions -= action;
 
                 return getChannelResponData;
             });
@@ -1827,11 +1827,11 @@ namespace ZigBee.Device
             return await Task.Run(async () =>
             {
                 ChangeChannelResponAllData changeChannelResponAllData = new ChangeChannelResponAllData();
-                Action<string, string> actionS = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1854,7 +1854,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGw/ChangeChannel_Respon")
+                    if (topic == gatewayId + "/ZbGw/ChangeChannel_Respon")
                     {
                         ZbGateway setPowerRespon = new ZbGateway
                         {
@@ -1878,7 +1878,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionS;
+                gateway.Actions += action;
 
                 JObject GwChangeChannel = new JObject();
                 GwChangeChannel.Add("Cluster_ID", 0xFC00);
@@ -1909,7 +1909,7 @@ namespace ZigBee.Device
                     changeChannelResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionS;
+                gateway.Actions -= action;
 
                 return changeChannelResponAllData;
             });
@@ -1930,11 +1930,11 @@ namespace ZigBee.Device
             return await Task.Run(async () =>
             {
                 GwGetPowerResponData gwGetPowerResponData = new GwGetPowerResponData();
-                Action<string, string> actionT = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -1957,7 +1957,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGw/GetPower_Respon")
+                    if (topic == gatewayId + "/ZbGw/GetPower_Respon")
                     {
                         ZbGateway getClusterRespon = new ZbGateway
                         {
@@ -1979,7 +1979,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionT;
+                gateway.Actions += action;
                 Console.WriteLine("GetPower_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 JObject GetPower = new JObject();
@@ -2006,7 +2006,7 @@ namespace ZigBee.Device
                     gwGetPowerResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionT;
+                gateway.Actions -= action;
                 Console.WriteLine("GetPower_Actions 退出_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 return gwGetPowerResponData;
@@ -2030,11 +2030,11 @@ namespace ZigBee.Device
             return await Task.Run(async () =>
             {
                 SetPowerResponAllData setPowerResponAllData = new SetPowerResponAllData();
-                Action<string, string> actionU = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -2057,7 +2057,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGw/SetPower_Respon")
+                    if (topic == gatewayId + "/ZbGw/SetPower_Respon")
                     {
                         ZbGateway setPowerRespon = new ZbGateway
                         {
@@ -2077,7 +2077,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionU;
+                gateway.Actions += action;
                 Console.WriteLine("ZbGw/SetPower_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 JObject SetPower = new JObject();
@@ -2109,7 +2109,7 @@ namespace ZigBee.Device
                     setPowerResponAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionU;
+                gateway.Actions -= action;
                 Console.WriteLine("ZbGw/SetPower_Actions退出_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 return setPowerResponAllData;
@@ -2131,11 +2131,11 @@ namespace ZigBee.Device
             return await Task.Run(async () =>
             {
                GetPanIdResponData getPanIdResponData = new GetPanIdResponData();
-                Action<string, string> actionV = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -2158,7 +2158,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGw/GetPanId_Respon")
+                    if (topic == gatewayId + "/ZbGw/GetPanId_Respon")
                     {
                         ZbGateway getClusterRespon = new ZbGateway
                         {
@@ -2170,7 +2170,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionV;
+                gateway.Actions += action;
                 Console.WriteLine("ZbGw/GetPanId_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 JObject ReadPanId = new JObject();
@@ -2193,7 +2193,7 @@ namespace ZigBee.Device
                     getPanIdResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionV;
+                gateway.Actions -= action;
                 Console.WriteLine("ZbGw/GetPanId_Actions 退出_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 return getPanIdResponData;
@@ -2216,11 +2216,11 @@ namespace ZigBee.Device
             return await Task.Run(async () =>
             {
                 GetMacResponData getMacResponData = new GetMacResponData();
-                Action<string, string> actionW = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -2243,7 +2243,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGw/GetMac_Respon")
+                    if (topic == gatewayId + "/ZbGw/GetMac_Respon")
                     {
                         ZbGateway getClusterRespon = new ZbGateway
                         {
@@ -2264,7 +2264,7 @@ namespace ZigBee.Device
                         }
                     }
                 };
-                gateway.Actions += actionW;
+                gateway.Actions += action;
 
                 JObject GetMac = new JObject();
                 GetMac.Add("Cluster_ID", 0xFC00);
@@ -2289,7 +2289,7 @@ namespace ZigBee.Device
                     getMacResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionW;
+                gateway.Actions -= action;
                 return getMacResponData;
             });
 
@@ -2310,11 +2310,11 @@ namespace ZigBee.Device
             return await Task.Run(async () =>
             {
                 InstallCodeResponData installCodeResponData = new InstallCodeResponData();
-                Action<string, string> actionX = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -2337,7 +2337,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGw/InstallCode_Respon")
+                    if (topic == gatewayId + "/ZbGw/InstallCode_Respon")
                     {
                         ZbGateway getClusterRespon = new ZbGateway
                         {
@@ -2348,7 +2348,7 @@ namespace ZigBee.Device
                         installCodeResponData.Status = result;
                     }
                 };
-                gateway.Actions += actionX;
+                gateway.Actions += action;
 
                 JObject InstallCode = new JObject();
                 InstallCode.Add("Cluster_ID", 0xFC00);
@@ -2379,7 +2379,7 @@ namespace ZigBee.Device
                     installCodeResponData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionX;
+                gateway.Actions -= action;
                 return installCodeResponData;
             });
 
@@ -2401,11 +2401,11 @@ namespace ZigBee.Device
 
             await Task.Run(async () =>
             {
-                Action<string, string> actionY = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
 
                 };
-                gateway.Actions += actionY;
+                gateway.Actions += action;
 
                 JObject ClientDataPassthrough = new JObject();
                 // The address and endpoint go at the top level of the message, passData inside
@@ -2423,7 +2423,7 @@ namespace ZigBee.Device
                 gateway.Send("ClientDataPassthrough", ZigBee.Common.SecuritySet.Encryption(ClientDataPassthrough.ToString()));
 
 
-                gateway.Actions -= actionY;
+                gateway.Actions -= action;
             });
         }
 
@@ -2444,11 +2444,11 @@ namespace ZigBee.Device
             {
                 PassthroughAllData passthroughAllData = new PassthroughAllData();
 
-                Action<string, string> actionCC = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         // Error replies here also carry device fields, so Device_ID, DeviceAddr
                         // and Epoint are read as well.
@@ -2475,7 +2475,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbDataPassthrough")
+                    if (topic == gatewayId + "/ZbDataPassthrough")
                     {
                         ZbGateway getGwVersionRespon = new ZbGateway
                         {
@@ -2497,7 +2497,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionCC;
+                gateway.Actions += action;
 
                 Console.WriteLine("ZbDataPassthrough_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
@@ -2528,7 +2528,7 @@ namespace ZigBee.Device
                     passthroughAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionCC;
+                gateway.Actions -= action;
                 Console.WriteLine("GetGwVersionData_Actions 退出" + DateTime.Now.ToString());
 
                 return passthroughAllData;
@@ -2553,11 +2553,11 @@ namespace ZigBee.Device
             {
                 SetOrGetAllData passthroughAllData = new SetOrGetAllData();
 
-                Action<string, string> actionDD = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
-                    var recvTopic = topic.Split('/')[0];
+                    var gatewayId = topic.Split('/')[0];
                     var task = JObject.Parse(message);
-                    if (topic == recvTopic + "/Error_Respon")
+                    if (topic == gatewayId + "/Error_Respon")
                     {
                         ZbGateway errorMeg = new ZbGateway
                         {
@@ -2582,7 +2582,7 @@ namespace ZigBee.Device
                     }
 
 
-                    if (topic == recvTopic + "/ZbGw/SetOrGetData_Respon")
+                    if (topic == gatewayId + "/ZbGw/SetOrGetData_Respon")
                     {
                         ZbGateway getGwVersionRespon = new ZbGateway
                         {
@@ -2604,7 +2604,7 @@ namespace ZigBee.Device
                     }
 
                 };
-                gateway.Actions += actionDD;
+                gateway.Actions += action;
 
                 Console.WriteLine("ZbDataPassthrough_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
@@ -2637,7 +2637,7 @@ namespace ZigBee.Device
                     passthroughAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
-                gateway.Actions -= actionDD;
+                gateway.Actions -= action;
                 Console.WriteLine("GetGwVersionData_Actions 退出" + DateTime.Now.ToString());
 
                 return passthroughAllData;
