@@ -19,7 +19,7 @@ namespace ZigBee.Common
         {
             JObject Senddata = new JObject
             {
-               { "Cluster_ID", 0 },
+               { "Cluster_ID", (int)Cluster_ID.Gateway },
                { "Command", 92 },
             };
             gateway.Send("GetZbGwVersion", SecuritySet.Encryption(Senddata.ToString()));
@@ -28,7 +28,7 @@ namespace ZigBee.Common
         {
             JObject Senddata = new JObject
             {
-               { "Cluster_ID", 0 },
+               { "Cluster_ID", (int)Cluster_ID.Gateway },
                { "Command", 90 },
             };
             gateway.Send("GetAllDeviceInfo", SecuritySet.Encryption(Senddata.ToString()));
@@ -37,7 +37,7 @@ namespace ZigBee.Common
         {
             JObject Senddata = new JObject
             {
-               { "Cluster_ID", 0 },
+               { "Cluster_ID", (int)Cluster_ID.Gateway },
                { "Command", 95 },
             };
             gateway.Send("GetZbGwInfo", SecuritySet.Encryption(Senddata.ToString()));
@@ -46,7 +46,7 @@ namespace ZigBee.Common
         {
             JObject Senddata = new JObject
             {
-               { "Cluster_ID", 0 },
+               { "Cluster_ID", (int)Cluster_ID.Gateway },
                { "Command", 93 },
             };
             gateway.Send("GetDeviceInfo", SecuritySet.Encryption(Senddata.ToString()));
@@ -59,7 +59,7 @@ namespace ZigBee.Common
         {
             JObject Senddata = new JObject
             {
-               { "Cluster_ID", 0 },
+               { "Cluster_ID", (int)Cluster_ID.Gateway },
                { "Command", 94 },
             };
             JObject Sendchild = new JObject
@@ -79,7 +79,7 @@ namespace ZigBee.Common
             {
                { "DeviceAddr", "00124b00076a210b" },
                { "Epoint", 0x0b },
-               { "Cluster_ID", 0 },
+               { "Cluster_ID", (int)Cluster_ID.Gateway },
                { "Command", 96 },
             };
             JObject Sendchild = new JObject
@@ -98,7 +98,7 @@ namespace ZigBee.Common
             {
                { "DeviceAddr", "00124b00076a210b" },
                { "Epoint", 0x0B },
-               { "Cluster_ID", 0 },
+               { "Cluster_ID", (int)Cluster_ID.Gateway },
                { "Command", 97 },
             };
             gateway.Send("FactoryReset", SecuritySet.Encryption(Senddata.ToString()));
@@ -111,7 +111,7 @@ namespace ZigBee.Common
         {
             JObject Senddata = new JObject
             {
-               { "Cluster_ID", 0 },
+               { "Cluster_ID", (int)Cluster_ID.Gateway },
                { "Command", 99 },
             };
             JArray DeviceAddrList = new JArray();
@@ -138,9 +138,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", device.DeviceAddr },
                 { "Epoint", device.DeviceEpoint },
-                { "Cluster_ID", 6 },
+                { "Cluster_ID", (int)Cluster_ID.Switch },
                 { "Command", command },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
             gateway.Send("DeviceControl", SecuritySet.Encryption(senddata.ToString()));
         }
@@ -264,7 +264,7 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x00 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
                 { "Command", 0xA0 },
             };
             var data = new JObject
@@ -301,7 +301,7 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x00 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
                 { "Command", 0x327 },
             };
 
@@ -315,7 +315,7 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x0 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
                 { "Command", 0xBB8 },
             };
             var data = new JObject
@@ -390,9 +390,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", buttonMacAddr },
                 { "Epoint", epoint },
-                { "Cluster_ID", 6 },
+                { "Cluster_ID", (int)Cluster_ID.Switch },
                 { "Command", command },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
             gateway?.Send("DeviceControl", SecuritySet.Encryption(senddata.ToString()));
         }
@@ -405,9 +405,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 8 },
+                { "Cluster_ID", (int)Cluster_ID.LevelControl },
                 { "Command", 0 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -427,9 +427,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 8 },
+                { "Cluster_ID", (int)Cluster_ID.LevelControl },
                 { "Command", 1 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -450,9 +450,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 8 },
+                { "Cluster_ID", (int)Cluster_ID.LevelControl },
                 { "Command", 2 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -473,9 +473,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 8 },
+                { "Cluster_ID", (int)Cluster_ID.LevelControl },
                 { "Command", 3 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             gateway?.Send("DeviceControl", SecuritySet.Encryption(senddata.ToString()));
@@ -490,9 +490,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 768 },
+                { "Cluster_ID", (int)Cluster_ID.ColorControl },
                 { "Command", 0 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -514,9 +514,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 768 },
+                { "Cluster_ID", (int)Cluster_ID.ColorControl },
                 { "Command", 1 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -533,9 +533,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 768 },
+                { "Cluster_ID", (int)Cluster_ID.ColorControl },
                 { "Command", 2 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -557,9 +557,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 768 },
+                { "Cluster_ID", (int)Cluster_ID.ColorControl },
                 { "Command", 6 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -577,9 +577,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 768 },
+                { "Cluster_ID", (int)Cluster_ID.ColorControl },
                 { "Command", 3 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -600,9 +600,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 768 },
+                { "Cluster_ID", (int)Cluster_ID.ColorControl },
                 { "Command", 4 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -622,9 +622,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", DeviceAddr },
                 { "Epoint", Epoint },
-                { "Cluster_ID", 768 },
+                { "Cluster_ID", (int)Cluster_ID.ColorControl },
                 { "Command", 5 },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
 
             var child = new JObject
@@ -646,9 +646,9 @@ namespace ZigBee.Common
             {
                 { "DeviceAddr", buttonMacAddr },
                 { "Epoint", epoint },
-                { "Cluster_ID", 256 + 2 },
+                { "Cluster_ID", (int)Cluster_ID.WindowCovering },
                 { "Command", command },
-                { "SendMode", 2 }
+                { "SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK }
             };
             gateway.Send("DeviceControl", SecuritySet.Encryption(senddata.ToString()));
         }
@@ -662,8 +662,8 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x00 },
-                { "Command", 0x7d4 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
+                { "Command", (int)Command.GetLogicList },
             };
 
             ZbGateway.MainGateWay?.Send("Logic/GetLogicList", SecuritySet.Encryption(senddata.ToString()));
@@ -675,7 +675,7 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x00 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
                 { "Command", 0xc9 },
             };
             gateway.Send("Group/GetNewId", SecuritySet.Encryption(senddata.ToString()));
@@ -688,7 +688,7 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x00 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
                 { "Command", 0xFA1 },
             };
             var data = new JObject
@@ -705,7 +705,7 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x00 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
                 { "Command", 0xFA2 },
             };
             var data = new JObject
@@ -727,7 +727,7 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x00 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
                 { "Command", 0xFA3 },
             };
             var DeviceList = new JArray();
@@ -755,7 +755,7 @@ namespace ZigBee.Common
         {
             var senddata = new JObject
             {
-                { "Cluster_ID", 0x00 },
+                { "Cluster_ID", (int)Cluster_ID.Gateway },
                 { "Command", 0xFA4 },
             };
             var data = new JObject

@@ -18,9 +18,7 @@ namespace ZigBee.Device
         }
         public void ReadLevel()
         {
-            // Sends a level-control cluster read but passes the Switch attribute id, the same id
-            // ReadOnOffStatus uses for the on/off cluster.
-            ReadAttri(Cluster_ID.LevelControl, AttriButeId.Switch);
+            ReadAttri(Cluster_ID.LevelControl, AttriButeId.LevelControl);
         }
         /// <summary>
         /// Sends command 4 by default with the given Level and a zero transition time; any other
@@ -31,10 +29,10 @@ namespace ZigBee.Device
             JObject JsonMsg = new JObject();
             JsonMsg.Add("DeviceAddr", this.DeviceAddr);
             JsonMsg.Add("Epoint", this.DeviceEpoint);
-            JsonMsg.Add("Cluster_ID", 8);
+            JsonMsg.Add("Cluster_ID", (int)Cluster_ID.LevelControl);
             JsonMsg.Add("Command", command);
             // Every message in this class uses SendMode 2.
-            JsonMsg.Add("SendMode", 2);
+            JsonMsg.Add("SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK);
 
             JObject JsonData = new JObject();
             JsonData.Add("Level", value);
@@ -57,9 +55,9 @@ namespace ZigBee.Device
             JObject JsonMsg = new JObject();
             JsonMsg.Add("DeviceAddr", this.DeviceAddr);
             JsonMsg.Add("Epoint", this.DeviceEpoint);
-            JsonMsg.Add("Cluster_ID", 8);
+            JsonMsg.Add("Cluster_ID", (int)Cluster_ID.LevelControl);
             JsonMsg.Add("Command", command);
-            JsonMsg.Add("SendMode", 2);
+            JsonMsg.Add("SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK);
 
             JObject JsonData = new JObject();
             JsonData.Add("MoveMode", moveMode);
@@ -80,9 +78,9 @@ namespace ZigBee.Device
             JObject JsonMsg = new JObject();
             JsonMsg.Add("DeviceAddr", this.DeviceAddr);
             JsonMsg.Add("Epoint", this.DeviceEpoint);
-            JsonMsg.Add("Cluster_ID", 8);
+            JsonMsg.Add("Cluster_ID", (int)Cluster_ID.LevelControl);
             JsonMsg.Add("Command", command);
-            JsonMsg.Add("SendMode", 2);
+            JsonMsg.Add("SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK);
 
             JObject JsonData = new JObject();
             JsonData.Add("StepMode", StepMode);
@@ -102,9 +100,9 @@ namespace ZigBee.Device
             JObject JsonMsg = new JObject();
             JsonMsg.Add("DeviceAddr", this.DeviceAddr);
             JsonMsg.Add("Epoint", this.DeviceEpoint);
-            JsonMsg.Add("Cluster_ID", 8);
+            JsonMsg.Add("Cluster_ID", (int)Cluster_ID.LevelControl);
             JsonMsg.Add("Command", 3);
-            JsonMsg.Add("SendMode", 2);
+            JsonMsg.Add("SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK);
 
             Gateway?.Send("DeviceControl", SecuritySet.Encryption(JsonMsg.ToString()), 0, false);
             Console.WriteLine("StopLevel_发送数据_" + JsonMsg.ToString() + "_" + Gateway?.getGatewayBaseInfo.gwID + DateTime.Now.ToString());

@@ -556,7 +556,7 @@ namespace ZigBee.Device
                 {
                     {"DeviceAddr", deviceAddr}, //
                     {"Epoint", deviceEpoint}, //
-                    {"Cluster_ID", 0x00}, //
+                    {"Cluster_ID", (int)Cluster_ID.Gateway}, //
                     {"Command", 0x60}
                 };
                 Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject()
@@ -634,7 +634,7 @@ namespace ZigBee.Device
             {
                 { "DeviceAddr", deviceAddr}, //
                 { "Epoint", deviceEpoint}, //
-                { "Cluster_ID", 0x00}, //
+                { "Cluster_ID", (int)Cluster_ID.Gateway}, //
                 { "Command", 0x61} // 恢复出厂设置，加入允许状态
             };
             // Command 0x61 on cluster 0 is sent as fire-and-forget; the async void signature means
@@ -763,7 +763,7 @@ namespace ZigBee.Device
                 Gateway.Actions += action;
                 Newtonsoft.Json.Linq.JObject jsonObj = new Newtonsoft.Json.Linq.JObject()
                 {
-                    {"Cluster_ID", 0x00}, //
+                    {"Cluster_ID", (int)Cluster_ID.Gateway}, //
                     {"Command", 0x63}
                 };
 
@@ -946,7 +946,7 @@ namespace ZigBee.Device
 
                 Newtonsoft.Json.Linq.JObject jsonObj = new Newtonsoft.Json.Linq.JObject()
                 {
-                    { "Cluster_ID", 0x00}, //
+                    { "Cluster_ID", (int)Cluster_ID.Gateway}, //
                     { "Command", 0x51}
                 };
                 Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject()
@@ -1015,9 +1015,9 @@ namespace ZigBee.Device
             {
                 { "DeviceAddr", deviceAddr}, //
                 { "Epoint",     deviceEpoint}, //
-                { "Cluster_ID",  3}, //
+                { "Cluster_ID",  (int)Cluster_ID.Identify}, //
                 { "Command",     0}, //
-                { "SendMode",    2} //强制发送数据到终端设备1：单播发送数据,如果终端是低功耗节点，那么会先存到网关，等终端唤醒后获取缓存数据。   2：强制发送数据到终端设备；如果终端是低功耗节点，则提前唤醒后立即发送。
+                { "SendMode",    (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK} //强制发送数据到终端设备1：单播发送数据,如果终端是低功耗节点，那么会先存到网关，等终端唤醒后获取缓存数据。   2：强制发送数据到终端设备；如果终端是低功耗节点，则提前唤醒后立即发送。
             };
 
             Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject()
@@ -1129,7 +1129,7 @@ namespace ZigBee.Device
                                 ColorDimmableLight dimmableLight = commonDevice as ColorDimmableLight;
                                 // DeviceStatusReport is read here even when deserialization
                                 // returned null, which would throw after the error message is set.
-                                if (commonDevice.DeviceStatusReport.CluterID == 0x08)
+                                if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.LevelControl)
                                 {
                                     List<AttributeDataObj> attributeStatus = commonDevice.DeviceStatusReport.AttriBute;
                                     foreach (var attributeInner in attributeStatus)
@@ -1140,7 +1140,7 @@ namespace ZigBee.Device
                                     }
                                     ZbGateway.UpdateDeviceStatus(dimmableLight);
                                 }
-                                else if (commonDevice.DeviceStatusReport.CluterID == 0x06)
+                                else if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
                                 {
                                     List<AttributeDataObj> attributeStatus1 = commonDevice.DeviceStatusReport.AttriBute;
                                     foreach (var attributeInner in attributeStatus1)
@@ -1161,7 +1161,7 @@ namespace ZigBee.Device
 
                                     }
                                 }
-                                else if (commonDevice.DeviceStatusReport.CluterID == 0x0300)
+                                else if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.ColorControl)
                                 {
                                     ZbGateway.UpdateDeviceStatus(dimmableLight);
                                 }
@@ -1191,7 +1191,7 @@ namespace ZigBee.Device
                                     if (deviceOne.Type == DeviceType.DimmerSwitch ||
                                         deviceOne.Type == DeviceType.OnOffLightSwitch)
                                     {
-                                        if (commonDevice.DeviceStatusReport.CluterID == 0x06)
+                                        if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
                                         {
                                             List<AttributeDataObj> attributeStatus = commonDevice.DeviceStatusReport.AttriBute;
                                             foreach (var attributeInner in attributeStatus)
@@ -1208,7 +1208,7 @@ namespace ZigBee.Device
                                     JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
                                 deviceReportResponAllData.deviceStatusReportData = commonDevice.DeviceStatusReport;
                                 ThermostatObj thermostat = commonDevice as ThermostatObj;
-                                if (thermostat.DeviceStatusReport.CluterID == 0x0202)
+                                if (thermostat.DeviceStatusReport.CluterID == (int)Cluster_ID.FanControl)
                                 {
                                     List<AttributeDataObj> attributeStatus =
                                         thermostat.DeviceStatusReport.AttriBute;
@@ -1216,34 +1216,34 @@ namespace ZigBee.Device
                                     {
                                         // In cluster 0x0202 only attribute 0 is read, as the fan
                                         // control mode.
-                                        if (attributeInner.AttributeId == 0x00)
+                                        if (attributeInner.AttributeId == (int)AttriButeId.FanMode)
                                         {
                                             thermostat.CurentFanControlMode = attributeInner.AttriButeData;
                                         }
                                     }
                                 }
-                                if (thermostat.DeviceStatusReport.CluterID == 0x0201)
+                                if (thermostat.DeviceStatusReport.CluterID == (int)Cluster_ID.Thermostat)
                                 {
                                     List<AttributeDataObj> attributeStatus =
                                         thermostat.DeviceStatusReport.AttriBute;
                                     foreach (var attributeInner in attributeStatus)
                                     {
-                                        if (attributeInner.AttributeId == 0x00)
+                                        if (attributeInner.AttributeId == (int)AttriButeId.LocalTemperature)
                                         {
                                             // Thermostat temperatures arrive in hundredths of a
                                             // degree and are reduced by integer division. Example:
                                             // 2356 becomes 23, dropping the fraction.
                                             thermostat.LocalThermostat = attributeInner.AttriButeData / 100;
                                         }
-                                        else if (attributeInner.AttributeId == 0x11)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.CoolingSetpoint)
                                         {
                                             thermostat.CurentCoolingSetpoint = attributeInner.AttriButeData / 100;
                                         }
-                                        else if (attributeInner.AttributeId == 0x12)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.HeatingSetpoint)
                                         {
                                             thermostat.CurentHeatingSetpoint = attributeInner.AttriButeData / 100;
                                         }
-                                        else if (attributeInner.AttributeId == 0x1C)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.SystemMode)
                                         {
                                             thermostat.CurentSystemMode = attributeInner.AttriButeData;
                                         }
@@ -1267,24 +1267,24 @@ namespace ZigBee.Device
                                 deviceReportResponAllData.deviceStatusReportData = sensor.DeviceStatusReport;
                                 ZbGateway.UpdateDeviceStatus(sensor);
                                 
-                                if (sensor.DeviceStatusReport.CluterID == 0x402)//温度
+                                if (sensor.DeviceStatusReport.CluterID == (int)Cluster_ID.TemperatureMeasurement)//温度
                                 {
                                     List<AttributeDataObj> attributeStatus =sensor.DeviceStatusReport.AttriBute;
                                     foreach (var attributeInner in attributeStatus)
                                     {
-                                        if (attributeInner.AttributeId == 0)
+                                        if (attributeInner.AttributeId == (int)AttriButeId.MeasuredValue)
                                         {
                                             sensor.CurentTemperature = attributeInner.AttriButeData;
                                         }
-                                        else if(attributeInner.AttributeId == 1)
+                                        else if(attributeInner.AttributeId == (int)AttriButeId.MinMeasuredValue)
                                         {
                                             sensor.MinTemperature = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 2)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.MaxMeasuredValue)
                                         {
                                             sensor.MaxTemperature = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 3)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.Tolerance)
                                         {
                                             sensor.TorleranceTemperature = attributeInner.AttriButeData;
                                         }
@@ -1294,24 +1294,24 @@ namespace ZigBee.Device
                                     }
               
                                 }
-                                else if (sensor.DeviceStatusReport.CluterID == 0x405) //湿度
+                                else if (sensor.DeviceStatusReport.CluterID == (int)Cluster_ID.RelativeHumidityMeasurement) //湿度
                                 {
                                     List<AttributeDataObj> attributeStatus = sensor.DeviceStatusReport.AttriBute;
                                     foreach (var attributeInner in attributeStatus)
                                     {
-                                        if (attributeInner.AttributeId == 0)
+                                        if (attributeInner.AttributeId == (int)AttriButeId.MeasuredValue)
                                         {
                                             sensor.CurentHumidity = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 1)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.MinMeasuredValue)
                                         {
                                             sensor.MinHumidity = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 2)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.MaxMeasuredValue)
                                         {
                                             sensor.MaxHumidity = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 3)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.Tolerance)
                                         {
                                             sensor.ToleranceHumidity = attributeInner.AttriButeData;
                                         }
@@ -1329,24 +1329,24 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    if (sensor.DeviceStatusReport.CluterID == 0x402)//温度
+                                    if (sensor.DeviceStatusReport.CluterID == (int)Cluster_ID.TemperatureMeasurement)//温度
                                     {
                                         List<AttributeDataObj> attributeStatus = sensor.DeviceStatusReport.AttriBute;
                                         foreach (var attributeInner in attributeStatus)
                                         {
-                                            if (attributeInner.AttributeId == 0)
+                                            if (attributeInner.AttributeId == (int)AttriButeId.MeasuredValue)
                                             {
                                                 find.CurentTemperature = attributeInner.AttriButeData;
                                             }
-                                            else if (attributeInner.AttributeId == 1)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.MinMeasuredValue)
                                             {
                                                 find.MinTemperature = attributeInner.AttriButeData;
                                             }
-                                            else if (attributeInner.AttributeId == 2)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.MaxMeasuredValue)
                                             {
                                                 find.MaxTemperature = attributeInner.AttriButeData;
                                             }
-                                            else if (attributeInner.AttributeId == 3)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.Tolerance)
                                             {
                                                 find.TorleranceTemperature = attributeInner.AttriButeData;
                                             }
@@ -1354,24 +1354,24 @@ namespace ZigBee.Device
                                             LocalFileUtils.SaveDeviceInfo(find, sensor.DeviceEpoint.ToString());
                                         }
                                     }
-                                    else if (sensor.DeviceStatusReport.CluterID == 0x405) //湿度
+                                    else if (sensor.DeviceStatusReport.CluterID == (int)Cluster_ID.RelativeHumidityMeasurement) //湿度
                                     {
                                         List<AttributeDataObj> attributeStatus = sensor.DeviceStatusReport.AttriBute;
                                         foreach (var attributeInner in attributeStatus)
                                         {
-                                            if (attributeInner.AttributeId == 0)
+                                            if (attributeInner.AttributeId == (int)AttriButeId.MeasuredValue)
                                             {
                                                 find.CurentHumidity = attributeInner.AttriButeData;
                                             }
-                                            else if (attributeInner.AttributeId == 1)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.MinMeasuredValue)
                                             {
                                                 find.MinHumidity = attributeInner.AttriButeData;
                                             }
-                                            else if (attributeInner.AttributeId == 2)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.MaxMeasuredValue)
                                             {
                                                 find.MaxHumidity = attributeInner.AttriButeData;
                                             }
-                                            else if (attributeInner.AttributeId == 3)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.Tolerance)
                                             {
                                                 find.ToleranceHumidity = attributeInner.AttriButeData;
                                             }
@@ -1467,7 +1467,7 @@ namespace ZigBee.Device
                                 result = "成功";
                             }
                             ColorDimmableLight dimmableLight = commonDevice1 as ColorDimmableLight;
-                            if (commonDevice1.DeviceStatusReport.CluterID == 0x08)
+                            if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.LevelControl)
                             {
                                 List<AttributeDataObj> attributeStatus = commonDevice1.DeviceStatusReport.AttriBute;
                                 foreach (var attributeInner in attributeStatus)
@@ -1478,7 +1478,7 @@ namespace ZigBee.Device
                                 }
                                 ZbGateway.UpdateDeviceStatus(dimmableLight);
                             }
-                            else if (commonDevice1.DeviceStatusReport.CluterID == 0x06)
+                            else if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
                             {
                                 List<AttributeDataObj> attributeStatus1 = commonDevice1.DeviceStatusReport.AttriBute;
                                 foreach (var attributeInner in attributeStatus1)
@@ -1499,7 +1499,7 @@ namespace ZigBee.Device
                                     Gateway.sceneTaskInfoList.Add(deviceaddrepoint, taskListInfo);
                                 }
                             }
-                            else if (commonDevice1.DeviceStatusReport.CluterID == 0x0300)
+                            else if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.ColorControl)
                             {
                                 ZbGateway.UpdateDeviceStatus(dimmableLight);
                             }
@@ -1527,7 +1527,7 @@ namespace ZigBee.Device
                                 if (deviceOne.Type == DeviceType.DimmerSwitch ||
                                     deviceOne.Type == DeviceType.OnOffLightSwitch)
                                 {
-                                    if (commonDevice1.DeviceStatusReport.CluterID == 0x06)
+                                    if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
                                     {
                                         List<AttributeDataObj> attributeStatus =
                                             commonDevice1.DeviceStatusReport.AttriBute;
@@ -1558,27 +1558,27 @@ namespace ZigBee.Device
                                 {
                                     // Window covering attributes are only applied when the report
                                     // is for cluster 0x102.
-                                    if (commonDevice1.DeviceStatusReport.CluterID == 0x102)
+                                    if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.WindowCovering)
                                     {
                                         List<AttributeDataObj> attributeStatus =
                                             windowCovering.DeviceStatusReport.AttriBute;
                                         foreach (var attributeInner in attributeStatus)
                                         {
-                                            if (attributeInner.AttributeId == 0x00)
+                                            if (attributeInner.AttributeId == (int)AttriButeId.WindowCoveringType)
                                             {
                                                 windowCovering.WcdType = attributeInner.AttriButeData;
                                                 Console.WriteLine("当前窗帘的类型_" + windowCovering.WcdType + "_" +
                                                                   Gateway.getGatewayBaseInfo.gwID + "_" +
                                                                   DateTime.Now.ToString());
                                             }
-                                            else if (attributeInner.AttributeId == 0x03)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.CurrentPositionLift)
                                             {
                                                 windowCovering.WcdCurrentPositionLift = attributeInner.AttriButeData;
                                                 Console.WriteLine("窗帘当前高度_" + windowCovering.WcdCurrentPositionLift + "_" +
                                                                   Gateway.getGatewayBaseInfo.gwID + "_" +
                                                                   DateTime.Now.ToString());
                                             }
-                                            else if (attributeInner.AttributeId == 0x08)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.CurrentPositionLiftPercentage)
                                             {
                                                 windowCovering.WcdCurrentPositionLiftPercentage =
                                                     attributeInner.AttriButeData;
@@ -1586,35 +1586,35 @@ namespace ZigBee.Device
                                                                   Gateway.getGatewayBaseInfo.gwID + "_" +
                                                                   DateTime.Now.ToString());
                                             }
-                                            else if (attributeInner.AttributeId == 0x10)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.InstalledOpenLimitLift)
                                             {
                                                 windowCovering.WcdInstalledOpenLimitLift = attributeInner.AttriButeData;
                                                 Console.WriteLine("窗帘全开所在的位置_" + windowCovering.WcdInstalledOpenLimitLift + "_" +
                                                                   Gateway.getGatewayBaseInfo.gwID + "_" +
                                                                   DateTime.Now.ToString());
                                             }
-                                            else if (attributeInner.AttributeId == 0x11)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.InstalledClosedLimitLift)
                                             {
                                                 windowCovering.WcdInstalledClosedLimitLift = attributeInner.AttriButeData;
                                                 Console.WriteLine("窗帘全关所在的位置_" + windowCovering.WcdInstalledClosedLimitLift + "_" +
                                                                   Gateway.getGatewayBaseInfo.gwID + "_" +
                                                                   DateTime.Now.ToString());
                                             }
-                                            else if (attributeInner.AttributeId == 0x12)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.InstalledOpenLimitTilt)
                                             {
                                                 windowCovering.WcdInstalledOpenLimitTilt = attributeInner.AttriButeData;
                                                 Console.WriteLine("窗帘全开所在的角度_" + windowCovering.WcdInstalledOpenLimitTilt + "_" +
                                                                   Gateway.getGatewayBaseInfo.gwID + "_" +
                                                                   DateTime.Now.ToString());
                                             }
-                                            else if (attributeInner.AttributeId == 0x13)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.InstalledClosedLimitTilt)
                                             {
                                                 windowCovering.WcdInstalledClosedLimitTilt = attributeInner.AttriButeData;
                                                 Console.WriteLine("窗帘全关所在的角度_" + windowCovering.WcdInstalledClosedLimitTilt + "_" +
                                                                   Gateway.getGatewayBaseInfo.gwID + "_" +
                                                                   DateTime.Now.ToString());
                                             }
-                                            else if (attributeInner.AttributeId == 0x17)
+                                            else if (attributeInner.AttributeId == (int)AttriButeId.WindowCoveringMode)
                                             {
                                                 windowCovering.WcdCurrentMode = attributeInner.AttriButeData;
                                                 Console.WriteLine("窗帘当前模式_" + windowCovering.WcdCurrentMode + "_" +
@@ -1634,37 +1634,37 @@ namespace ZigBee.Device
                                 result = "成功";
                             }
                             ThermostatObj thermostat = commonDevice1 as ThermostatObj;
-                            if (thermostat.DeviceStatusReport.CluterID == 0x0202)
+                            if (thermostat.DeviceStatusReport.CluterID == (int)Cluster_ID.FanControl)
                             {
                                 List<AttributeDataObj> attributeStatus =
                                     thermostat.DeviceStatusReport.AttriBute;
                                 foreach (var attributeInner in attributeStatus)
                                 {
-                                    if (attributeInner.AttributeId == 0x00)
+                                    if (attributeInner.AttributeId == (int)AttriButeId.FanMode)
                                     {
                                         thermostat.CurentFanControlMode = attributeInner.AttriButeData;
                                     }
                                 }
                             }
-                            if (thermostat.DeviceStatusReport.CluterID == 0x0201)
+                            if (thermostat.DeviceStatusReport.CluterID == (int)Cluster_ID.Thermostat)
                             {
                                 List<AttributeDataObj> attributeStatus =
                                     thermostat.DeviceStatusReport.AttriBute;
                                 foreach (var attributeInner in attributeStatus)
                                 {
-                                    if (attributeInner.AttributeId == 0x00)
+                                    if (attributeInner.AttributeId == (int)AttriButeId.LocalTemperature)
                                     {
                                         thermostat.LocalThermostat = attributeInner.AttriButeData/100;
                                     }
-                                    else if (attributeInner.AttributeId == 0x11)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.CoolingSetpoint)
                                     {
                                         thermostat.CurentCoolingSetpoint = attributeInner.AttriButeData/100;
                                     }
-                                    else if (attributeInner.AttributeId == 0x12)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.HeatingSetpoint)
                                     {
                                         thermostat.CurentHeatingSetpoint = attributeInner.AttriButeData/100;
                                     }
-                                    else if (attributeInner.AttributeId == 0x1C)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.SystemMode)
                                     {
                                         thermostat.CurentSystemMode = attributeInner.AttriButeData;
                                     }
@@ -1688,48 +1688,48 @@ namespace ZigBee.Device
                             {
                                 result = "成功";
                             }
-                            if (sensor.DeviceStatusReport.CluterID == 0x402)//温度
+                            if (sensor.DeviceStatusReport.CluterID == (int)Cluster_ID.TemperatureMeasurement)//温度
                             {
                                 List<AttributeDataObj> attributeStatus = sensor.DeviceStatusReport.AttriBute;
                                 foreach (var attributeInner in attributeStatus)
                                 {
-                                    if (attributeInner.AttributeId == 0)
+                                    if (attributeInner.AttributeId == (int)AttriButeId.MeasuredValue)
                                     {
                                         sensor.CurentTemperature = attributeInner.AttriButeData;
                                     }
-                                    else if (attributeInner.AttributeId == 1)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.MinMeasuredValue)
                                     {
                                         sensor.MinTemperature = attributeInner.AttriButeData;
                                     }
-                                    else if (attributeInner.AttributeId == 2)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.MaxMeasuredValue)
                                     {
                                         sensor.MaxTemperature = attributeInner.AttriButeData;
                                     }
-                                    else if (attributeInner.AttributeId == 3)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.Tolerance)
                                     {
                                         sensor.TorleranceTemperature = attributeInner.AttriButeData;
                                     }
                                     LocalFileUtils.SaveDeviceInfo(sensor, sensor.DeviceEpoint.ToString());
                                 }
                             }
-                            else if (sensor.DeviceStatusReport.CluterID == 0x405) //湿度
+                            else if (sensor.DeviceStatusReport.CluterID == (int)Cluster_ID.RelativeHumidityMeasurement) //湿度
                             {
                                 List<AttributeDataObj> attributeStatus = sensor.DeviceStatusReport.AttriBute;
                                 foreach (var attributeInner in attributeStatus)
                                 {
-                                    if (attributeInner.AttributeId == 0)
+                                    if (attributeInner.AttributeId == (int)AttriButeId.MeasuredValue)
                                     {
                                         sensor.CurentHumidity = attributeInner.AttriButeData;
                                     }
-                                    else if (attributeInner.AttributeId == 1)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.MinMeasuredValue)
                                     {
                                         sensor.MinHumidity = attributeInner.AttriButeData;
                                     }
-                                    else if (attributeInner.AttributeId == 2)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.MaxMeasuredValue)
                                     {
                                         sensor.MaxHumidity = attributeInner.AttriButeData;
                                     }
-                                    else if (attributeInner.AttributeId == 3)
+                                    else if (attributeInner.AttributeId == (int)AttriButeId.Tolerance)
                                     {
                                         sensor.ToleranceHumidity = attributeInner.AttriButeData;
                                     }
@@ -1743,48 +1743,48 @@ namespace ZigBee.Device
                             }
                             else
                             {
-                                if (sensor.DeviceStatusReport.CluterID == 0x402)//温度
+                                if (sensor.DeviceStatusReport.CluterID == (int)Cluster_ID.TemperatureMeasurement)//温度
                                 {
                                     List<AttributeDataObj> attributeStatus = sensor.DeviceStatusReport.AttriBute;
                                     foreach (var attributeInner in attributeStatus)
                                     {
-                                        if (attributeInner.AttributeId == 0)
+                                        if (attributeInner.AttributeId == (int)AttriButeId.MeasuredValue)
                                         {
                                             find.CurentTemperature = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 1)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.MinMeasuredValue)
                                         {
                                             find.MinTemperature = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 2)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.MaxMeasuredValue)
                                         {
                                             find.MaxTemperature = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 3)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.Tolerance)
                                         {
                                             find.TorleranceTemperature = attributeInner.AttriButeData;
                                         }
                                         LocalFileUtils.SaveDeviceInfo(find, sensor.DeviceEpoint.ToString());
                                     }
                                 }
-                                else if (sensor.DeviceStatusReport.CluterID == 0x405) //湿度
+                                else if (sensor.DeviceStatusReport.CluterID == (int)Cluster_ID.RelativeHumidityMeasurement) //湿度
                                 {
                                     List<AttributeDataObj> attributeStatus = sensor.DeviceStatusReport.AttriBute;
                                     foreach (var attributeInner in attributeStatus)
                                     {
-                                        if (attributeInner.AttributeId == 0)
+                                        if (attributeInner.AttributeId == (int)AttriButeId.MeasuredValue)
                                         {
                                             find.CurentHumidity = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 1)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.MinMeasuredValue)
                                         {
                                             find.MinHumidity = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 2)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.MaxMeasuredValue)
                                         {
                                             find.MaxHumidity = attributeInner.AttriButeData;
                                         }
-                                        else if (attributeInner.AttributeId == 3)
+                                        else if (attributeInner.AttributeId == (int)AttriButeId.Tolerance)
                                         {
                                             find.ToleranceHumidity = attributeInner.AttriButeData;
                                         }
@@ -1991,9 +1991,9 @@ namespace ZigBee.Device
             {
                 { "DeviceAddr", DeviceAddr}, //
                 { "Epoint", DeviceEpoint}, //
-                { "Cluster_ID", 0x06}, //
+                { "Cluster_ID", (int)Cluster_ID.Switch}, //
                 { "Command",    command}, //开开关与关闭开关
-                { "SendMode",   0x02}
+                { "SendMode",   (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK}
             };
             
             // The null-conditional Send skips sending when no gateway is found.

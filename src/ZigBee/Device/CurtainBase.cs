@@ -21,9 +21,9 @@ namespace ZigBee.Device
             JObject json = new JObject();
             json.Add("DeviceAddr", DeviceAddr);
             json.Add("Epoint", DeviceEpoint);
-            json.Add("Cluster_ID", 258);
+            json.Add("Cluster_ID", (int)Cluster_ID.WindowCovering);
             json.Add("Command", command);
-            json.Add("SendMode", 2);
+            json.Add("SendMode", (int)APSDE_DATA_REQ_SendMode.MACACK_APSNOACK);
             Gateway?.Send("DeviceControl", SecuritySet.Encryption(json.ToString()), 0);
 
             Console.WriteLine("CurtainOpenControl_发送数据_" + json.ToString() + "_" + Gateway?.getGatewayBaseInfo?.gwID + DateTime.Now);
@@ -34,7 +34,7 @@ namespace ZigBee.Device
         {
             // The read request only goes out here. Its result arrives through the gateway's own
             // handlers.
-            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.Switch);
+            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.WindowCoveringType);
 
         }
     }

@@ -125,11 +125,11 @@ namespace ZigBee.Device
                 JObject json = new JObject();
                 json.Add("DeviceAddr", DeviceAddr);
                 json.Add("Epoint", DeviceEpoint);
-                json.Add("Cluster_ID", 6);
+                json.Add("Cluster_ID", (int)Cluster_ID.Switch);
                 json.Add("Command", 120);
                 JObject setData = new JObject();
                 setData.Add("Undivided", 0);
-                setData.Add("AttributeId", 6533);
+                setData.Add("AttributeId", (int)AttriButeId.RenvetoKey);
                 setData.Add("AttributeDataType", 33);
                 // The enum is cast to its integer value and written to attribute 6533 with data
                 // type 33.
@@ -262,7 +262,7 @@ namespace ZigBee.Device
                 JObject json = new JObject();
                 // The request carries no device address or endpoint, only cluster 0 and command
                 // 154.
-                json.Add("Cluster_ID", 0);
+                json.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 json.Add("Command", 154);
                 Gateway.Send("DeviceBind/GetControlDevice", SecuritySet.Encryption(json.ToString()), 0);
 
@@ -613,7 +613,7 @@ namespace ZigBee.Device
                 JObject json = new JObject();
                 json.Add("DeviceAddr", DeviceAddr);
                 json.Add("Epoint", DeviceEpoint);
-                json.Add("Cluster_ID", 0);
+                json.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 json.Add("Command", 156);
                 Gateway.Send("DeviceBind/GetBindListFromDat", SecuritySet.Encryption(json.ToString()), 0);
 

@@ -42,7 +42,7 @@ namespace ZigBee.Device
         /// <summary>Read WCD_Type</summary>
         public void ReadWcdType()
         {
-            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.Switch);
+            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.WindowCoveringType);
         }
 
         /// <summary>Read current position lift</summary>
@@ -50,7 +50,7 @@ namespace ZigBee.Device
         {
             // Attribute ids are shared with other clusters; a reply is mapped to a field by the
             // pair of cluster and attribute, not by the attribute alone.
-            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.CurrentX);
+            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.CurrentPositionLift);
         }
 
         /// <summary>Read current position lift percent</summary>
@@ -68,16 +68,13 @@ namespace ZigBee.Device
         /// <summary>Read installed closed limit</summary>
         public void ReadWcdInstalledClosedLimitLift()
         {
-            // The closed lift limit is requested with the CoolingSetpoint id, and the open tilt
-            // limit below with HeatingSetpoint; changing either id changes which window covering
-            // attribute is read.
-            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.CoolingSetpoint);
+            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.InstalledClosedLimitLift);
         }
 
         /// <summary>Read installed open limit Tilt</summary>
         public void ReadWcdInstalledOpenLimitTilt()
         {
-            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.HeatingSetpoint);
+            ReadAttri(Cluster_ID.WindowCovering, AttriButeId.InstalledOpenLimitTilt);
         }
 
         /// <summary>Read installed closed limit Tilt</summary>

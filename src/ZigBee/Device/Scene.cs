@@ -316,8 +316,8 @@ namespace ZigBee.Device
                 // any partial character are sent as part of ScenesName.
                 sceneName = System.Text.Encoding.UTF8.GetString(bytes);
                 JObject send = new JObject()
-                {{ "Cluster_ID",0},
-                 { "Command",800},
+                {{ "Cluster_ID",(int)Cluster_ID.Gateway},
+                 { "Command",(int)Command.SceneGetNewId},
                  { "Data",new JObject {  { "ScenesName",sceneName} } }
                 };
                 ZbGateway.MainGateWay?.Send("Scene/GetNewId", SecuritySet.Encryption(send.ToString()));
@@ -584,7 +584,7 @@ namespace ZigBee.Device
                 #region 发送
                 // Command 807 is sent with no Data object, because it asks for all scenes.
                 JObject send = new JObject()
-                {{ "Cluster_ID",0},
+                {{ "Cluster_ID",(int)Cluster_ID.Gateway},
                  { "Command",807}
                 };
                 ZbGateway.MainGateWay?.Send("Scene/GetAllInfo", SecuritySet.Encryption(send.ToString()));
@@ -692,7 +692,7 @@ namespace ZigBee.Device
                 Console.WriteLine("Scene/GetDeviceList_Actions 启动" + DateTime.Now.ToString());
                 #region 发送
                 JObject send = new JObject()
-                {{ "Cluster_ID",0},
+                {{ "Cluster_ID",(int)Cluster_ID.Gateway},
                  { "Command",806},
                  { "Data",new JObject { { "ScenesId",scenesId} } }
                 };
@@ -920,8 +920,8 @@ namespace ZigBee.Device
                 if (sceneMemberData != null)
                 {
                     JObject send = new JObject()
-                {{ "Cluster_ID",0},
-                 { "Command",810},
+                {{ "Cluster_ID",(int)Cluster_ID.Gateway},
+                 { "Command",(int)Command.SceneAddMember},
                 };
                     JObject data = new JObject();
                     // Type 0 sends the device address, endpoint and tasks; ElseScenesId is left
@@ -1159,7 +1159,7 @@ namespace ZigBee.Device
                 {
                     JObject send = new JObject()
                     {
-                        { "Cluster_ID",0},
+                        { "Cluster_ID",(int)Cluster_ID.Gateway},
                         { "Command",802},
                     };
                     JArray deviceList = new JArray();
@@ -1327,7 +1327,7 @@ namespace ZigBee.Device
                 // scenesName is sent exactly as given, with no 32-byte padding or cutting, unlike
                 // the name used when asking for a new id.
                 JObject send = new JObject()
-                {{ "Cluster_ID",0},
+                {{ "Cluster_ID",(int)Cluster_ID.Gateway},
                  { "Command",804},
                  { "Data",new JObject { { "ScenesId",scenesId} ,{ "ScenesName",scenesName} } }
                 };
@@ -1470,7 +1470,7 @@ namespace ZigBee.Device
                 Console.WriteLine("Scene/Remove_Actions 启动_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 #region 发送
                 JObject send = new JObject()
-                {{ "Cluster_ID",0},
+                {{ "Cluster_ID",(int)Cluster_ID.Gateway},
                  { "Command",803},
                  { "Data",new JObject { { "ScenesId",scenesId} } }
                 };
@@ -1606,7 +1606,7 @@ namespace ZigBee.Device
                 // Command 808 triggers the scene. The reply carries Result 0 or 1 for whether the
                 // scene opened.
                 JObject send = new JObject()
-                {{ "Cluster_ID",0},
+                {{ "Cluster_ID",(int)Cluster_ID.Gateway},
                                  { "Command",808},
                                  { "Data",new JObject { { "ScenesId",ScenesId } } }
                                 };

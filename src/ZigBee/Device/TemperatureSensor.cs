@@ -38,8 +38,8 @@ namespace ZigBee.Device
         {
             // Temperature and humidity are requested from two clusters with the same attribute id,
             // so each reply has to be told apart by its cluster.
-            ReadAttri(Cluster_ID.TemperatureMeasurement, AttriButeId.Switch);    
-            ReadAttri(Cluster_ID.RelativeHumidityMeasurement, AttriButeId.Switch);    
+            ReadAttri(Cluster_ID.TemperatureMeasurement, AttriButeId.MeasuredValue);    
+            ReadAttri(Cluster_ID.RelativeHumidityMeasurement, AttriButeId.MeasuredValue);    
         }
 
         /// <summary>ReadMinMeasuredValue</summary>
@@ -47,8 +47,8 @@ namespace ZigBee.Device
         {
             // Every Read method here issues two independent requests, temperature first, so the
             // two replies may arrive at different times.
-            ReadAttri(Cluster_ID.TemperatureMeasurement, AttriButeId.CurrentSaturation);
-            ReadAttri(Cluster_ID.RelativeHumidityMeasurement, AttriButeId.CurrentSaturation);                               
+            ReadAttri(Cluster_ID.TemperatureMeasurement, AttriButeId.MinMeasuredValue);
+            ReadAttri(Cluster_ID.RelativeHumidityMeasurement, AttriButeId.MinMeasuredValue);                               
         }
 
         /// <summary>ReadMaxMeasuredValue</summary>
@@ -61,8 +61,8 @@ namespace ZigBee.Device
         /// <summary>ReadTolerance</summary>
         public void ReadTolerance()
         {
-            ReadAttri(Cluster_ID.TemperatureMeasurement, AttriButeId.CurrentX);
-            ReadAttri(Cluster_ID.RelativeHumidityMeasurement, AttriButeId.CurrentX);
+            ReadAttri(Cluster_ID.TemperatureMeasurement, AttriButeId.Tolerance);
+            ReadAttri(Cluster_ID.RelativeHumidityMeasurement, AttriButeId.Tolerance);
         }
         
     }

@@ -30,7 +30,7 @@ namespace ZigBee.Device
         {
             // Fan mode is read from the FanControl cluster, not the Thermostat cluster that every
             // other read in this class uses.
-            ReadAttri(Cluster_ID.FanControl, AttriButeId.Switch);       
+            ReadAttri(Cluster_ID.FanControl, AttriButeId.FanMode);       
         }
 
         /// <summary>Read Thermostat Attribute</summary>
@@ -38,7 +38,7 @@ namespace ZigBee.Device
         {
             // Sends four separate requests in one call; each reply updates its own field, and a
             // missing reply leaves that field at its default.
-            ReadAttri(Cluster_ID.Thermostat, AttriButeId.Switch);
+            ReadAttri(Cluster_ID.Thermostat, AttriButeId.LocalTemperature);
             ReadAttri(Cluster_ID.Thermostat, AttriButeId.SystemMode);
             ReadAttri(Cluster_ID.Thermostat, AttriButeId.CoolingSetpoint);
             ReadAttri(Cluster_ID.Thermostat, AttriButeId.HeatingSetpoint);
@@ -49,7 +49,7 @@ namespace ZigBee.Device
         {
             // Uses the same cluster and attribute as the first request in ReadThermostatAttribute,
             // so both calls refresh the same reading.
-            ReadAttri(Cluster_ID.Thermostat, AttriButeId.Switch);
+            ReadAttri(Cluster_ID.Thermostat, AttriButeId.LocalTemperature);
         }
 
         /// <summary>Read CoolingSetpoint</summary>

@@ -162,7 +162,7 @@ namespace ZigBee.Device
                 Console.WriteLine("GetGwVersionData_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 JObject getGwVersion = new JObject();
-                getGwVersion.Add("Cluster_ID", 0);
+                getGwVersion.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 getGwVersion.Add("Command", 92);
 
                 // Every request body is plain JSON and is encrypted as a whole before publishing.
@@ -273,7 +273,7 @@ namespace ZigBee.Device
                 Console.WriteLine("GetGwData_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
                 JObject GetZbGwInfo = new JObject();
-                GetZbGwInfo.Add("Cluster_ID", 0);
+                GetZbGwInfo.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 GetZbGwInfo.Add("Command", 95);
 
                 gateway.Send("GetZbGwInfo", ZigBee.Common.SecuritySet.Encryption(GetZbGwInfo.ToString()));
@@ -381,7 +381,7 @@ namespace ZigBee.Device
                 gwName = Encoding.UTF8.GetString(gwNameBytes);
 
                 JObject GwReName = new JObject();
-                GwReName.Add("Cluster_ID", 0);
+                GwReName.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 GwReName.Add("Command", 91);
                 {
                     JObject data = new JObject();
@@ -482,7 +482,7 @@ namespace ZigBee.Device
                 Console.WriteLine("GwReName_Actions 启动" + DateTime.Now.ToString());
 
                 JObject GwSetHomeId = new JObject();
-                GwSetHomeId.Add("Cluster_ID", 0);
+                GwSetHomeId.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 GwSetHomeId.Add("Command", 82);
                 {
                     JObject data = new JObject();
@@ -756,7 +756,7 @@ namespace ZigBee.Device
                 // GetDeviceInfo is published only after the handler is attached, so the first
                 // announcements are caught.
                 JObject getGwData = new JObject();
-                getGwData.Add("Cluster_ID", 0);
+                getGwData.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 getGwData.Add("Command", 93);
                 gateway.Send("GetDeviceInfo", ZigBee.Common.SecuritySet.Encryption(getGwData.ToString()));
                 
@@ -1009,7 +1009,7 @@ namespace ZigBee.Device
                 Console.WriteLine("MainGatewayDeviceInfo_Actions 启动" + DateTime.Now.ToString());
 
                 JObject getGwData = new JObject();
-                getGwData.Add("Cluster_ID", 0);
+                getGwData.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 getGwData.Add("Command", 90);
                 // The request goes to the main gateway with its own topic and command, so devices
                 // from every gateway under it reply here.
@@ -1112,7 +1112,7 @@ namespace ZigBee.Device
                 JObject GetStatusRecord = new JObject();
                 GetStatusRecord.Add("DeviceAddr", deviceAddr);
                 GetStatusRecord.Add("Epoint", deviceEpoint);
-                GetStatusRecord.Add("Cluster_ID", 0);
+                GetStatusRecord.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 GetStatusRecord.Add("Command", 80);
 
                 gateway.Send("GetStatusRecord", ZigBee.Common.SecuritySet.Encryption(GetStatusRecord.ToString()));
@@ -1160,7 +1160,7 @@ namespace ZigBee.Device
 
 
                  JObject SearchNewDevice = new JObject();
-                 SearchNewDevice.Add("Cluster_ID", 0);
+                 SearchNewDevice.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                  SearchNewDevice.Add("Command", 94);
                  {
                      JObject data = new JObject();
@@ -1190,7 +1190,7 @@ namespace ZigBee.Device
             gateway.Actions += action;
 
             JObject GwReset = new JObject();
-            GwReset.Add("Cluster_ID", 0);
+            GwReset.Add("Cluster_ID", (int)Cluster_ID.Gateway);
             GwReset.Add("Command", 0xA0);
             {
                 JObject data = new JObject();
@@ -1271,7 +1271,7 @@ namespace ZigBee.Device
                 Console.WriteLine("GwLinuxReset Actions 启动" + DateTime.Now.ToString());
 
                 JObject GwLinuxReset = new JObject();
-                GwLinuxReset.Add("Cluster_ID", 0);
+                GwLinuxReset.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 GwLinuxReset.Add("Command", 0x54);
 
                 gateway.Send("GwLinuxReset", ZigBee.Common.SecuritySet.Encryption(GwLinuxReset.ToString()));
@@ -1369,7 +1369,7 @@ namespace ZigBee.Device
 
 
                 JObject GwReboot = new JObject();
-                GwReboot.Add("Cluster_ID", 0);
+                GwReboot.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 GwReboot.Add("Command", 0x53);
 
                 gateway.Send("GwReboot", ZigBee.Common.SecuritySet.Encryption(GwReboot.ToString()));
@@ -1476,7 +1476,7 @@ namespace ZigBee.Device
                 gateway.Actions += action;
 
                 JObject SaveNVFile = new JObject();
-                SaveNVFile.Add("Cluster_ID", 0);
+                SaveNVFile.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 SaveNVFile.Add("Command", 0x1F4);
                 {
                     JObject data = new JObject();
@@ -1579,7 +1579,7 @@ namespace ZigBee.Device
                 gateway.Actions += action;
 
                 JObject RestoreNV = new JObject();
-                RestoreNV.Add("Cluster_ID", 0);
+                RestoreNV.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 RestoreNV.Add("Command", 0x1F5);
                 {
                     JObject data = new JObject();
@@ -1685,7 +1685,7 @@ namespace ZigBee.Device
                 gateway.Actions += action;
 
                 JObject ZbGwOperationUpgrade = new JObject();
-                ZbGwOperationUpgrade.Add("Cluster_ID", 0);
+                ZbGwOperationUpgrade.Add("Cluster_ID", (int)Cluster_ID.Gateway);
                 ZbGwOperationUpgrade.Add("Command", 0x1F6);
                 {
                     JObject data = new JObject();
