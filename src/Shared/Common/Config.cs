@@ -126,17 +126,17 @@ namespace Shared.Common
         {
             get
             {
-                byte[] temp = Encoding.UTF8.GetBytes(Password);
+                byte[] passwordBytes = Encoding.UTF8.GetBytes(Password);
                 System.Security.Cryptography.MD5CryptoServiceProvider md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-                byte[] pwdbyte = md5.ComputeHash(temp);
+                byte[] hashBytes = md5.ComputeHash(passwordBytes);
                 // BitConverter gives "AB-CD-..."; removing the dashes leaves 32 uppercase hex
                 // characters.
-                string pwd = BitConverter.ToString(pwdbyte).Replace("-", "");
-                string b64 = UserName + ":" + pwd;
-                byte[] byte64 = Encoding.UTF8.GetBytes(b64);
+                string pwd = BitConverter.ToString(hashBytes).Replace("-", "");
+                string credentials = UserName + ":" + pwd;
+                byte[] credentialBytes = Encoding.UTF8.GetBytes(credentials);
                 // The token is Base64 of "UserName:" plus the password's MD5 hex. Base64 padding
                 // '=' is written as %3D so the token can sit in a URL query unchanged.
-                return Convert.ToBase64String(byte64).Replace("=", "%3D");
+                return Convert.ToBase64String(credentialBytes).Replace("=", "%3D");
             }
         }
 

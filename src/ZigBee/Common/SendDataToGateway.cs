@@ -115,11 +115,11 @@ namespace ZigBee.Common
                { "Command", 99 },
             };
             JArray DeviceAddrList = new JArray();
-            JObject obj1 = new JObject
+            JObject device = new JObject
             {
                { "DeviceAddr", "00124b00076a210b" }
             };
-            DeviceAddrList.Add(obj1);
+            DeviceAddrList.Add(device);
             JObject Sendchild = new JObject
             {
                { "CompelClear", 1 },
@@ -345,16 +345,16 @@ namespace ZigBee.Common
             };
 
             var AttriBute = new JArray();
-            var obj2 = new JObject
+            var attribute = new JObject
             {
                 { "AttriButeId", (int)attriButeId }
             };
-            AttriBute.Add(obj2);
-            var DeviceAddrList = new JObject
+            AttriBute.Add(attribute);
+            var data = new JObject
             {
                 { "AttriBute", AttriBute }
             };
-            senddata.Add("Data", DeviceAddrList);
+            senddata.Add("Data", data);
             // The null-conditional Send means a null gateway sends nothing without error. Methods
             // that call gateway.Send directly throw NullReferenceException on null instead.
             gateway?.Send("GetDeviceStatus", SecuritySet.Encryption(senddata.ToString()));

@@ -2064,8 +2064,7 @@ namespace ZigBee.Device
                         JArray jArray = JArray.Parse(jsonObj["Data"]["Attribute"].ToString());
                         for (int i = 0; jArray != null && i < jArray.Count; i++)
                         {
-                            JToken temp = jArray[i];
-                            zbGateway.clusterOwnAttributesResponData.AttributeList.Add(JsonConvert.DeserializeObject<AttributeObj>(temp.ToString()));
+                            zbGateway.clusterOwnAttributesResponData.AttributeList.Add(JsonConvert.DeserializeObject<AttributeObj>(jArray[i].ToString()));
                         }
 
                         if (zbGateway.clusterOwnAttributesResponData == null)

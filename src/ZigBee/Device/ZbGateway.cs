@@ -472,8 +472,8 @@ namespace ZigBee.Device
 				    logic.getLogicInfo = newlogInfo;
 				    // A LogicId already present is left as it is. Only unseen ids are appended, so
 				    // one id never appears twice from this path.
-				    var list = LogicList.Find(obj => obj.LogicId == newlogInfo.LogicId);
-					if (list == null)
+				    var listed = LogicList.Find(obj => obj.LogicId == newlogInfo.LogicId);
+					if (listed == null)
 					{
 						LogicList.Add(newlogInfo);
 					}
@@ -482,9 +482,9 @@ namespace ZigBee.Device
 					// saved by other reply types for the same logic is kept. When no file exists,
 					// a new Logic is written.
 					string path = String.Format("Logic_{0}", logic.getLogicInfo.LogicId);
-				    Logic logic2 = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    logic2.getLogicInfo = logic.getLogicInfo;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(logic2)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicInfo = logic.getLogicInfo;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    // Listeners are told after the file is written, so a listener that reloads
 				    // "Logic_<id>" sees the new data.
 				    UpdateLogicData(logic);
@@ -532,8 +532,8 @@ namespace ZigBee.Device
 				        }
 				    }
 				    logic.getLogicInfo = stlistInfo;
-				    var list = LogicList.Find(logicInfo => logicInfo.LogicId == stlistInfo.LogicId);
-				    if (list == null)
+				    var listed = LogicList.Find(logicInfo => logicInfo.LogicId == stlistInfo.LogicId);
+				    if (listed == null)
 				    {
 				        LogicList.Add(stlistInfo);
 				    }
@@ -541,12 +541,12 @@ namespace ZigBee.Device
 				    {
 				        // The existing entry is updated in place so references already handed to
 				        // listeners stay current.
-				        list.LogicId = stlistInfo.LogicId;
-				        list.LogicName = stlistInfo.LogicName;
-				        list.Relationship = stlistInfo.Relationship;
-				        list.IsEnable = stlistInfo.IsEnable;
-				        list.Conditions = stlistInfo.Conditions;
-				        list.Actions = stlistInfo.Actions;
+				        listed.LogicId = stlistInfo.LogicId;
+				        listed.LogicName = stlistInfo.LogicName;
+				        listed.Relationship = stlistInfo.Relationship;
+				        listed.IsEnable = stlistInfo.IsEnable;
+				        listed.Conditions = stlistInfo.Conditions;
+				        listed.Actions = stlistInfo.Actions;
 				    }
 				    // A null result here returns after LogicList has already been updated, so the
 				    // list change stays but nothing is written to file and no listener is told.
@@ -1070,15 +1070,15 @@ namespace ZigBee.Device
 				    logic.getLogicInfo = newlogInfo;
 				    // Only a LogicId not already in LogicList is appended, and an existing entry
 				    // is not refreshed here.
-				    var list = LogicList.Find(obj => obj.LogicId == newlogInfo.LogicId);
-				    if (list == null)
+				    var listed = LogicList.Find(obj => obj.LogicId == newlogInfo.LogicId);
+				    if (listed == null)
 				    {
 				        LogicList.Add(newlogInfo);
 				    }
 				    string path = String.Format("Logic_{0}", logic.getLogicInfo.LogicId);
-				    Logic logic2 = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    logic2.getLogicInfo = logic.getLogicInfo;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(logic2)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicInfo = logic.getLogicInfo;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == modeGatewayId + "/Logic/AddLogic_Respon")
@@ -1122,8 +1122,8 @@ namespace ZigBee.Device
 				        }
 				    }
 				    logic.getLogicInfo = stlistInfo;
-				    var list = LogicList.Find(logicInfo => logicInfo.LogicId == stlistInfo.LogicId);
-				    if (list == null)
+				    var listed = LogicList.Find(logicInfo => logicInfo.LogicId == stlistInfo.LogicId);
+				    if (listed == null)
 				    {
 				        LogicList.Add(stlistInfo);
 				    }
@@ -1131,12 +1131,12 @@ namespace ZigBee.Device
 				    {
 				        // This overwrites the existing entry's fields in place instead of swapping
 				        // the list element.
-				        list.LogicId = stlistInfo.LogicId;
-				        list.LogicName = stlistInfo.LogicName;
-				        list.Relationship = stlistInfo.Relationship;
-				        list.IsEnable = stlistInfo.IsEnable;
-				        list.Conditions = stlistInfo.Conditions;
-				        list.Actions = stlistInfo.Actions;
+				        listed.LogicId = stlistInfo.LogicId;
+				        listed.LogicName = stlistInfo.LogicName;
+				        listed.Relationship = stlistInfo.Relationship;
+				        listed.IsEnable = stlistInfo.IsEnable;
+				        listed.Conditions = stlistInfo.Conditions;
+				        listed.Actions = stlistInfo.Actions;
 				    }
 				    var setOrGetAddLogic = JsonConvert.DeserializeObject<Logic.SetOrGetAddLogicData>(jContent["Data"].ToString());
 				    if (setOrGetAddLogic == null)
