@@ -93,7 +93,7 @@ namespace GatewayStandIn
                 case "DeviceBind/GetControlDevice":
                     var controls = devices.Where(obj => obj.Joined && obj.OutClusters.Length > 0)
                         .Select(obj => new JObject { { "DeviceAddr", obj.Addr }, { "Epoint", obj.Epoint } });
-                    Reply("DeviceBind_AddBind_Respon", new JObject { { "DeviceObj", new JArray(controls) } });
+                    Reply("DeviceBind/GetControlDevice_Respon", new JObject { { "DeviceObj", new JArray(controls) } });
                     break;
                 case "DeviceBind/AddBind":
                 case "DeviceBind/DelBind":
@@ -111,7 +111,7 @@ namespace GatewayStandIn
                     {
                         status = binds.Remove((source, cluster, target)) ? 1 : 2;
                     }
-                    Reply(topic == "DeviceBind/AddBind" ? "DeviceBind_AddBind_Respon" : "DeviceBind/DelBind_Respon", new JObject { { "Status", status } }, source);
+                    Reply(topic + "_Respon", new JObject { { "Status", status } }, source);
                     break;
                 case "DeviceBind/GetBindListFromDat":
                     if ((device = FindDevice(request)) != null)

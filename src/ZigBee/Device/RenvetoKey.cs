@@ -234,7 +234,7 @@ namespace ZigBee.Device
 
 
                     }
-                    if (topic == (gatewayId + "/" + "DeviceBind_AddBind_Respon"))
+                    if (topic == (gatewayId + "/" + "DeviceBind/GetControlDevice_Respon"))
                     {
                         ZbGateway gateway = new ZbGateway
                         {
@@ -342,7 +342,7 @@ namespace ZigBee.Device
 
 
                     }
-                    if (topic == (gatewayId + "/" + "DeviceBind_AddBind_Respon"))
+                    if (topic == (gatewayId + "/" + "DeviceBind/AddBind_Respon"))
                     {
                         ZbGateway gateway = new ZbGateway
                         {
