@@ -541,12 +541,13 @@ namespace ZigBee.Device
             
                 //一个字符占1个字节，汉字占3个字节，设备名称不足用0补充
                 var byteDeviceNames = new byte[32];
-                // deviceName is encoded as UTF-8 into a fixed 32-byte buffer; longer names are cut
-                // at 32 bytes, so a multi-byte character can be split at the boundary. Example: an
-                // 11-character CJK name is 33 bytes, so only 32 bytes are kept and the last
-                // character is cut short.
+                // deviceName is encoded as UTF-8 into a fixed 32-byte buffer; longer names keep
+                // only the whole characters within 32 bytes. Example: an 11-character CJK name is
+                // 33 bytes, so its first 10 characters (30 bytes) are kept.
                 var values = Encoding.UTF8.GetBytes(deviceName);
-                Array.Copy(values, 0, byteDeviceNames, 0, 32 < values.Length ? 32 : values.Length);
+                int length = 32 < values.Length ? 32 : values.Length;
+                while (length < values.Length && (values[length] & 0xC0) == 0x80) { length--; }
+                Array.Copy(values, 0, byteDeviceNames, 0, length);
                 // Decoding the whole 32-byte buffer leaves the zero padding in the string as
                 // trailing NUL characters. The gateway therefore always receives a name of 32
                 // bytes' worth, whatever the input length.

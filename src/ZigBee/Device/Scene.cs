@@ -306,14 +306,15 @@ namespace ZigBee.Device
                 #region 发送
                 // The name is squeezed into exactly 32 bytes of UTF-8. A name shorter than that is
                 // padded with zero bytes, so "Hall1" (5 bytes) becomes "Hall1" followed by 27 NUL
-                // characters. A longer name is cut at 32 bytes, which can split a multibyte
-                // character: 11 Chinese characters take 33 bytes, and the last one loses its final
-                // byte.
+                // characters. A longer name keeps only its whole characters within 32 bytes: 11
+                // Chinese characters take 33 bytes, and the first 10 (30 bytes) are kept.
                 byte[] bytes = new byte[32];
                 byte[] nameBytes = Encoding.UTF8.GetBytes(sceneName);
-                Array.Copy(nameBytes, 0, bytes, 0, 32 < nameBytes.Length ? 32 : nameBytes.Length);
-                // The padded or cut bytes are turned back into a string, so any zero padding and
-                // any partial character are sent as part of ScenesName.
+                int length = 32 < nameBytes.Length ? 32 : nameBytes.Length;
+                while (length < nameBytes.Length && (nameBytes[length] & 0xC0) == 0x80) { length--; }
+                Array.Copy(nameBytes, 0, bytes, 0, length);
+                // The padded or cut bytes are turned back into a string, so any zero padding is
+                // sent as part of ScenesName.
                 sceneName = System.Text.Encoding.UTF8.GetString(bytes);
                 JObject send = new JObject()
                 {{ "Cluster_ID",(int)Cluster_ID.Gateway},

@@ -372,12 +372,15 @@ namespace ZigBee.Device
 
                 // The name is cut or padded to exactly 32 UTF-8 bytes, with zero bytes filling the
                 // rest. For example, "Hall" (4 bytes) goes out as "Hall" followed by 28 NUL
-                // characters. A 40-byte name keeps only its first 32 bytes.
+                // characters. A 40-byte name keeps only its whole characters within 32 bytes.
                 var gwNameBytes = new byte[32];
                 byte[] nameBytes = Encoding.UTF8.GetBytes(gwName);
                 // The copy length is the smaller of 32 and the encoded length, so a long name
-                // never overflows the buffer. An empty name becomes 32 NULs.
-                Array.Copy(nameBytes, 0, gwNameBytes, 0, 32 < nameBytes.Length ? 32 : nameBytes.Length);
+                // never overflows the buffer, less the bytes of a character the cut would split.
+                // An empty name becomes 32 NULs.
+                int length = 32 < nameBytes.Length ? 32 : nameBytes.Length;
+                while (length < nameBytes.Length && (nameBytes[length] & 0xC0) == 0x80) { length--; }
+                Array.Copy(nameBytes, 0, gwNameBytes, 0, length);
                 gwName = Encoding.UTF8.GetString(gwNameBytes);
 
                 JObject GwReName = new JObject();
