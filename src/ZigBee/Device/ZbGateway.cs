@@ -430,12 +430,11 @@ namespace ZigBee.Device
 				//logic
 				else if (e.Topic == modeGatewayId + "/Logic/GetLogicInfo_Respon")
 				{
-				    var newlogInfo = new Logic.GetLogicInfoData();
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    newlogInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
+				    var newlogInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
 				    if (newlogInfo == null)
 				    {
 				        return;
@@ -493,12 +492,11 @@ namespace ZigBee.Device
 				}
 				else if (e.Topic == modeGatewayId + "/Logic/AddLogic_Respon")
 				{
-				    var stlistInfo = new Logic.GetLogicInfoData();
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    stlistInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
+				    var stlistInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
 				    if (stlistInfo == null)
 				    {
 				        return;
@@ -1029,12 +1027,11 @@ namespace ZigBee.Device
 				//logic
 				else if (e.Topic == modeGatewayId + "/Logic/GetLogicInfo_Respon")
 				{
-				    var newlogInfo = new Logic.GetLogicInfoData();
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    newlogInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
+				    var newlogInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
 				    if (newlogInfo == null)
 				    {
 				        return;
@@ -1083,12 +1080,11 @@ namespace ZigBee.Device
 				}
 				else if (e.Topic == modeGatewayId + "/Logic/AddLogic_Respon")
 				{
-				    var stlistInfo = new Logic.GetLogicInfoData();
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    stlistInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
+				    var stlistInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
 				    if (stlistInfo == null)
 				    {
 				        return;
