@@ -340,7 +340,7 @@ namespace ZigBee.Device
 				// The gateway id is the first '/'-separated segment of the topic. For example,
 				// "GW01/Logic/DelLogic_Respon" gives "GW01". A topic with no '/' yields the whole
 				// topic, which then will not match any of the suffix checks below.
-				string modeGatewayId = e.Topic.Split(new char[]
+				string gatewayId = e.Topic.Split(new char[]
 				{
 					'/'
 				})[0];
@@ -348,7 +348,7 @@ namespace ZigBee.Device
 				//Json的数据带户:Cluster_ID,Command
 				JObject jContent = JObject.Parse(message);
 				//从list容器中，获取当前发来的GateWayID在list容器中对应的元素，赋给gw；
-				ZbGateway gw = GateWayList.Find((ZbGateway obj) => obj.getGatewayBaseInfo.gwID == modeGatewayId);
+				ZbGateway gw = GateWayList.Find((ZbGateway obj) => obj.getGatewayBaseInfo.gwID == gatewayId);
 				// Replies from a gateway that is not in GateWayList are dropped without notifying
 				// anyone. The lookup reads getGatewayBaseInfo on every entry, so each listed
 				// gateway needs that info set before messages arrive.
@@ -358,9 +358,9 @@ namespace ZigBee.Device
 				}
 				// This is stamped before dispatch because every Logic and HDLbutton built below
 				// copies CurrentGateWayId from gw.
-				gw.CurrentGateWayId = modeGatewayId;
+				gw.CurrentGateWayId = gatewayId;
 				//收到新设备请求回复的主题
-				if (e.Topic == modeGatewayId + "/DeviceInComingRespon")
+				if (e.Topic == gatewayId + "/DeviceInComingRespon")
 				{
 					// Only the three light types are handled. Any other Device_ID leaves this
 					// branch without action, but Actions is still raised below.
@@ -409,7 +409,7 @@ namespace ZigBee.Device
 						}
 						}
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/GetLogicList_Respon")
+				else if (e.Topic == gatewayId + "/Logic/GetLogicList_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -428,7 +428,7 @@ namespace ZigBee.Device
 				    }
 				}
 				//logic
-				else if (e.Topic == modeGatewayId + "/Logic/GetLogicInfo_Respon")
+				else if (e.Topic == gatewayId + "/Logic/GetLogicInfo_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -490,7 +490,7 @@ namespace ZigBee.Device
 					Console.WriteLine("Logic/GetLogicInfo_Respon通知");
 				
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/AddLogic_Respon")
+				else if (e.Topic == gatewayId + "/Logic/AddLogic_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -564,7 +564,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/AddLogic_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/ReviseAttribute_Respon")
+				else if (e.Topic == gatewayId + "/Logic/ReviseAttribute_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -585,7 +585,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/ReviseAttribute_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/DelLogic_Respon")
+				else if (e.Topic == gatewayId + "/Logic/DelLogic_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -618,7 +618,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/DelLogic_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/ChangeCondition_Respon")
+				else if (e.Topic == gatewayId + "/Logic/ChangeCondition_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -639,7 +639,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/ChangeCondition_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/SetCondition_Respon")
+				else if (e.Topic == gatewayId + "/Logic/SetCondition_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -658,7 +658,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/SetCondition_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/ChangeAction_Respon")
+				else if (e.Topic == gatewayId + "/Logic/ChangeAction_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -678,7 +678,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/ChangeAction_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/DelAction_Respon")
+				else if (e.Topic == gatewayId + "/Logic/DelAction_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -698,7 +698,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/DelAction_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/TestActions_Respon")
+				else if (e.Topic == gatewayId + "/Logic/TestActions_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -718,7 +718,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/TestActions_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/Execute_Respon")
+				else if (e.Topic == gatewayId + "/Logic/Execute_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -738,7 +738,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/Execute_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/TimingWillArrive")
+				else if (e.Topic == gatewayId + "/Logic/TimingWillArrive")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -759,7 +759,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/TimingWillArrive通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/TimeDelayTrigger_Respon")
+				else if (e.Topic == gatewayId + "/Logic/TimeDelayTrigger_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -780,7 +780,7 @@ namespace ZigBee.Device
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/TimeDelayTrigger_Respon通知");
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/Error_Respon")
+				else if (e.Topic == gatewayId + "/Logic/Error_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -806,11 +806,11 @@ namespace ZigBee.Device
 
 				// Dispatch continues here after Actions has been raised, so button and IAS replies
 				// reach Actions before they are stored.
-				if (e.Topic == modeGatewayId + "/GetZbGwVersionRespon")
+				if (e.Topic == gatewayId + "/GetZbGwVersionRespon")
 				{
 				}	
 				//hdlbutton
-				else if (e.Topic == modeGatewayId + "/renvetoButton/GetInfo_Respon")
+				else if (e.Topic == gatewayId + "/renvetoButton/GetInfo_Respon")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -829,7 +829,7 @@ namespace ZigBee.Device
 					gw.renvetoButtonInfoList.Remove(infoFromKey);
 					gw.renvetoButtonInfoList.Add(infoFromKey, renvetoButton);
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/BindInfo")
+				else if (e.Topic == gatewayId + "/renvetoButton/BindInfo")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -883,7 +883,7 @@ namespace ZigBee.Device
 						
 					}
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/BindRename")
+				else if (e.Topic == gatewayId + "/renvetoButton/BindRename")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -892,7 +892,7 @@ namespace ZigBee.Device
 					};
 					renvetoButton.renvetoButtonBindRenameData = JsonConvert.DeserializeObject<HDLbutton.renvetoButtonBindRename>(jContent["Data"].ToString());
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/DelButtonFunction_Respon")
+				else if (e.Topic == gatewayId + "/renvetoButton/DelButtonFunction_Respon")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -905,7 +905,7 @@ namespace ZigBee.Device
 						gw.action(renvetoButton);
 					}
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/DelButtonFunctionResult")
+				else if (e.Topic == gatewayId + "/renvetoButton/DelButtonFunctionResult")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -918,7 +918,7 @@ namespace ZigBee.Device
 						gw.action(renvetoButton);
 					}
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/SetBindAttribute_Respon")
+				else if (e.Topic == gatewayId + "/renvetoButton/SetBindAttribute_Respon")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -931,7 +931,7 @@ namespace ZigBee.Device
 						gw.action(renvetoButton);
 					}
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/SetBind_Respon")
+				else if (e.Topic == gatewayId + "/renvetoButton/SetBind_Respon")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -944,7 +944,7 @@ namespace ZigBee.Device
 						gw.action(renvetoButton);
 					}
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/BindResult")
+				else if (e.Topic == gatewayId + "/renvetoButton/BindResult")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -957,7 +957,7 @@ namespace ZigBee.Device
 						gw.action(renvetoButton);
 					}
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/RemoveBind_Respon")
+				else if (e.Topic == gatewayId + "/renvetoButton/RemoveBind_Respon")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -970,7 +970,7 @@ namespace ZigBee.Device
 						gw.action(renvetoButton);
 					}
 				}
-				else if (e.Topic == modeGatewayId + "/renvetoButton/RemoveBindResult")
+				else if (e.Topic == gatewayId + "/renvetoButton/RemoveBindResult")
 				{
 					HDLbutton renvetoButton = new HDLbutton
 					{
@@ -983,7 +983,7 @@ namespace ZigBee.Device
 						gw.action(renvetoButton);
 					}
 				}
-				else if (e.Topic == modeGatewayId + "/IASInfoReport")
+				else if (e.Topic == gatewayId + "/IASInfoReport")
 				{
 					ZbGateway zbGw = new ZbGateway
 					{
@@ -1006,10 +1006,10 @@ namespace ZigBee.Device
 					gw.sensorIasInfoList.Add(infoFromKey, zbGw.IASInfo);
 				}
 				// Logic replies were handled before Actions was raised, and are not handled again.
-				else if (e.Topic.StartsWith(modeGatewayId + "/Logic/"))
+				else if (e.Topic.StartsWith(gatewayId + "/Logic/"))
 				{
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/GetLogicList_Respon")
+				else if (e.Topic == gatewayId + "/Logic/GetLogicList_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1025,7 +1025,7 @@ namespace ZigBee.Device
 				    }
 				}
 				//logic
-				else if (e.Topic == modeGatewayId + "/Logic/GetLogicInfo_Respon")
+				else if (e.Topic == gatewayId + "/Logic/GetLogicInfo_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1078,7 +1078,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/AddLogic_Respon")
+				else if (e.Topic == gatewayId + "/Logic/AddLogic_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1146,7 +1146,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/ReviseAttribute_Respon")
+				else if (e.Topic == gatewayId + "/Logic/ReviseAttribute_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1164,7 +1164,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/DelLogic_Respon")
+				else if (e.Topic == gatewayId + "/Logic/DelLogic_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1193,7 +1193,7 @@ namespace ZigBee.Device
 				    }
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/ChangeCondition_Respon")
+				else if (e.Topic == gatewayId + "/Logic/ChangeCondition_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1211,7 +1211,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/SetCondition_Respon")
+				else if (e.Topic == gatewayId + "/Logic/SetCondition_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1229,7 +1229,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/ChangeAction_Respon")
+				else if (e.Topic == gatewayId + "/Logic/ChangeAction_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1247,7 +1247,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/DelAction_Respon")
+				else if (e.Topic == gatewayId + "/Logic/DelAction_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1265,7 +1265,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/TestActions_Respon")
+				else if (e.Topic == gatewayId + "/Logic/TestActions_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1283,7 +1283,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/Execute_Respon")
+				else if (e.Topic == gatewayId + "/Logic/Execute_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1301,7 +1301,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/TimingWillArrive")
+				else if (e.Topic == gatewayId + "/Logic/TimingWillArrive")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1319,7 +1319,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/TimeDelayTrigger_Respon")
+				else if (e.Topic == gatewayId + "/Logic/TimeDelayTrigger_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
@@ -1337,7 +1337,7 @@ namespace ZigBee.Device
 				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
 				    UpdateLogicData(logic);
 				}
-				else if (e.Topic == modeGatewayId + "/Logic/Error_Respon")
+				else if (e.Topic == gatewayId + "/Logic/Error_Respon")
 				{
 				    Logic logic = new Logic {
 				        DataID = jContent.Value<int>("Data_ID"),
