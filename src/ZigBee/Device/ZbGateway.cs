@@ -558,9 +558,9 @@ namespace ZigBee.Device
 				    // LogicId names the file, so the merge works as in the other handlers: load
 				    // "Logic_<id>", replace one member, write it back.
 				    string path = String.Format("Logic_{0}", logic.setOrGetAddLogic.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.setOrGetAddLogic = logic.setOrGetAddLogic;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.setOrGetAddLogic = logic.setOrGetAddLogic;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/AddLogic_Respon通知");
 				}
@@ -579,9 +579,9 @@ namespace ZigBee.Device
 				    // This loads any saved state for this logic and replaces only
 				    // getReviseAttribute before writing it back.
 				    string path = String.Format("Logic_{0}", logic.getReviseAttribute.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getReviseAttribute = logic.getReviseAttribute;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getReviseAttribute = logic.getReviseAttribute;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/ReviseAttribute_Respon通知");
 				}
@@ -600,16 +600,16 @@ namespace ZigBee.Device
 				    // The deletion reply is still written into "Logic_<id>" before the in-memory
 				    // entries are removed. The file is not deleted.
 				    string path = String.Format("Logic_{0}", logic.getLogicDelLogic.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicDelLogic = logic.getLogicDelLogic;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicDelLogic = logic.getLogicDelLogic;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 					// The index is stepped back after RemoveAt so the element that shifts into
 					// slot i is checked too. This removes every entry with the deleted LogicId,
 					// duplicates included.
 					for (int i = 0; i < LogicList.Count; i++)
 					{
 						var log = LogicList[i];
-						if (obj.getLogicDelLogic.LogicId == log.LogicId)
+						if (savedLogic.getLogicDelLogic.LogicId == log.LogicId)
 						{
 							LogicList.RemoveAt(i);
 							i--;
@@ -633,9 +633,9 @@ namespace ZigBee.Device
 				    // This merges only getLogicChangeCondition into the stored file for this
 				    // logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicChangeCondition.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicChangeCondition = logic.getLogicChangeCondition;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicChangeCondition = logic.getLogicChangeCondition;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/ChangeCondition_Respon通知");
 				}
@@ -652,9 +652,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicCondition = getLogicConditiond;
 				    string path = String.Format("Logic_{0}", logic.getLogicCondition.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicCondition = logic.getLogicCondition;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicCondition = logic.getLogicCondition;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/SetCondition_Respon通知");
 				}
@@ -672,9 +672,9 @@ namespace ZigBee.Device
 				    logic.getLogicChangeAction = getLogicChangeActiond;
 				    // This merges only getLogicChangeAction into the stored file for this logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicChangeAction.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicChangeAction = logic.getLogicChangeAction;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicChangeAction = logic.getLogicChangeAction;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/ChangeAction_Respon通知");
 				}
@@ -692,9 +692,9 @@ namespace ZigBee.Device
 				    logic.getLogicDelAction = getLogicDelActiond;
 				    // This merges only getLogicDelAction into the stored file for this logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicDelAction.LogicId);
-				    Logic obj =  Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicDelAction = logic.getLogicDelAction;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic =  Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicDelAction = logic.getLogicDelAction;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/DelAction_Respon通知");
 				}
@@ -712,9 +712,9 @@ namespace ZigBee.Device
 				    logic.getControlLogic = getControlLogicd;
 				    // This merges only getControlLogic into the stored file for this logic.
 				    string path = String.Format("Logic_{0}", logic.getControlLogic.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getControlLogic = logic.getControlLogic;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getControlLogic = logic.getControlLogic;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/TestActions_Respon通知");
 				}
@@ -732,9 +732,9 @@ namespace ZigBee.Device
 				    logic.getLogicExecuteRespo = getLogicExecuteRespo;
 				    // This merges only getLogicExecuteRespo into the stored file for this logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicExecuteRespo.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicExecuteRespo = logic.getLogicExecuteRespo;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicExecuteRespo = logic.getLogicExecuteRespo;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/Execute_Respon通知");
 				}
@@ -753,9 +753,9 @@ namespace ZigBee.Device
 				    // This merges only getLogicTimingWillArrive into the stored file for this
 				    // logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicTimingWillArrive.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicTimingWillArrive = logic.getLogicTimingWillArrive;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicTimingWillArrive = logic.getLogicTimingWillArrive;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/TimingWillArrive通知");
 				}
@@ -774,9 +774,9 @@ namespace ZigBee.Device
 				    // This merges only getLogicTimeDelayTrigger into the stored file for this
 				    // logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicTimeDelayTrigger.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicTimeDelayTrigger = logic.getLogicTimeDelayTrigger;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicTimeDelayTrigger = logic.getLogicTimeDelayTrigger;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 					Console.WriteLine("Logic/TimeDelayTrigger_Respon通知");
 				}
@@ -1141,9 +1141,9 @@ namespace ZigBee.Device
 				    }
 				    logic.setOrGetAddLogic = setOrGetAddLogic;
 				    string path = String.Format("Logic_{0}", logic.setOrGetAddLogic.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.setOrGetAddLogic = logic.setOrGetAddLogic;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.setOrGetAddLogic = logic.setOrGetAddLogic;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/ReviseAttribute_Respon")
@@ -1159,9 +1159,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getReviseAttribute = getReviseAttribute;
 				    string path = String.Format("Logic_{0}", logic.getReviseAttribute.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getReviseAttribute = logic.getReviseAttribute;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getReviseAttribute = logic.getReviseAttribute;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/DelLogic_Respon")
@@ -1177,15 +1177,15 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicDelLogic = getLogicDelLogic;
 				    string path = String.Format("Logic_{0}", logic.getLogicDelLogic.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getLogicDelLogic = logic.getLogicDelLogic;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicDelLogic = logic.getLogicDelLogic;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    // The index is stepped back after RemoveAt so the shifted element is not
 				    // skipped, and every copy of the deleted LogicId is removed.
 				    for (int i = 0; i < LogicList.Count; i++)
 				    {
 				        var log = LogicList[i];
-				        if (obj.getLogicDelLogic.LogicId == log.LogicId)
+				        if (savedLogic.getLogicDelLogic.LogicId == log.LogicId)
 				        {
 				            LogicList.RemoveAt(i);
 				            i--;
@@ -1206,9 +1206,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicChangeCondition = getLogicChangeConditiond;
 				    string path = String.Format("Logic_{0}", logic.getLogicChangeCondition.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getLogicChangeCondition = logic.getLogicChangeCondition;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicChangeCondition = logic.getLogicChangeCondition;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/SetCondition_Respon")
@@ -1224,9 +1224,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicCondition = getLogicConditiond;
 				    string path = String.Format("Logic_{0}", logic.getLogicCondition.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getLogicCondition = logic.getLogicCondition;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicCondition = logic.getLogicCondition;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/ChangeAction_Respon")
@@ -1242,9 +1242,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicChangeAction = getLogicChangeActiond;
 				    string path = String.Format("Logic_{0}", logic.getLogicChangeAction.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getLogicChangeAction = logic.getLogicChangeAction;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicChangeAction = logic.getLogicChangeAction;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/DelAction_Respon")
@@ -1260,9 +1260,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicDelAction = getLogicDelActiond;
 				    string path = String.Format("Logic_{0}", logic.getLogicDelAction.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getLogicDelAction = logic.getLogicDelAction;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicDelAction = logic.getLogicDelAction;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/TestActions_Respon")
@@ -1278,9 +1278,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getControlLogic = getControlLogicd;
 				    string path = String.Format("Logic_{0}", logic.getControlLogic.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getControlLogic = logic.getControlLogic;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getControlLogic = logic.getControlLogic;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/Execute_Respon")
@@ -1296,9 +1296,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicExecuteRespo = getLogicExecuteRespo;
 				    string path = String.Format("Logic_{0}", logic.getLogicExecuteRespo.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getLogicExecuteRespo = logic.getLogicExecuteRespo;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicExecuteRespo = logic.getLogicExecuteRespo;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/TimingWillArrive")
@@ -1314,9 +1314,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicTimingWillArrive = getLogicTimingWillArriveData;
 				    string path = String.Format("Logic_{0}", logic.getLogicTimingWillArrive.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path) ?? new Logic();
-				    obj.getLogicTimingWillArrive = logic.getLogicTimingWillArrive;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
+				    savedLogic.getLogicTimingWillArrive = logic.getLogicTimingWillArrive;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/TimeDelayTrigger_Respon")
@@ -1332,9 +1332,9 @@ namespace ZigBee.Device
 				    }
 				    logic.getLogicTimeDelayTrigger = getLogicTimeDelayTrigger;
 				    string path = String.Format("Logic_{0}", logic.getLogicTimeDelayTrigger.LogicId);
-				    Logic obj = Logic.GetLogicByFilePath(path)??new Logic();
-				    obj.getLogicTimeDelayTrigger = logic.getLogicTimeDelayTrigger;
-				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(obj)));
+				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
+				    savedLogic.getLogicTimeDelayTrigger = logic.getLogicTimeDelayTrigger;
+				    FileUtils.WriteFileByBytes(path, CommonInfo.EncodingUTF8.GetBytes(JsonConvert.SerializeObject(savedLogic)));
 				    UpdateLogicData(logic);
 				}
 				else if (e.Topic == gatewayId + "/Logic/Error_Respon")
