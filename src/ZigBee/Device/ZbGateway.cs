@@ -624,12 +624,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getLogicChangeConditiond = JsonConvert.DeserializeObject<Logic.GetLogicChangeConditionData>(jContent["Data"].ToString());
-				    if (getLogicChangeConditiond == null)
+				    var getLogicChangeCondition = JsonConvert.DeserializeObject<Logic.GetLogicChangeConditionData>(jContent["Data"].ToString());
+				    if (getLogicChangeCondition == null)
 				    {
 				        return;
 				    }
-				    logic.getLogicChangeCondition = getLogicChangeConditiond;
+				    logic.getLogicChangeCondition = getLogicChangeCondition;
 				    // This merges only getLogicChangeCondition into the stored file for this
 				    // logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicChangeCondition.LogicId);
@@ -645,12 +645,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getLogicConditiond = JsonConvert.DeserializeObject<Logic.GetLogicConditionData>(jContent["Data"].ToString());
-				    if (getLogicConditiond == null)
+				    var getLogicCondition = JsonConvert.DeserializeObject<Logic.GetLogicConditionData>(jContent["Data"].ToString());
+				    if (getLogicCondition == null)
 				    {
 				        return;
 				    }
-				    logic.getLogicCondition = getLogicConditiond;
+				    logic.getLogicCondition = getLogicCondition;
 				    string path = String.Format("Logic_{0}", logic.getLogicCondition.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
 				    savedLogic.getLogicCondition = logic.getLogicCondition;
@@ -664,12 +664,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getLogicChangeActiond = JsonConvert.DeserializeObject<Logic.GetLogicChangeActionData>(jContent["Data"].ToString());
-				    if (getLogicChangeActiond == null)
+				    var getLogicChangeAction = JsonConvert.DeserializeObject<Logic.GetLogicChangeActionData>(jContent["Data"].ToString());
+				    if (getLogicChangeAction == null)
 				    {
 				        return;
 				    }
-				    logic.getLogicChangeAction = getLogicChangeActiond;
+				    logic.getLogicChangeAction = getLogicChangeAction;
 				    // This merges only getLogicChangeAction into the stored file for this logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicChangeAction.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
@@ -684,12 +684,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getLogicDelActiond = JsonConvert.DeserializeObject<Logic.GetLogicDelActionData>(jContent["Data"].ToString());
-				    if (getLogicDelActiond == null)
+				    var getLogicDelAction = JsonConvert.DeserializeObject<Logic.GetLogicDelActionData>(jContent["Data"].ToString());
+				    if (getLogicDelAction == null)
 				    {
 				        return;
 				    }
-				    logic.getLogicDelAction = getLogicDelActiond;
+				    logic.getLogicDelAction = getLogicDelAction;
 				    // This merges only getLogicDelAction into the stored file for this logic.
 				    string path = String.Format("Logic_{0}", logic.getLogicDelAction.LogicId);
 				    Logic savedLogic =  Logic.GetLogicByFilePath(path)??new Logic();
@@ -704,12 +704,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getControlLogicd = JsonConvert.DeserializeObject<Logic.ControlLogiData>(jContent["Data"].ToString());
-				    if (getControlLogicd == null)
+				    var getControlLogic = JsonConvert.DeserializeObject<Logic.ControlLogiData>(jContent["Data"].ToString());
+				    if (getControlLogic == null)
 				    {
 				        return;
 				    }
-				    logic.getControlLogic = getControlLogicd;
+				    logic.getControlLogic = getControlLogic;
 				    // This merges only getControlLogic into the stored file for this logic.
 				    string path = String.Format("Logic_{0}", logic.getControlLogic.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path)??new Logic();
@@ -1199,12 +1199,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getLogicChangeConditiond = JsonConvert.DeserializeObject<Logic.GetLogicChangeConditionData>(jContent["Data"].ToString());
-				    if (getLogicChangeConditiond == null)
+				    var getLogicChangeCondition = JsonConvert.DeserializeObject<Logic.GetLogicChangeConditionData>(jContent["Data"].ToString());
+				    if (getLogicChangeCondition == null)
 				    {
 				        return;
 				    }
-				    logic.getLogicChangeCondition = getLogicChangeConditiond;
+				    logic.getLogicChangeCondition = getLogicChangeCondition;
 				    string path = String.Format("Logic_{0}", logic.getLogicChangeCondition.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
 				    savedLogic.getLogicChangeCondition = logic.getLogicChangeCondition;
@@ -1217,12 +1217,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getLogicConditiond = JsonConvert.DeserializeObject<Logic.GetLogicConditionData>(jContent["Data"].ToString());
-				    if (getLogicConditiond == null)
+				    var getLogicCondition = JsonConvert.DeserializeObject<Logic.GetLogicConditionData>(jContent["Data"].ToString());
+				    if (getLogicCondition == null)
 				    {
 				        return;
 				    }
-				    logic.getLogicCondition = getLogicConditiond;
+				    logic.getLogicCondition = getLogicCondition;
 				    string path = String.Format("Logic_{0}", logic.getLogicCondition.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
 				    savedLogic.getLogicCondition = logic.getLogicCondition;
@@ -1235,12 +1235,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getLogicChangeActiond = JsonConvert.DeserializeObject<Logic.GetLogicChangeActionData>(jContent["Data"].ToString());
-				    if (getLogicChangeActiond == null)
+				    var getLogicChangeAction = JsonConvert.DeserializeObject<Logic.GetLogicChangeActionData>(jContent["Data"].ToString());
+				    if (getLogicChangeAction == null)
 				    {
 				        return;
 				    }
-				    logic.getLogicChangeAction = getLogicChangeActiond;
+				    logic.getLogicChangeAction = getLogicChangeAction;
 				    string path = String.Format("Logic_{0}", logic.getLogicChangeAction.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
 				    savedLogic.getLogicChangeAction = logic.getLogicChangeAction;
@@ -1253,12 +1253,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getLogicDelActiond = JsonConvert.DeserializeObject<Logic.GetLogicDelActionData>(jContent["Data"].ToString());
-				    if (getLogicDelActiond == null)
+				    var getLogicDelAction = JsonConvert.DeserializeObject<Logic.GetLogicDelActionData>(jContent["Data"].ToString());
+				    if (getLogicDelAction == null)
 				    {
 				        return;
 				    }
-				    logic.getLogicDelAction = getLogicDelActiond;
+				    logic.getLogicDelAction = getLogicDelAction;
 				    string path = String.Format("Logic_{0}", logic.getLogicDelAction.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
 				    savedLogic.getLogicDelAction = logic.getLogicDelAction;
@@ -1271,12 +1271,12 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var getControlLogicd = JsonConvert.DeserializeObject<Logic.ControlLogiData>(jContent["Data"].ToString());
-				    if (getControlLogicd == null)
+				    var getControlLogic = JsonConvert.DeserializeObject<Logic.ControlLogiData>(jContent["Data"].ToString());
+				    if (getControlLogic == null)
 				    {
 				        return;
 				    }
-				    logic.getControlLogic = getControlLogicd;
+				    logic.getControlLogic = getControlLogic;
 				    string path = String.Format("Logic_{0}", logic.getControlLogic.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
 				    savedLogic.getControlLogic = logic.getControlLogic;
