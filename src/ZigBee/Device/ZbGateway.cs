@@ -434,8 +434,8 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var newlogInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
-				    if (newlogInfo == null)
+				    var logicInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
+				    if (logicInfo == null)
 				    {
 				        return;
 				    }
@@ -449,32 +449,32 @@ namespace ZigBee.Device
 				        switch (info["Type"].ToString())
 				        {
 				        case "0":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeConditionsInfo>(info.ToString()));
 				            break;
 				        case "1":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.DeviceConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.DeviceConditionsInfo>(info.ToString()));
 				            break;
 				        case "2":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.LogicConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.LogicConditionsInfo>(info.ToString()));
 				            break;
 				        case "3":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CounterConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CounterConditionsInfo>(info.ToString()));
 				            break;
 				        case "4":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CountdownConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CountdownConditionsInfo>(info.ToString()));
 				            break;
 				        case "5":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeBucketConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeBucketConditionsInfo>(info.ToString()));
 				            break;
 				        }
 				    }
-				    logic.getLogicInfo = newlogInfo;
+				    logic.getLogicInfo = logicInfo;
 				    // A LogicId already present is left as it is. Only unseen ids are appended, so
 				    // one id never appears twice from this path.
-				    var listed = LogicList.Find(obj => obj.LogicId == newlogInfo.LogicId);
+				    var listed = LogicList.Find(obj => obj.LogicId == logicInfo.LogicId);
 					if (listed == null)
 					{
-						LogicList.Add(newlogInfo);
+						LogicList.Add(logicInfo);
 					}
 					// Each logic has one file named from its id. LogicId 7 gives "Logic_7". The
 					// existing file is loaded and only the matching member is replaced, so data
@@ -496,8 +496,8 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var stlistInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
-				    if (stlistInfo == null)
+				    var logicInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
+				    if (logicInfo == null)
 				    {
 				        return;
 				    }
@@ -510,41 +510,41 @@ namespace ZigBee.Device
 				        switch (info["Type"].ToString())
 				        {
 				        case "0":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeConditionsInfo>(info.ToString()));
 				            break;
 				        case "1":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.DeviceConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.DeviceConditionsInfo>(info.ToString()));
 				            break;
 				        case "2":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.LogicConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.LogicConditionsInfo>(info.ToString()));
 				            break;
 				        case "3":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CounterConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CounterConditionsInfo>(info.ToString()));
 				            break;
 				        case "4":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CountdownConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CountdownConditionsInfo>(info.ToString()));
 				            break;
 				        case "5":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeBucketConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeBucketConditionsInfo>(info.ToString()));
 				            break;
 				        }
 				    }
-				    logic.getLogicInfo = stlistInfo;
-				    var listed = LogicList.Find(logicInfo => logicInfo.LogicId == stlistInfo.LogicId);
+				    logic.getLogicInfo = logicInfo;
+				    var listed = LogicList.Find(obj => obj.LogicId == logicInfo.LogicId);
 				    if (listed == null)
 				    {
-				        LogicList.Add(stlistInfo);
+				        LogicList.Add(logicInfo);
 				    }
 				    else
 				    {
 				        // The existing entry is updated in place so references already handed to
 				        // listeners stay current.
-				        listed.LogicId = stlistInfo.LogicId;
-				        listed.LogicName = stlistInfo.LogicName;
-				        listed.Relationship = stlistInfo.Relationship;
-				        listed.IsEnable = stlistInfo.IsEnable;
-				        listed.Conditions = stlistInfo.Conditions;
-				        listed.Actions = stlistInfo.Actions;
+				        listed.LogicId = logicInfo.LogicId;
+				        listed.LogicName = logicInfo.LogicName;
+				        listed.Relationship = logicInfo.Relationship;
+				        listed.IsEnable = logicInfo.IsEnable;
+				        listed.Conditions = logicInfo.Conditions;
+				        listed.Actions = logicInfo.Actions;
 				    }
 				    // A null result here returns after LogicList has already been updated, so the
 				    // list change stays but nothing is written to file and no listener is told.
@@ -842,13 +842,13 @@ namespace ZigBee.Device
 					// A binding counts as the same when BindNum, ButtonMacAddr and ButtonEpoint
 					// all match. The lambda dereferences renvetoButtonGetAllBindData on every
 					// stored entry, so each entry in RenvetoButtonList must have it set.
-					var hdlbtnTemp =gw.RenvetoButtonList.Find(obj => (obj.renvetoButtonGetAllBindData.BindNum == renvetoButton.renvetoButtonGetAllBindData.BindNum) 
+					var listed =gw.RenvetoButtonList.Find(obj => (obj.renvetoButtonGetAllBindData.BindNum == renvetoButton.renvetoButtonGetAllBindData.BindNum) 
 						&& (obj.renvetoButtonGetAllBindData.ButtonMacAddr == renvetoButton.renvetoButtonGetAllBindData.ButtonMacAddr) 
 						&& (obj.renvetoButtonGetAllBindData.ButtonEpoint == renvetoButton.renvetoButtonGetAllBindData.ButtonEpoint));
 
 					// Only a binding not yet listed, with a button MAC and a non-zero ButtonMode,
 					// is appended. Anything else falls through to the in-place update.
-					if (hdlbtnTemp == null && 
+					if (listed == null && 
 					    renvetoButton.renvetoButtonGetAllBindData.ButtonMacAddr != null &&
 					    renvetoButton.renvetoButtonGetAllBindData.ButtonMode != 0)
 					{
@@ -866,14 +866,14 @@ namespace ZigBee.Device
 					    // The fields are copied into the stored entry rather than replacing it, so
 					    // any code holding a reference to that HDLbutton sees the new values. A
 					    // binding that is neither listed nor added is only passed to listeners.
-					    hdlbtnTemp = hdlbtnTemp ?? renvetoButton;
-					    hdlbtnTemp.renvetoButtonGetAllBindData.ParameterList = renvetoButton.renvetoButtonGetAllBindData.ParameterList;
-					    hdlbtnTemp.renvetoButtonGetAllBindData.ButtonList = renvetoButton.renvetoButtonGetAllBindData.ButtonList;
-					    hdlbtnTemp.renvetoButtonGetAllBindData.BindName = renvetoButton.renvetoButtonGetAllBindData.BindName;
-					    hdlbtnTemp.renvetoButtonGetAllBindData.ButtonMode = renvetoButton.renvetoButtonGetAllBindData.ButtonMode;
-					    hdlbtnTemp.renvetoButtonGetAllBindData.ButtonType = renvetoButton.renvetoButtonGetAllBindData.ButtonType;
-					    hdlbtnTemp.renvetoButtonGetAllBindData.BindClusterId = renvetoButton.renvetoButtonGetAllBindData.BindClusterId;
-					    hdlbtnTemp.renvetoButtonGetAllBindData.BindCmdId = renvetoButton.renvetoButtonGetAllBindData.BindCmdId;
+					    listed = listed ?? renvetoButton;
+					    listed.renvetoButtonGetAllBindData.ParameterList = renvetoButton.renvetoButtonGetAllBindData.ParameterList;
+					    listed.renvetoButtonGetAllBindData.ButtonList = renvetoButton.renvetoButtonGetAllBindData.ButtonList;
+					    listed.renvetoButtonGetAllBindData.BindName = renvetoButton.renvetoButtonGetAllBindData.BindName;
+					    listed.renvetoButtonGetAllBindData.ButtonMode = renvetoButton.renvetoButtonGetAllBindData.ButtonMode;
+					    listed.renvetoButtonGetAllBindData.ButtonType = renvetoButton.renvetoButtonGetAllBindData.ButtonType;
+					    listed.renvetoButtonGetAllBindData.BindClusterId = renvetoButton.renvetoButtonGetAllBindData.BindClusterId;
+					    listed.renvetoButtonGetAllBindData.BindCmdId = renvetoButton.renvetoButtonGetAllBindData.BindCmdId;
 					}
 					// Listeners receive the freshly parsed object, not the stored entry from
 					// RenvetoButtonList.
@@ -1031,8 +1031,8 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var newlogInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
-				    if (newlogInfo == null)
+				    var logicInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
+				    if (logicInfo == null)
 				    {
 				        return;
 				    }
@@ -1045,32 +1045,32 @@ namespace ZigBee.Device
 				        switch (info["Type"].ToString())
 				        {
 				        case "0":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeConditionsInfo>(info.ToString()));
 				            break;
 				        case "1":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.DeviceConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.DeviceConditionsInfo>(info.ToString()));
 				            break;
 				        case "2":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.LogicConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.LogicConditionsInfo>(info.ToString()));
 				            break;
 				        case "3":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CounterConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CounterConditionsInfo>(info.ToString()));
 				            break;
 				        case "4":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CountdownConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CountdownConditionsInfo>(info.ToString()));
 				            break;
 				        case "5":
-				            newlogInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeBucketConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeBucketConditionsInfo>(info.ToString()));
 				            break;
 				        }
 				    }
-				    logic.getLogicInfo = newlogInfo;
+				    logic.getLogicInfo = logicInfo;
 				    // Only a LogicId not already in LogicList is appended, and an existing entry
 				    // is not refreshed here.
-				    var listed = LogicList.Find(obj => obj.LogicId == newlogInfo.LogicId);
+				    var listed = LogicList.Find(obj => obj.LogicId == logicInfo.LogicId);
 				    if (listed == null)
 				    {
-				        LogicList.Add(newlogInfo);
+				        LogicList.Add(logicInfo);
 				    }
 				    string path = String.Format("Logic_{0}", logic.getLogicInfo.LogicId);
 				    Logic savedLogic = Logic.GetLogicByFilePath(path) ?? new Logic();
@@ -1084,8 +1084,8 @@ namespace ZigBee.Device
 				        DataID = jContent.Value<int>("Data_ID"),
 				        GateWayId = gw.CurrentGateWayId
 				    };
-				    var stlistInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
-				    if (stlistInfo == null)
+				    var logicInfo = JsonConvert.DeserializeObject<Logic.GetLogicInfoData>(jContent["Data"].ToString());
+				    if (logicInfo == null)
 				    {
 				        return;
 				    }
@@ -1098,41 +1098,41 @@ namespace ZigBee.Device
 				        switch (info["Type"].ToString())
 				        {
 				        case "0":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeConditionsInfo>(info.ToString()));
 				            break;
 				        case "1":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.DeviceConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.DeviceConditionsInfo>(info.ToString()));
 				            break;
 				        case "2":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.LogicConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.LogicConditionsInfo>(info.ToString()));
 				            break;
 				        case "3":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CounterConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CounterConditionsInfo>(info.ToString()));
 				            break;
 				        case "4":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CountdownConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.CountdownConditionsInfo>(info.ToString()));
 				            break;
 				        case "5":
-				            stlistInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeBucketConditionsInfo>(info.ToString()));
+				            logicInfo.Conditions.Add(JsonConvert.DeserializeObject<Logic.TimeBucketConditionsInfo>(info.ToString()));
 				            break;
 				        }
 				    }
-				    logic.getLogicInfo = stlistInfo;
-				    var listed = LogicList.Find(logicInfo => logicInfo.LogicId == stlistInfo.LogicId);
+				    logic.getLogicInfo = logicInfo;
+				    var listed = LogicList.Find(obj => obj.LogicId == logicInfo.LogicId);
 				    if (listed == null)
 				    {
-				        LogicList.Add(stlistInfo);
+				        LogicList.Add(logicInfo);
 				    }
 				    else
 				    {
 				        // This overwrites the existing entry's fields in place instead of swapping
 				        // the list element.
-				        listed.LogicId = stlistInfo.LogicId;
-				        listed.LogicName = stlistInfo.LogicName;
-				        listed.Relationship = stlistInfo.Relationship;
-				        listed.IsEnable = stlistInfo.IsEnable;
-				        listed.Conditions = stlistInfo.Conditions;
-				        listed.Actions = stlistInfo.Actions;
+				        listed.LogicId = logicInfo.LogicId;
+				        listed.LogicName = logicInfo.LogicName;
+				        listed.Relationship = logicInfo.Relationship;
+				        listed.IsEnable = logicInfo.IsEnable;
+				        listed.Conditions = logicInfo.Conditions;
+				        listed.Actions = logicInfo.Actions;
 				    }
 				    var setOrGetAddLogic = JsonConvert.DeserializeObject<Logic.SetOrGetAddLogicData>(jContent["Data"].ToString());
 				    if (setOrGetAddLogic == null)
