@@ -244,7 +244,7 @@ namespace ZigBee.Device
                     sceneIdAllData.errorMessageBase = "当前没有主网关";
                     return sceneIdAllData;
                 }
-                Action<string, string> actionTemp = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     // The first topic segment is taken from the incoming topic itself, so any
                     // prefix is accepted. For example, "abc/Scene/GetNewId_Respon" gives "abc",
@@ -301,7 +301,7 @@ namespace ZigBee.Device
                     #endregion 回复
                     #endregion 错误回复
                 };
-                ZbGateway.MainGateWay.Actions += actionTemp;
+                ZbGateway.MainGateWay.Actions += action;
                 Console.WriteLine("Scene/GetNewId_Actions 启动" + DateTime.Now.ToString());
                 #region 发送
                 // The name is squeezed into exactly 32 bytes of UTF-8. A name shorter than that is
@@ -344,7 +344,7 @@ namespace ZigBee.Device
                 // The handler is detached on every path that reaches here, so later messages no
                 // longer write into the returned object. An exception thrown before this line
                 // would leave the handler attached.
-                ZbGateway.MainGateWay.Actions -= actionTemp;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("Scene/GetNewId_Actions 退出" + DateTime.Now.ToString());
                 return sceneIdAllData;
             });
@@ -509,7 +509,7 @@ namespace ZigBee.Device
                     sceneAllData.errorMessageBase = "当前没有主网关";
                     return sceneAllData;
                 }
-                Action<string, string> actionTemp = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
@@ -580,7 +580,7 @@ namespace ZigBee.Device
                     #endregion 回复
                     #endregion 错误回复
                 };
-                ZbGateway.MainGateWay.Actions += actionTemp;
+                ZbGateway.MainGateWay.Actions += action;
                 Console.WriteLine("Scene/GetAllInfo_Actions 启动" + DateTime.Now.ToString());
                 #region 发送
                 // Command 807 is sent with no Data object, because it asks for all scenes.
@@ -603,7 +603,7 @@ namespace ZigBee.Device
                 {
                     sceneAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
-                ZbGateway.MainGateWay.Actions -= actionTemp;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("Scene/GetAllInfo_Actions 退出" + DateTime.Now.ToString());
                 return sceneAllData;
             });
@@ -625,7 +625,7 @@ namespace ZigBee.Device
                     sceneDeviceListAllInfo.errorMessageBase = "当前没有主网关";
                     return sceneDeviceListAllInfo;
                 }
-                Action<string, string> actionTemp = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
@@ -689,7 +689,7 @@ namespace ZigBee.Device
                     #endregion 回复
                     #endregion 错误回复
                 };
-                ZbGateway.MainGateWay.Actions += actionTemp;
+                ZbGateway.MainGateWay.Actions += action;
                 Console.WriteLine("Scene/GetDeviceList_Actions 启动" + DateTime.Now.ToString());
                 #region 发送
                 JObject send = new JObject()
@@ -712,7 +712,7 @@ namespace ZigBee.Device
                 {
                     sceneDeviceListAllInfo.errorMessageBase = " 回复超时，请重新操作";
                 }
-                ZbGateway.MainGateWay.Actions -= actionTemp;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("Scene/GetDeviceList_Actions退出" + DateTime.Now.ToString());
                 return sceneDeviceListAllInfo;
             });
@@ -866,7 +866,7 @@ namespace ZigBee.Device
                     addSceneMemberResponseAllData.errorMessageBase = "当前没有主网关";
                     return addSceneMemberResponseAllData;
                 }
-                Action<string, string> actionTemp = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
@@ -913,7 +913,7 @@ namespace ZigBee.Device
                     #endregion 回复
                     #endregion 错误回复
                 };
-                ZbGateway.MainGateWay.Actions += actionTemp;
+                ZbGateway.MainGateWay.Actions += action;
                 Console.WriteLine("Scene/AddMember_Actions 启动" + DateTime.Now.ToString());
                 #region 发送
                 // When sceneMemberData is null nothing is sent, but the handler is still attached
@@ -977,7 +977,7 @@ namespace ZigBee.Device
                 {
                     addSceneMemberResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
-                ZbGateway.MainGateWay.Actions -= actionTemp;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("Scene/AddMember_Actions 退出" + DateTime.Now.ToString());
                 return addSceneMemberResponseAllData;
             });
@@ -1104,7 +1104,7 @@ namespace ZigBee.Device
                     removeSceneMemberResponseAllData.errorMessageBase = "当前没有主网关";
                     return removeSceneMemberResponseAllData;
                 }
-                Action<string, string> actionTemp = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
@@ -1151,7 +1151,7 @@ namespace ZigBee.Device
                     #endregion 回复
                     #endregion 错误回复
                 };
-                ZbGateway.MainGateWay.Actions += actionTemp;
+                ZbGateway.MainGateWay.Actions += action;
                 Console.WriteLine("Scene/RemoveMember_Actions 启动_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 #region 发送
                 // When sceneRemoveMemberData is null nothing is sent, but the full wait still
@@ -1211,7 +1211,7 @@ namespace ZigBee.Device
                 {
                     removeSceneMemberResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
-                ZbGateway.MainGateWay.Actions -= actionTemp;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("Scene/RemoveMember_Actions 退出_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 return removeSceneMemberResponseAllData;
             });
@@ -1273,7 +1273,7 @@ namespace ZigBee.Device
                     sceneRenameResponseAllData.errorMessageBase = "当前没有主网关";
                     return sceneRenameResponseAllData;
                 }
-                Action<string, string> actionTemp = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
@@ -1322,7 +1322,7 @@ namespace ZigBee.Device
                     #endregion 回复
                     #endregion 错误回复
                 };
-                ZbGateway.MainGateWay.Actions += actionTemp;
+                ZbGateway.MainGateWay.Actions += action;
                 Console.WriteLine("Scene/Rename_Actions 启动_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 #region 发送
                 // scenesName is sent exactly as given, with no 32-byte padding or cutting, unlike
@@ -1347,7 +1347,7 @@ namespace ZigBee.Device
                 {
                     sceneRenameResponseAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
-                ZbGateway.MainGateWay.Actions -= actionTemp;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("Scene/Rename_Actions 退出_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 return sceneRenameResponseAllData;
             });
@@ -1406,7 +1406,7 @@ namespace ZigBee.Device
                     removeSceneAllData.errorMessageBase = "当前没有主网关";
                     return removeSceneAllData;
                 }
-                Action<string, string> actionTemp = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
@@ -1467,7 +1467,7 @@ namespace ZigBee.Device
                     #endregion 回复
                     #endregion 错误回复
                 };
-                ZbGateway.MainGateWay.Actions += actionTemp;
+                ZbGateway.MainGateWay.Actions += action;
                 Console.WriteLine("Scene/Remove_Actions 启动_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 #region 发送
                 JObject send = new JObject()
@@ -1490,7 +1490,7 @@ namespace ZigBee.Device
                 {
                     removeSceneAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
-                ZbGateway.MainGateWay.Actions -= actionTemp;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("Scene/Remove_Actions 退出_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 return removeSceneAllData;
             });
@@ -1554,7 +1554,7 @@ namespace ZigBee.Device
                     sceneOpenAllData.errorMessageBase = "当前没有主网关";
                     return sceneOpenAllData;
                 }
-                Action<string, string> actionTemp = (topic, message) =>
+                Action<string, string> action = (topic, message) =>
                 {
                     string gatewayId = topic.Split('/')[0];
                     JObject jObject = JObject.Parse(message);
@@ -1601,7 +1601,7 @@ namespace ZigBee.Device
                     #endregion 回复
                     #endregion 错误回复
                 };
-                ZbGateway.MainGateWay.Actions += actionTemp;
+                ZbGateway.MainGateWay.Actions += action;
                 Console.WriteLine("Scene/Open_Actions 启动_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 #region 发送
                 // Command 808 triggers the scene. The reply carries Result 0 or 1 for whether the
@@ -1626,7 +1626,7 @@ namespace ZigBee.Device
                 {
                     sceneOpenAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
-                ZbGateway.MainGateWay.Actions -= actionTemp;
+                ZbGateway.MainGateWay.Actions -= action;
                 Console.WriteLine("Scene/Open_Actions退出_" + ZbGateway.MainGateWay.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
                 return sceneOpenAllData;
             });
