@@ -462,21 +462,21 @@ namespace ZigBee.Device
 
                     if (topic == gatewayId + "/GwSetHomeId_Respon")
                     {
-                        ZbGateway getGwRenameRespon = new ZbGateway
+                        ZbGateway gwSetHomeIdRespon = new ZbGateway
                         {
                             DataID = task.Value<int>("Data_ID"),
                             CurrentGateWayId = gateway.getGatewayBaseInfo.gwID
                         };
 
-                        getGwRenameRespon.gwSetHomeId = JsonConvert.DeserializeObject<GwSetHomeIdData>(task["Data"].ToString());
+                        gwSetHomeIdRespon.gwSetHomeId = JsonConvert.DeserializeObject<GwSetHomeIdData>(task["Data"].ToString());
 
-                        if (getGwRenameRespon.gwSetHomeId == null)
+                        if (gwSetHomeIdRespon.gwSetHomeId == null)
                         {
                             gwSetHomeIdAllData.errorMessageBase = "网关返回的数据为空";
                         }
                         else
                         {
-                            gwSetHomeIdAllData.gwSetHomeIdData = getGwRenameRespon.gwSetHomeId;
+                            gwSetHomeIdAllData.gwSetHomeIdData = gwSetHomeIdRespon.gwSetHomeId;
                         }
                     }
 
@@ -1255,7 +1255,7 @@ namespace ZigBee.Device
 
                     if (topic == gatewayId + "/GwLinuxReset_Respon")
                     {
-                        ZbGateway getStatusRecordRespon = new ZbGateway
+                        ZbGateway gwLinuxResetRespon = new ZbGateway
                         {
                             DeviceID = task.Value<int>("Device_ID"),
                             DeviceAddr = task.Value<string>("DeviceAddr"),
@@ -1353,7 +1353,7 @@ namespace ZigBee.Device
 
                     if (topic == gatewayId + "/GwReboot_Respon")
                     {
-                        ZbGateway getStatusRecordRespon = new ZbGateway
+                        ZbGateway gwRebootRespon = new ZbGateway
                         {
                             DeviceID = task.Value<int>("Device_ID"),
                             DeviceAddr = task.Value<string>("DeviceAddr"),
@@ -1561,20 +1561,20 @@ namespace ZigBee.Device
 
                     if (topic == gatewayId + "/ZbGwOperation/RestoreNV_Respon")
                     {
-                        ZbGateway saveNVFileRespon = new ZbGateway
+                        ZbGateway restoreNVRespon = new ZbGateway
                         {
                             DataID = task.Value<int>("Data_ID"),
                         };
 
-                        saveNVFileRespon.restoreNVDtta = JsonConvert.DeserializeObject<RestoreNVDtta>(task["Data"].ToString());
+                        restoreNVRespon.restoreNVDtta = JsonConvert.DeserializeObject<RestoreNVDtta>(task["Data"].ToString());
 
-                        if (saveNVFileRespon.restoreNVDtta == null)
+                        if (restoreNVRespon.restoreNVDtta == null)
                         {
                             restoreNVAllDtta.errorMessageBase = "网关返回的数据为空";
                         }
                         else
                         {
-                            restoreNVAllDtta.restoreNVDtta = saveNVFileRespon.restoreNVDtta;
+                            restoreNVAllDtta.restoreNVDtta = restoreNVRespon.restoreNVDtta;
                         }
                     }
 
@@ -1667,20 +1667,20 @@ namespace ZigBee.Device
 
                     if (topic == gatewayId + "/ZbGwOperation/Upgrade_Respon")
                     {
-                        ZbGateway saveNVFileRespon = new ZbGateway
+                        ZbGateway upgradeNVRespon = new ZbGateway
                         {
                             DataID = task.Value<int>("Data_ID"),
                         };
 
-                        saveNVFileRespon.zbGwOperationUpgradeData = JsonConvert.DeserializeObject<ZbGwOperationUpgradeData>(task["Data"].ToString());
+                        upgradeNVRespon.zbGwOperationUpgradeData = JsonConvert.DeserializeObject<ZbGwOperationUpgradeData>(task["Data"].ToString());
 
-                        if (saveNVFileRespon.zbGwOperationUpgradeData == null)
+                        if (upgradeNVRespon.zbGwOperationUpgradeData == null)
                         {
                             zbGwOperationUpgradeAllData.errorMessageBase = "网关返回的数据为空";
                         }
                         else
                         {
-                            zbGwOperationUpgradeAllData.bGwOperationUpgradeData = saveNVFileRespon.zbGwOperationUpgradeData;
+                            zbGwOperationUpgradeAllData.bGwOperationUpgradeData = upgradeNVRespon.zbGwOperationUpgradeData;
                         }
                     }
 
@@ -1859,7 +1859,7 @@ namespace ZigBee.Device
 
                     if (topic == gatewayId + "/ZbGw/ChangeChannel_Respon")
                     {
-                        ZbGateway setPowerRespon = new ZbGateway
+                        ZbGateway changeChannelRespon = new ZbGateway
                         {
                             DataID = task.Value<int>("Data_ID")
                         };
@@ -2554,7 +2554,7 @@ namespace ZigBee.Device
             }
             return await Task.Run(async () =>
             {
-                SetOrGetAllData passthroughAllData = new SetOrGetAllData();
+                SetOrGetAllData setOrGetAllData = new SetOrGetAllData();
 
                 Action<string, string> action = (topic, message) =>
                 {
@@ -2575,19 +2575,19 @@ namespace ZigBee.Device
 
                         if (errorData == null)
                         {
-                            passthroughAllData.errorMessageBase = "网关错误回复，且数据是空";
+                            setOrGetAllData.errorMessageBase = "网关错误回复，且数据是空";
                         }
                         else
                         {
-                            passthroughAllData.errorResponData = errorData;
-                            passthroughAllData.errorMessageBase = ErrorMess(errorData.Error);
+                            setOrGetAllData.errorResponData = errorData;
+                            setOrGetAllData.errorMessageBase = ErrorMess(errorData.Error);
                         }
                     }
 
 
                     if (topic == gatewayId + "/ZbGw/SetOrGetData_Respon")
                     {
-                        ZbGateway getGwVersionRespon = new ZbGateway
+                        ZbGateway setOrGetRespon = new ZbGateway
                         {
 
                             DataID = task.Value<int>("Data_ID"),
@@ -2598,11 +2598,11 @@ namespace ZigBee.Device
 
                         if (result == null)
                         {
-                            passthroughAllData.errorMessageBase = "网关返回的数据为空";
+                            setOrGetAllData.errorMessageBase = "网关返回的数据为空";
                         }
                         else
                         {
-                            passthroughAllData.setOrGetData = result;
+                            setOrGetAllData.setOrGetData = result;
                         }
                     }
 
@@ -2611,16 +2611,16 @@ namespace ZigBee.Device
 
                 Console.WriteLine("ZbDataPassthrough_Actions 启动_" + gateway.getGatewayBaseInfo.gwID + DateTime.Now.ToString());
 
-                JObject getGwVersion = new JObject();
-                getGwVersion.Add("Cluster_ID", 64512);
-                getGwVersion.Add("Command", 0x02);
+                JObject ZbGwSetOrGetData = new JObject();
+                ZbGwSetOrGetData.Add("Cluster_ID", 64512);
+                ZbGwSetOrGetData.Add("Command", 0x02);
                 {
                     JObject data = new JObject();
                     data.Add("Command_ID", commandID);
                     data.Add("Payload", payload);
-                    getGwVersion.Add("Data", data);
+                    ZbGwSetOrGetData.Add("Data", data);
                 }
-                gateway.Send("ZbGw/SetOrGetData", ZigBee.Common.SecuritySet.Encryption(getGwVersion.ToString()));
+                gateway.Send("ZbGw/SetOrGetData", ZigBee.Common.SecuritySet.Encryption(ZbGwSetOrGetData.ToString()));
 
 
 
@@ -2629,21 +2629,21 @@ namespace ZigBee.Device
                 while ((DateTime.Now - dt).TotalMilliseconds < 1000)
                 {
                     await Task.Delay(10);
-                    if (passthroughAllData.setOrGetData != null)
+                    if (setOrGetAllData.setOrGetData != null)
                     {
                         break;
                     }
 
                 }
-                if (passthroughAllData.setOrGetData == null && passthroughAllData.errorMessageBase == null)
+                if (setOrGetAllData.setOrGetData == null && setOrGetAllData.errorMessageBase == null)
                 {
-                    passthroughAllData.errorMessageBase = " 回复超时，请重新操作";
+                    setOrGetAllData.errorMessageBase = " 回复超时，请重新操作";
                 }
 
                 gateway.Actions -= action;
                 Console.WriteLine("GetGwVersionData_Actions 退出" + DateTime.Now.ToString());
 
-                return passthroughAllData;
+                return setOrGetAllData;
             });
 
         }
