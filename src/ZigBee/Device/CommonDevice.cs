@@ -702,7 +702,6 @@ namespace ZigBee.Device
                             DataID = jsonObj.Value<int>("Data_ID"),
                             CurrentGateWayId = Gateway.getGatewayBaseInfo.gwID
                         };
-                        string response = jsonObj["Data"].ToString();
                         removedevice.removeDeviceResponseData = JsonConvert.DeserializeObject<RemoveDeviceResponseData>(jsonObj["Data"].ToString());
                         if (removedevice.removeDeviceResponseData == null)
                         {
