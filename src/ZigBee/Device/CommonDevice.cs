@@ -729,12 +729,12 @@ namespace ZigBee.Device
                                         CurrentGateWayId = Gateway.getGatewayBaseInfo.gwID
                                     };
                                     dimmableLight.removeDeviceResponseData = JsonConvert.DeserializeObject<RemoveDeviceResponseData>(jsonObj["Data"].ToString());
-                                    CommonDevice deviceInfoAdd = Gateway.DeviceList.Find(obj =>
+                                    CommonDevice cachedLight = Gateway.DeviceList.Find(obj =>
                                         obj.DeviceID == dimmableLight.DeviceID &&
                                         obj.DeviceAddr == dimmableLight.DeviceAddr &&
                                         obj.DeviceEpoint == dimmableLight.DeviceEpoint
                                     );
-                                    Gateway.DeviceList.Remove(deviceInfoAdd);
+                                    Gateway.DeviceList.Remove(cachedLight);
                                     LocalFileUtils.SaveDeviceInfo(dimmableLight, dimmableLight.DeviceEpoint.ToString());
                                     break;
                                 case DeviceType.OnOffwitch:
@@ -748,12 +748,12 @@ namespace ZigBee.Device
                                         CurrentGateWayId = Gateway.getGatewayBaseInfo.gwID
                                     };
                                     switchObj.removeDeviceResponseData = JsonConvert.DeserializeObject<RemoveDeviceResponseData>(jsonObj["Data"].ToString());
-                                    CommonDevice deviceInfoAdd1 = Gateway.DeviceList.Find(obj =>
+                                    CommonDevice cachedSwitch = Gateway.DeviceList.Find(obj =>
                                         obj.DeviceID == switchObj.DeviceID &&
                                         obj.DeviceAddr == switchObj.DeviceAddr &&
                                         obj.DeviceEpoint == switchObj.DeviceEpoint
                                     );
-                                    Gateway.DeviceList.Remove(deviceInfoAdd1);
+                                    Gateway.DeviceList.Remove(cachedSwitch);
                                     LocalFileUtils.SaveDeviceInfo(switchObj, switchObj.DeviceEpoint.ToString());
                                     break;
                             }
@@ -1142,8 +1142,8 @@ namespace ZigBee.Device
                                 }
                                 else if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
                                 {
-                                    List<AttributeDataObj> attributeStatus1 = commonDevice.DeviceStatusReport.AttriBute;
-                                    foreach (var attributeInner in attributeStatus1)
+                                    List<AttributeDataObj> attributeStatus = commonDevice.DeviceStatusReport.AttriBute;
+                                    foreach (var attributeInner in attributeStatus)
                                     {
                                         string deviceaddrepoint = dimmableLight.DeviceAddr + "_" +
                                                                   dimmableLight.DeviceEpoint;
@@ -1448,11 +1448,11 @@ namespace ZigBee.Device
                 if (topic == gatewayId + "/DeviceStatusReport/" + DeviceAddr + "/" + DeviceEpoint + "/" + (int)clusterID + "/" + (int)attriButeId)
                 {
                     int deviceid = jsonObj.Value<int>("Device_ID");
-                    CommonDevice commonDevice1 = Gateway.DeviceList.Find(
+                    CommonDevice commonDevice = Gateway.DeviceList.Find(
                         obj =>
                             obj.DeviceID == deviceid && obj.DeviceAddr == DeviceAddr && obj.DeviceEpoint == DeviceEpoint
                     );
-                    if (commonDevice1 == null)
+                    if (commonDevice == null)
                     {
                         return;
                     }
@@ -1461,15 +1461,15 @@ namespace ZigBee.Device
                         case DeviceType.DimmableLight:
                         case DeviceType.ColorDimmableLight:
                         case DeviceType.ExtendedColorLight:
-                            commonDevice1.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
-                            if (commonDevice1.DeviceStatusReport != null)
+                            commonDevice.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
+                            if (commonDevice.DeviceStatusReport != null)
                             {
                                 result = "成功";
                             }
-                            ColorDimmableLight dimmableLight = commonDevice1 as ColorDimmableLight;
-                            if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.LevelControl)
+                            ColorDimmableLight dimmableLight = commonDevice as ColorDimmableLight;
+                            if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.LevelControl)
                             {
-                                List<AttributeDataObj> attributeStatus = commonDevice1.DeviceStatusReport.AttriBute;
+                                List<AttributeDataObj> attributeStatus = commonDevice.DeviceStatusReport.AttriBute;
                                 foreach (var attributeInner in attributeStatus)
                                 {
                                     dimmableLight.Level = attributeInner.AttriButeData;
@@ -1478,10 +1478,10 @@ namespace ZigBee.Device
                                 }
                                 ZbGateway.UpdateDeviceStatus(dimmableLight);
                             }
-                            else if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
+                            else if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
                             {
-                                List<AttributeDataObj> attributeStatus1 = commonDevice1.DeviceStatusReport.AttriBute;
-                                foreach (var attributeInner in attributeStatus1)
+                                List<AttributeDataObj> attributeStatus = commonDevice.DeviceStatusReport.AttriBute;
+                                foreach (var attributeInner in attributeStatus)
                                 {
                                     dimmableLight.OnOffStatus = attributeInner.AttriButeData;
                                     Console.WriteLine("获取到的开关状态值_" + dimmableLight.OnOffStatus + "_" +
@@ -1499,7 +1499,7 @@ namespace ZigBee.Device
                                     Gateway.sceneTaskInfoList.Add(deviceaddrepoint, taskListInfo);
                                 }
                             }
-                            else if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.ColorControl)
+                            else if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.ColorControl)
                             {
                                 ZbGateway.UpdateDeviceStatus(dimmableLight);
                             }
@@ -1507,13 +1507,13 @@ namespace ZigBee.Device
                             break;
                         case DeviceType.OnOffLightSwitch:
                         case DeviceType.DimmerSwitch:
-                            commonDevice1.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
-                            if (commonDevice1.DeviceStatusReport != null)
+                            commonDevice.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
+                            if (commonDevice.DeviceStatusReport != null)
                             {
                                 result = "成功";
                             }
 
-                            Switch switchObj = commonDevice1 as Switch;
+                            Switch switchObj = commonDevice as Switch;
                             // Unlike the async read, this loop has no break, so every DeviceList
                             // entry with the same address and endpoint that is a switch type gets
                             // the value.
@@ -1527,10 +1527,10 @@ namespace ZigBee.Device
                                 if (deviceOne.Type == DeviceType.DimmerSwitch ||
                                     deviceOne.Type == DeviceType.OnOffLightSwitch)
                                 {
-                                    if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
+                                    if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.Switch)
                                     {
                                         List<AttributeDataObj> attributeStatus =
-                                            commonDevice1.DeviceStatusReport.AttriBute;
+                                            commonDevice.DeviceStatusReport.AttriBute;
                                         foreach (var attributeInner in attributeStatus)
                                         {
                                             (deviceOne as Switch).AttriButeData = attributeInner.AttriButeData;
@@ -1540,13 +1540,13 @@ namespace ZigBee.Device
                             }
                             break;
                         case DeviceType.WindowCoveringDevice:
-                            commonDevice1.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
-                            if (commonDevice1.DeviceStatusReport != null)
+                            commonDevice.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
+                            if (commonDevice.DeviceStatusReport != null)
                             {
                                 result = "成功";
                             }
 
-                            Rollershade windowCovering = commonDevice1 as Rollershade;
+                            Rollershade windowCovering = commonDevice as Rollershade;
                             foreach (var deviceOne in Gateway.DeviceList)
                             {
                                 if (deviceOne.DeviceAddr != windowCovering.DeviceAddr ||
@@ -1558,7 +1558,7 @@ namespace ZigBee.Device
                                 {
                                     // Window covering attributes are only applied when the report
                                     // is for cluster 0x102.
-                                    if (commonDevice1.DeviceStatusReport.CluterID == (int)Cluster_ID.WindowCovering)
+                                    if (commonDevice.DeviceStatusReport.CluterID == (int)Cluster_ID.WindowCovering)
                                     {
                                         List<AttributeDataObj> attributeStatus =
                                             windowCovering.DeviceStatusReport.AttriBute;
@@ -1628,12 +1628,12 @@ namespace ZigBee.Device
                             }
                             break;
                         case DeviceType.Thermostat:
-                            commonDevice1.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
-                            if (commonDevice1.DeviceStatusReport != null)
+                            commonDevice.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
+                            if (commonDevice.DeviceStatusReport != null)
                             {
                                 result = "成功";
                             }
-                            ThermostatObj thermostat = commonDevice1 as ThermostatObj;
+                            ThermostatObj thermostat = commonDevice as ThermostatObj;
                             if (thermostat.DeviceStatusReport.CluterID == (int)Cluster_ID.FanControl)
                             {
                                 List<AttributeDataObj> attributeStatus =
@@ -1683,8 +1683,8 @@ namespace ZigBee.Device
                             };
                             sensor.DeviceStatusReport = JsonConvert.DeserializeObject<DeviceStatusReportData>(jsonObj["Data"].ToString());
                             // This checks the cached device's report, not the new sensor's, so
-                            // result depends on a previous report stored on commonDevice1.
-                            if (commonDevice1.DeviceStatusReport != null)
+                            // result depends on a previous report stored on commonDevice.
+                            if (commonDevice.DeviceStatusReport != null)
                             {
                                 result = "成功";
                             }
