@@ -130,20 +130,20 @@ namespace ZigBee.Device
                     };
                     break;
                 case (int)ConditionType.Device:
-                    // Type Device requires conditionObj to be a DeviceConditionsInfo, or info1 is
-                    // null and the field reads throw.
-                    var info1 = conditionInfo.conditionObj as DeviceConditionsInfo;
+                    // Type Device requires conditionObj to be a DeviceConditionsInfo, or deviceInfo
+                    // is null and the field reads throw.
+                    var deviceInfo = conditionInfo.conditionObj as DeviceConditionsInfo;
                     data = new Dictionary<string, dynamic>()
                     {
                         {"LogicId",conditionInfo.LogicId },
                         {"ConditionId",conditionInfo.ConditionId },
                         {"Type",conditionInfo.Type },
-                        {"IsValid",info1.IsValid},
-                        {"MacAddr",info1.MacAddr},
-                        {"Epoint",info1.Epoint},
-                        {"Cluster_ID",info1.Cluster_ID},
-                        {"AttriButeId",info1.AttriButeId},
-                        {"AttriButeData1",info1.AttriButeData1}
+                        {"IsValid",deviceInfo.IsValid},
+                        {"MacAddr",deviceInfo.MacAddr},
+                        {"Epoint",deviceInfo.Epoint},
+                        {"Cluster_ID",deviceInfo.Cluster_ID},
+                        {"AttriButeId",deviceInfo.AttriButeId},
+                        {"AttriButeData1",deviceInfo.AttriButeData1}
                     };
                     break;
                 // For Logic, Counter, CountDown and TimeBucket the dictionary stays empty, so "{}"
@@ -217,10 +217,10 @@ namespace ZigBee.Device
                             // For logic linkage DeviceAddr carries the linked rule's LogicId as
                             // text; it is parsed to an int the same way and throws a
                             // FormatException or ArgumentNullException before anything is sent.
-                            int addr1 = int.Parse(actionData.DeviceAddr);
+                            int linkedLogicId = int.Parse(actionData.DeviceAddr);
                             data = new Dictionary<string, dynamic>() { { "LogicId", actionData.LogicId },
                                 { "LinkType",actionData.LinkType },
-                                { "DeviceAddr",addr1 },
+                                { "DeviceAddr",linkedLogicId },
                                 { "EnableLogic",actionData.EnableLogic}
                             };
                             break;
@@ -267,10 +267,10 @@ namespace ZigBee.Device
                         };
                         break;
                     case (int)LinkType.LogicLinkage:
-                        int addr1 = int.Parse(delActionData.DeviceAddr);
+                        int linkedLogicId = int.Parse(delActionData.DeviceAddr);
                         data = new Dictionary<string, dynamic>() { { "LogicId", delActionData.LogicId },
                             { "Type",delActionData.Type },
-                            { "DeviceAddr",addr1 }
+                            { "DeviceAddr",linkedLogicId }
                         };
                         break;
                     // These types and unlisted values send an empty object to Logic/DelAction.
