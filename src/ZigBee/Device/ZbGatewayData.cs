@@ -569,9 +569,9 @@ namespace ZigBee.Device
                                 // A device is identified by DeviceID, DeviceAddr and endpoint
                                 // together. A repeated announcement updates the existing entry in
                                 // place instead of adding a duplicate.
-                                var dv = gateway.DeviceList.Find(obj => obj.DeviceID == dimmableLight.DeviceID && obj.DeviceAddr == dimmableLight.DeviceAddr && obj.DeviceEpoint == dimmableLight.DeviceEpoint);
+                                var cachedLight = gateway.DeviceList.Find(obj => obj.DeviceID == dimmableLight.DeviceID && obj.DeviceAddr == dimmableLight.DeviceAddr && obj.DeviceEpoint == dimmableLight.DeviceEpoint);
 
-                                if (dv == null)
+                                if (cachedLight == null)
                                 {
                                     // A new device takes its display name from the reported
                                     // DeviceInfo, and its details are saved locally under the
@@ -584,9 +584,9 @@ namespace ZigBee.Device
                                 {
                                     // An existing entry keeps its object identity, so other
                                     // holders of that object see the refreshed info and name.
-                                    dv.DeviceInfo = dimmableLight.DeviceInfo;
-                                    dv.DeviceName = dimmableLight.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv, dv.DeviceEpoint.ToString());
+                                    cachedLight.DeviceInfo = dimmableLight.DeviceInfo;
+                                    cachedLight.DeviceName = dimmableLight.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedLight, cachedLight.DeviceEpoint.ToString());
                                 }
 
                                 break;
@@ -601,8 +601,8 @@ namespace ZigBee.Device
                                 };
                                 dimmerSwitch.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (dimmerSwitch.DeviceInfo == null) { break; }
-                                var dv1 = gateway.DeviceList.Find(obj => obj.DeviceID == dimmerSwitch.DeviceID && obj.DeviceAddr == dimmerSwitch.DeviceAddr && obj.DeviceEpoint == dimmerSwitch.DeviceEpoint);
-                                if (dv1 == null)
+                                var cachedSwitch = gateway.DeviceList.Find(obj => obj.DeviceID == dimmerSwitch.DeviceID && obj.DeviceAddr == dimmerSwitch.DeviceAddr && obj.DeviceEpoint == dimmerSwitch.DeviceEpoint);
+                                if (cachedSwitch == null)
                                 {
                                     gateway.DeviceList.Add(dimmerSwitch);
                                     dimmerSwitch.DeviceName = dimmerSwitch.DeviceInfo.DeviceName;
@@ -610,9 +610,9 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv1.DeviceInfo = dimmerSwitch.DeviceInfo;
-                                    dv1.DeviceName = dimmerSwitch.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv1, dv1.DeviceEpoint.ToString());
+                                    cachedSwitch.DeviceInfo = dimmerSwitch.DeviceInfo;
+                                    cachedSwitch.DeviceName = dimmerSwitch.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedSwitch, cachedSwitch.DeviceEpoint.ToString());
                                 }
                                 break;
                             // An OnOffwitch id is built as RenvetoKey here. The all-gateway list
@@ -628,9 +628,9 @@ namespace ZigBee.Device
                                 };
                                 renvetoButton.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (renvetoButton.DeviceInfo == null) { break; }
-                                var dv2 = gateway.DeviceList.Find(obj => obj.DeviceID == renvetoButton.DeviceID && obj.DeviceAddr == renvetoButton.DeviceAddr && obj.DeviceEpoint == renvetoButton.DeviceEpoint);
+                                var cachedButton = gateway.DeviceList.Find(obj => obj.DeviceID == renvetoButton.DeviceID && obj.DeviceAddr == renvetoButton.DeviceAddr && obj.DeviceEpoint == renvetoButton.DeviceEpoint);
 
-                                if (dv2 == null)
+                                if (cachedButton == null)
                                 {
                                     gateway.DeviceList.Add(renvetoButton);
                                     renvetoButton.DeviceName = renvetoButton.DeviceInfo.DeviceName;
@@ -638,9 +638,9 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv2.DeviceName = renvetoButton.DeviceInfo.DeviceName;
-                                    dv2.DeviceInfo = renvetoButton.DeviceInfo;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv2, dv2.DeviceEpoint.ToString());
+                                    cachedButton.DeviceName = renvetoButton.DeviceInfo.DeviceName;
+                                    cachedButton.DeviceInfo = renvetoButton.DeviceInfo;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedButton, cachedButton.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.WindowCoveringDevice:
@@ -654,8 +654,8 @@ namespace ZigBee.Device
                                 };
                                 windowCovering.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (windowCovering.DeviceInfo == null) { break; }
-                                var dv3 = gateway.DeviceList.Find(obj => obj.DeviceID == windowCovering.DeviceID && obj.DeviceAddr == windowCovering.DeviceAddr && obj.DeviceEpoint == windowCovering.DeviceEpoint);
-                                if (dv3 == null)
+                                var cachedCovering = gateway.DeviceList.Find(obj => obj.DeviceID == windowCovering.DeviceID && obj.DeviceAddr == windowCovering.DeviceAddr && obj.DeviceEpoint == windowCovering.DeviceEpoint);
+                                if (cachedCovering == null)
                                 {
                                     gateway.DeviceList.Add(windowCovering);
                                     windowCovering.DeviceName = windowCovering.DeviceInfo.DeviceName;
@@ -663,9 +663,9 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv3.DeviceName = windowCovering.DeviceInfo.DeviceName;
-                                    dv3.DeviceInfo = windowCovering.DeviceInfo;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv3, dv3.DeviceEpoint.ToString());
+                                    cachedCovering.DeviceName = windowCovering.DeviceInfo.DeviceName;
+                                    cachedCovering.DeviceInfo = windowCovering.DeviceInfo;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedCovering, cachedCovering.DeviceEpoint.ToString());
                                 }
                                 break;
 
@@ -680,8 +680,8 @@ namespace ZigBee.Device
                                 };
                                 thermostat.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (thermostat.DeviceInfo == null) { break; }
-                                var dv5 = gateway.DeviceList.Find(obj => obj.DeviceID == thermostat.DeviceID && obj.DeviceAddr == thermostat.DeviceAddr && obj.DeviceEpoint == thermostat.DeviceEpoint);
-                                if (dv5 == null)
+                                var cachedThermostat = gateway.DeviceList.Find(obj => obj.DeviceID == thermostat.DeviceID && obj.DeviceAddr == thermostat.DeviceAddr && obj.DeviceEpoint == thermostat.DeviceEpoint);
+                                if (cachedThermostat == null)
                                 {
                                     gateway.DeviceList.Add(thermostat);
                                     thermostat.DeviceName = thermostat.DeviceInfo.DeviceName;
@@ -689,9 +689,9 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv5.DeviceName = thermostat.DeviceInfo.DeviceName;
-                                    dv5.DeviceInfo = thermostat.DeviceInfo;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv5, dv5.DeviceEpoint.ToString());
+                                    cachedThermostat.DeviceName = thermostat.DeviceInfo.DeviceName;
+                                    cachedThermostat.DeviceInfo = thermostat.DeviceInfo;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedThermostat, cachedThermostat.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.TemperatureSensor:
@@ -705,8 +705,8 @@ namespace ZigBee.Device
                                 };
                                 temperatureSensor.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (temperatureSensor.DeviceInfo == null) { break; }
-                                var dv6 = gateway.DeviceList.Find(obj => obj.DeviceID == temperatureSensor.DeviceID && obj.DeviceAddr == temperatureSensor.DeviceAddr && obj.DeviceEpoint == temperatureSensor.DeviceEpoint);
-                                if (dv6 == null)
+                                var cachedSensor = gateway.DeviceList.Find(obj => obj.DeviceID == temperatureSensor.DeviceID && obj.DeviceAddr == temperatureSensor.DeviceAddr && obj.DeviceEpoint == temperatureSensor.DeviceEpoint);
+                                if (cachedSensor == null)
                                 {
                                     gateway.DeviceList.Add(temperatureSensor);
                                     temperatureSensor.DeviceName = temperatureSensor.DeviceInfo.DeviceName;
@@ -714,9 +714,9 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv6.DeviceName = temperatureSensor.DeviceInfo.DeviceName;
-                                    dv6.DeviceInfo = temperatureSensor.DeviceInfo;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv6, dv6.DeviceEpoint.ToString());
+                                    cachedSensor.DeviceName = temperatureSensor.DeviceInfo.DeviceName;
+                                    cachedSensor.DeviceInfo = temperatureSensor.DeviceInfo;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedSensor, cachedSensor.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.IASZone:
@@ -730,8 +730,8 @@ namespace ZigBee.Device
                                 };
                                 ias.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (ias.DeviceInfo == null) { break; }
-                                var dv7 = gateway.DeviceList.Find(obj => obj.DeviceID == ias.DeviceID && obj.DeviceAddr == ias.DeviceAddr && obj.DeviceEpoint == ias.DeviceEpoint);
-                                if (dv7 == null)
+                                var cachedZone = gateway.DeviceList.Find(obj => obj.DeviceID == ias.DeviceID && obj.DeviceAddr == ias.DeviceAddr && obj.DeviceEpoint == ias.DeviceEpoint);
+                                if (cachedZone == null)
                                 {
                                     gateway.DeviceList.Add(ias);
                                     ias.DeviceName = ias.DeviceInfo.DeviceName;
@@ -739,9 +739,9 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv7.DeviceName = ias.DeviceInfo.DeviceName;
-                                    dv7.DeviceInfo = ias.DeviceInfo;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv7, dv7.DeviceEpoint.ToString());
+                                    cachedZone.DeviceName = ias.DeviceInfo.DeviceName;
+                                    cachedZone.DeviceInfo = ias.DeviceInfo;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedZone, cachedZone.DeviceEpoint.ToString());
                                 }
                                 break;
 
@@ -830,9 +830,9 @@ namespace ZigBee.Device
                                 if (dimmableLight.DeviceInfo == null) { break; }
                                 // Duplicates are matched on DeviceID, DeviceAddr and endpoint, the
                                 // same key that GetGwDeviceList uses.
-                                var dv = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == dimmableLight.DeviceID && obj.DeviceAddr == dimmableLight.DeviceAddr && obj.DeviceEpoint == dimmableLight.DeviceEpoint);
+                                var cachedLight = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == dimmableLight.DeviceID && obj.DeviceAddr == dimmableLight.DeviceAddr && obj.DeviceEpoint == dimmableLight.DeviceEpoint);
 
-                                if (dv == null)
+                                if (cachedLight == null)
                                 {
                                     // A new light is added to the shared list but is not saved to
                                     // local storage here. Only existing entries are saved in this
@@ -842,9 +842,9 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv.DeviceInfo = dimmableLight.DeviceInfo;
-                                    dv.DeviceName = dimmableLight.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv, dv.DeviceEpoint.ToString());
+                                    cachedLight.DeviceInfo = dimmableLight.DeviceInfo;
+                                    cachedLight.DeviceName = dimmableLight.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedLight, cachedLight.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.DimmerSwitch:
@@ -858,8 +858,8 @@ namespace ZigBee.Device
                                 };
                                 dimmerSwitch.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (dimmerSwitch.DeviceInfo == null) { break; }
-                                var dv1 = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == dimmerSwitch.DeviceID && obj.DeviceAddr == dimmerSwitch.DeviceAddr && obj.DeviceEpoint == dimmerSwitch.DeviceEpoint);
-                                if (dv1 == null)
+                                var cachedSwitch = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == dimmerSwitch.DeviceID && obj.DeviceAddr == dimmerSwitch.DeviceAddr && obj.DeviceEpoint == dimmerSwitch.DeviceEpoint);
+                                if (cachedSwitch == null)
                                 {
                                     dimmerSwitch.DeviceName = dimmerSwitch.DeviceInfo.DeviceName;
                                     ZbGateway.MainGateWay.AllGatewayDeviceList.Add(dimmerSwitch);
@@ -867,8 +867,8 @@ namespace ZigBee.Device
                                 else
                                 {
 
-                                    dv1.DeviceName = dimmerSwitch.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv1, dv1.DeviceEpoint.ToString());
+                                    cachedSwitch.DeviceName = dimmerSwitch.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedSwitch, cachedSwitch.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.OnOffwitch:
@@ -882,9 +882,9 @@ namespace ZigBee.Device
                                 };
                                 renvetoButton.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (renvetoButton.DeviceInfo == null) { break; }
-                                var dv2 = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == renvetoButton.DeviceID && obj.DeviceAddr == renvetoButton.DeviceAddr && obj.DeviceEpoint == renvetoButton.DeviceEpoint);
+                                var cachedButton = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == renvetoButton.DeviceID && obj.DeviceAddr == renvetoButton.DeviceAddr && obj.DeviceEpoint == renvetoButton.DeviceEpoint);
 
-                                if (dv2 == null)
+                                if (cachedButton == null)
                                 {
                                     renvetoButton.DeviceName = renvetoButton.DeviceInfo.DeviceName;
                                     // Button announcements without a DeviceAddr are not added, so
@@ -899,8 +899,8 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv2.DeviceName = renvetoButton.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv2, dv2.DeviceEpoint.ToString());
+                                    cachedButton.DeviceName = renvetoButton.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedButton, cachedButton.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.WindowCoveringDevice:
@@ -914,16 +914,16 @@ namespace ZigBee.Device
                                 };
                                 windowCovering.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (windowCovering.DeviceInfo == null) { break; }
-                                var dv3 = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == windowCovering.DeviceID && obj.DeviceAddr == windowCovering.DeviceAddr && obj.DeviceEpoint == windowCovering.DeviceEpoint);
-                                if (dv3 == null)
+                                var cachedCovering = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == windowCovering.DeviceID && obj.DeviceAddr == windowCovering.DeviceAddr && obj.DeviceEpoint == windowCovering.DeviceEpoint);
+                                if (cachedCovering == null)
                                 {
                                     windowCovering.DeviceName = windowCovering.DeviceInfo.DeviceName;
                                     ZbGateway.MainGateWay.AllGatewayDeviceList.Add(windowCovering);
                                 }
                                 else
                                 {
-                                    dv3.DeviceName = windowCovering.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv3, dv3.DeviceEpoint.ToString());
+                                    cachedCovering.DeviceName = windowCovering.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedCovering, cachedCovering.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.Thermostat:
@@ -937,16 +937,16 @@ namespace ZigBee.Device
                                 };
                                 thermostat.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (thermostat.DeviceInfo == null) { break; }
-                                var dv5 = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == thermostat.DeviceID && obj.DeviceAddr == thermostat.DeviceAddr && obj.DeviceEpoint == thermostat.DeviceEpoint);
-                                if (dv5 == null)
+                                var cachedThermostat = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == thermostat.DeviceID && obj.DeviceAddr == thermostat.DeviceAddr && obj.DeviceEpoint == thermostat.DeviceEpoint);
+                                if (cachedThermostat == null)
                                 {
                                     thermostat.DeviceName = thermostat.DeviceInfo.DeviceName;
                                     ZbGateway.MainGateWay.AllGatewayDeviceList.Add(thermostat);
                                 }
                                 else
                                 {
-                                    dv5.DeviceName = thermostat.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv5, dv5.DeviceEpoint.ToString());
+                                    cachedThermostat.DeviceName = thermostat.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedThermostat, cachedThermostat.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.TemperatureSensor:
@@ -960,16 +960,16 @@ namespace ZigBee.Device
                                 };
                                 temperatureSensor.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (temperatureSensor.DeviceInfo == null) { break; }
-                                var dv6 = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == temperatureSensor.DeviceID && obj.DeviceAddr == temperatureSensor.DeviceAddr && obj.DeviceEpoint == temperatureSensor.DeviceEpoint);
-                                if (dv6 == null)
+                                var cachedSensor = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == temperatureSensor.DeviceID && obj.DeviceAddr == temperatureSensor.DeviceAddr && obj.DeviceEpoint == temperatureSensor.DeviceEpoint);
+                                if (cachedSensor == null)
                                 {
                                     temperatureSensor.DeviceName = temperatureSensor.DeviceInfo.DeviceName;
                                     ZbGateway.MainGateWay.AllGatewayDeviceList.Add(temperatureSensor);
                                 }
                                 else
                                 {
-                                    dv6.DeviceName = temperatureSensor.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv6, dv6.DeviceEpoint.ToString());
+                                    cachedSensor.DeviceName = temperatureSensor.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedSensor, cachedSensor.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.IASZone:
@@ -983,8 +983,8 @@ namespace ZigBee.Device
                                 };
                                 ias.DeviceInfo = JsonConvert.DeserializeObject<DeviceInfoData>(task["Data"].ToString());
                                 if (ias.DeviceInfo == null) { break; }
-                                var dv7 = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == ias.DeviceID && obj.DeviceAddr == ias.DeviceAddr && obj.DeviceEpoint == ias.DeviceEpoint);
-                                if (dv7 == null)
+                                var cachedZone = ZbGateway.MainGateWay.AllGatewayDeviceList.Find(obj => obj.DeviceID == ias.DeviceID && obj.DeviceAddr == ias.DeviceAddr && obj.DeviceEpoint == ias.DeviceEpoint);
+                                if (cachedZone == null)
                                 {
                                     // IAS zones are saved locally whether they are new or already
                                     // known. For a known zone only the name of the existing entry
@@ -995,8 +995,8 @@ namespace ZigBee.Device
                                 }
                                 else
                                 {
-                                    dv7.DeviceName = ias.DeviceInfo.DeviceName;
-                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(dv7, dv7.DeviceEpoint.ToString());
+                                    cachedZone.DeviceName = ias.DeviceInfo.DeviceName;
+                                    ZigBee.IO.LocalFileUtils.SaveDeviceInfo(cachedZone, cachedZone.DeviceEpoint.ToString());
                                 }
                                 break;
 
