@@ -366,21 +366,21 @@ namespace ZigBee.Device
                                 // The cached device is matched on ID, address and endpoint
                                 // together, so a reply for an endpoint not in DeviceList updates
                                 // the result but persists nothing.
-                                CommonDevice commonDevice = Gateway.DeviceList.Find(obj =>
+                                CommonDevice cachedLight = Gateway.DeviceList.Find(obj =>
                                         obj.DeviceID == dimmableLight.DeviceID &&
                                         obj.DeviceAddr == dimmableLight.DeviceAddr &&
                                         obj.DeviceEpoint == dimmableLight.DeviceEpoint
                                 );
-                                if (commonDevice != null)
+                                if (cachedLight != null)
                                 {
                                     // The cached name is taken from the gateway's reply, not from
                                     // the name that was sent, so the stored value is whatever the
                                     // gateway confirmed.
-                                    commonDevice.DeviceName = dimmableLight.renameDeviceData.DeviceName;
+                                    cachedLight.DeviceName = dimmableLight.renameDeviceData.DeviceName;
                                     // The endpoint number is passed as the second argument to the
                                     // save call, so each endpoint of one address is saved
                                     // separately.
-                                    LocalFileUtils.SaveDeviceInfo(commonDevice, commonDevice.DeviceEpoint.ToString());
+                                    LocalFileUtils.SaveDeviceInfo(cachedLight, cachedLight.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.OnOffwitch:
@@ -402,15 +402,15 @@ namespace ZigBee.Device
                                 {
                                     deviceRenameAllData.deviceRenameData = switchObj.renameDeviceData;
                                 }
-                                CommonDevice commonDevice1 = Gateway.DeviceList.Find(obj =>
+                                CommonDevice cachedSwitch = Gateway.DeviceList.Find(obj =>
                                         obj.DeviceID == switchObj.DeviceID &&
                                         obj.DeviceAddr == switchObj.DeviceAddr &&
                                         obj.DeviceEpoint == switchObj.DeviceEpoint
                                 );
-                                if (commonDevice1 != null)
+                                if (cachedSwitch != null)
                                 {
-                                    commonDevice1.DeviceName = switchObj.renameDeviceData.DeviceName;
-                                    LocalFileUtils.SaveDeviceInfo(commonDevice1, commonDevice1.DeviceEpoint.ToString());
+                                    cachedSwitch.DeviceName = switchObj.renameDeviceData.DeviceName;
+                                    LocalFileUtils.SaveDeviceInfo(cachedSwitch, cachedSwitch.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.WindowCoveringDevice:
@@ -431,15 +431,15 @@ namespace ZigBee.Device
                                 {
                                     deviceRenameAllData.deviceRenameData = windowCovering.renameDeviceData;
                                 }
-                                CommonDevice commonDevice2 = Gateway.DeviceList.Find(obj =>
+                                CommonDevice cachedCovering = Gateway.DeviceList.Find(obj =>
                                         obj.DeviceID == windowCovering.DeviceID &&
                                         obj.DeviceAddr == windowCovering.DeviceAddr &&
                                         obj.DeviceEpoint == windowCovering.DeviceEpoint
                                 );
-                                if (commonDevice2 != null)
+                                if (cachedCovering != null)
                                 {
-                                    commonDevice2.DeviceName = windowCovering.renameDeviceData.DeviceName;
-                                    LocalFileUtils.SaveDeviceInfo(commonDevice2, commonDevice2.DeviceEpoint.ToString());
+                                    cachedCovering.DeviceName = windowCovering.renameDeviceData.DeviceName;
+                                    LocalFileUtils.SaveDeviceInfo(cachedCovering, cachedCovering.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.Thermostat:
@@ -460,15 +460,15 @@ namespace ZigBee.Device
                                 {
                                     deviceRenameAllData.deviceRenameData = thermostat.renameDeviceData;
                                 }
-                                CommonDevice commonDevice3 = Gateway.DeviceList.Find(obj =>
+                                CommonDevice cachedThermostat = Gateway.DeviceList.Find(obj =>
                                         obj.DeviceID == thermostat.DeviceID &&
                                         obj.DeviceAddr == thermostat.DeviceAddr && 
                                         obj.DeviceEpoint == thermostat.DeviceEpoint
                                 );
-                                if (commonDevice3 != null)
+                                if (cachedThermostat != null)
                                 {
-                                    commonDevice3.DeviceName = thermostat.renameDeviceData.DeviceName;
-                                    LocalFileUtils.SaveDeviceInfo(commonDevice3, commonDevice3.DeviceEpoint.ToString());
+                                    cachedThermostat.DeviceName = thermostat.renameDeviceData.DeviceName;
+                                    LocalFileUtils.SaveDeviceInfo(cachedThermostat, cachedThermostat.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.TemperatureSensor:
@@ -489,15 +489,15 @@ namespace ZigBee.Device
                                 {
                                     deviceRenameAllData.deviceRenameData = temperatureSensor.renameDeviceData;
                                 }
-                                CommonDevice commonDevice4 = Gateway.DeviceList.Find(obj =>
+                                CommonDevice cachedSensor = Gateway.DeviceList.Find(obj =>
                                         obj.DeviceID == temperatureSensor.DeviceID &&
                                         obj.DeviceAddr == temperatureSensor.DeviceAddr &&
                                         obj.DeviceEpoint == temperatureSensor.DeviceEpoint
                                 );
-                                if (commonDevice4 != null)
+                                if (cachedSensor != null)
                                 {
-                                    commonDevice4.DeviceName = temperatureSensor.renameDeviceData.DeviceName;
-                                    LocalFileUtils.SaveDeviceInfo(commonDevice4, commonDevice4.DeviceEpoint.ToString());
+                                    cachedSensor.DeviceName = temperatureSensor.renameDeviceData.DeviceName;
+                                    LocalFileUtils.SaveDeviceInfo(cachedSensor, cachedSensor.DeviceEpoint.ToString());
                                 }
                                 break;
                             case DeviceType.IASZone:
@@ -518,15 +518,15 @@ namespace ZigBee.Device
                                 {
                                     deviceRenameAllData.deviceRenameData = ias.renameDeviceData;
                                 }
-                                CommonDevice commonDevice5 = Gateway.DeviceList.Find(obj =>
+                                CommonDevice cachedZone = Gateway.DeviceList.Find(obj =>
                                         obj.DeviceID == ias.DeviceID &&
                                         obj.DeviceAddr == ias.DeviceAddr &&
                                         obj.DeviceEpoint == ias.DeviceEpoint
                                 );
-                                if (commonDevice5 != null)
+                                if (cachedZone != null)
                                 {
-                                    commonDevice5.DeviceName = ias.renameDeviceData.DeviceName;
-                                    LocalFileUtils.SaveDeviceInfo(commonDevice5, commonDevice5.DeviceEpoint.ToString());
+                                    cachedZone.DeviceName = ias.renameDeviceData.DeviceName;
+                                    LocalFileUtils.SaveDeviceInfo(cachedZone, cachedZone.DeviceEpoint.ToString());
                                 }
                                 break;
                         }
