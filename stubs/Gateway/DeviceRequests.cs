@@ -44,10 +44,11 @@ namespace GatewayStandIn
                             removed.Add(new JObject { { "Device_ID", leaving.DeviceId }, { "MacAddr", leaving.Addr }, { "Epoint", leaving.Epoint } });
                         }
                     }
+                    var first = removed.FirstOrDefault();
                     Publish("RemoveDeviceRespon", new JObject
                     {
-                        { "Device_ID", removed.FirstOrDefault()?.Value<int>("Device_ID") }, { "DeviceAddr", removed.FirstOrDefault()?.Value<string>("MacAddr") },
-                        { "Epoint", removed.FirstOrDefault()?.Value<int>("Epoint") }, { "Data_ID", ++dataId },
+                        { "Device_ID", first?.Value<int>("Device_ID") }, { "DeviceAddr", first?.Value<string>("MacAddr") },
+                        { "Epoint", first?.Value<int>("Epoint") }, { "Data_ID", ++dataId },
                         { "Data", new JObject { { "Result", removed.Count > 0 ? 0 : 1 }, { "DeviceList", removed } } }
                     });
                     break;
